@@ -479,7 +479,7 @@ namespace ObvoTra
 				}
 			}
 			num++;
-			using (System.Collections.ObjectModel.ObservableCollection<HotkeyMacro>.Enumerator enumerator = MainWindow._Window1._MacroDetails.GetEnumerator())
+			using (System.Collections.Generic.IEnumerator<HotkeyMacro> enumerator = MainWindow._Window1._MacroDetails.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
