@@ -1,0 +1,82 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace ObvoTra.Krypton
+{
+    /// <summary>
+    /// Interaction logic for HotkeyMacroKrypton.xaml
+    /// </summary>
+    public partial class HotkeyMacroKrypton : UserControl
+    {
+        public HotkeyMacroKrypton()
+        {
+            InitializeComponent();
+
+            this.tabPage1.Header = Native.ModeStr[0];
+            this.tabPage2.Header = Native.ModeStr[1];
+        }
+
+        private void OnLoad(object sender, RoutedEventArgs e)
+        {
+            Native.lastSelectedIndex = Native.nowSelectedIndex;
+            Native.nowSelectedIndex = 19;
+
+            if (MainWindow._Window1._BasicsKrypton.Count() < 1) { MainWindow._Window1.PopulateBasics_Krypton(); }
+
+            listBoxBasics.ItemsSource = MainWindow._Window1._BasicsKrypton;
+            listBoxMacros.ItemsSource = MainWindow._Window1._MacrosKrypton;
+        }
+
+        private void listBoxBasics_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            // Only a left double-click assigns. The first click of the pair has already selected
+            // the item, so SelectedIndex points at it.
+            if (e.ChangedButton != MouseButton.Left) return;
+            if (e.ClickCount != 2) return;
+
+            assign(false, listBoxBasics.SelectedIndex);
+            MainWindow._Window1.showBack(false);
+            MainWindow._Window1.showTabs();
+            MainWindow._Window1.setView(16);
+        }
+
+        private void listBoxMacros_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ChangedButton != MouseButton.Left) return;
+            if (e.ClickCount != 2) return;
+
+            // An empty macro slot is not assigned, but the view switches either way.
+            if (MainWindow._Window1.parseMacroName(Native.StructMacro[listBoxMacros.SelectedIndex].MacroListString) != "")
+                assign(true, listBoxMacros.SelectedIndex);
+
+            MainWindow._Window1.showBack(false);
+            MainWindow._Window1.showTabs();
+            MainWindow._Window1.setView(16);
+        }
+
+        /// <summary>
+        /// AssignKrypton.OpenList set the profile (groupid) and the key (selectby). The assignments
+        /// are read back so that AssignKrypton's lists show the new one.
+        /// </summary>
+        private void assign(bool isMacro, int index)
+        {
+            MainWindow._Window1.Set_Button_Function_Krypton(Native.currentId, Native.groupid, Native.selectby, isMacro, index);
+            MainWindow._Window1.getDeviceAssignInfo(Native.currentId);
+            MainWindow._Window1.assignProfileDetails_Krypton();
+        }
+
+        public void setPageIndex(int index)
+        {
+            this.tab_HksMas.SelectedIndex = index;
+        }
+
+        private void tab_changed(object sender, SelectionChangedEventArgs e)
+        {
+            // Keeps the content tabs in step with the header tabs by index.
+            this.tab_HksMas.SelectedIndex = this.mainTab.SelectedIndex;
+        }
+    }
+}
