@@ -41,6 +41,7 @@ namespace ObvoTra
             setCurrentProfile(Native.CurrentProfile);
             listBoxAssign.ItemsSource = AssignX7.profileAssigns(tab_HksMas.SelectedIndex, MainWindow._Window1._BasicsK7);
             Native.doSwitchTab = true;
+            MainWindow._Window1.setBlock(false);
         }
 
         /// <summary>

@@ -23,19 +23,18 @@ namespace ObvoTra
             Native.lastSelectedIndex = Native.nowSelectedIndex;
             Native.nowSelectedIndex = 1;
 
-            // HotkeyMacroX7 hides the main tabs (tabchange) after every assignment and sets
-            // afterAssign, so they are shown again here.
-            if (Native.afterAssign)
-            {
-                Native.afterAssign = false;
-                MainWindow._Window1.showTabs();
-            }
+            // Screen 11 goes without the main tabs (OpenList, and tabchange after an assignment),
+            // and not every way back shows them again, so this page does.
+            MainWindow._Window1.showBack(false);
+            MainWindow._Window1.showTabs();
             // This is the page that shows the macro-keys toggle; the other X7 pages hide it.
             MainWindow._Window1.showToggleButton(true);
             MainWindow._Window1.setToggleOnOff(Native.MacrokeysEnabled);
 
             freshZeroInit();
             doSwitchTab = true;
+            // back_click blocks input while it returns here from screen 11.
+            MainWindow._Window1.setBlock(false);
         }
 
         /// <summary>
@@ -100,7 +99,7 @@ namespace ObvoTra
         {
             // The list on screen 11 assigns to button now25Index (profile * 5 + key).
             Native.now25Index = Convert.ToInt32(((Button)sender).Tag);
-            MainWindow._Window1.showButtons();
+            MainWindow._Window1.hideTabsOnly();
             MainWindow._Window1.showHome(true);
             MainWindow._Window1.showBack(true);
             MainWindow._Window1.setView(11);
