@@ -8,21 +8,6 @@ namespace ObvoTra
 {
     public class XyForm : Form
     {
-        /// <summary>
-        /// Mirrors the Win32 POINT layout for GetCursorPos: two 32-bit ints, X then Y; do not
-        /// reorder or add fields.
-        /// </summary>
-        public struct POINTt
-        {
-            public int X;
-            public int Y;
-            
-            public POINTt(int x, int y)
-            {
-                X = x;
-                Y = y;
-            }
-        };
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         public static extern bool GetCursorPos(out POINTt pt);
         private System.ComponentModel.IContainer components;

@@ -1,0 +1,18 @@
+namespace ObvoTra
+{
+    /// <summary>
+    /// Mirrors the Win32 POINT layout for GetCursorPos: two 32-bit ints, X then Y; do not
+    /// reorder or add fields.
+    /// </summary>
+    public struct POINTt
+    {
+        public int X;
+        public int Y;
+
+        public POINTt(int x, int y)
+        {
+            X = x;
+            Y = y;
+        }
+    }
+}
