@@ -996,54 +996,13 @@ namespace ObvoTra
         #endregion
 
         /// <summary>
-        /// Loads all 13 name rows, each 128 bytes, into MacroinfoDataBuf[row, 0..127]. The rows sit
-        /// at 0xFF0000 + row*128 and are read in two 64-byte halves. WriteMacroInfo_Holtek rewrites
-        /// whole rows from this cache.
+        /// Loads all 13 name rows into MacroinfoDataBuf and decodes their names into
+        /// Native.StructMacro (GetMacroAllMacroName). WriteMacroInfo_Holtek rewrites whole rows
+        /// from this cache.
         /// </summary>
         public static void ReadMacroinfo()
         {
-            byte[] ReadCmdBuf = new byte[9];
-            byte[] WriteData = new byte[64];
-            Parallel.For(0, size - 1, index =>
-            {
-                WriteData[index] = 0;
-            });
-
-            for (int i = 0; i < 13; i++)
-            {
-
-                UInt32 u32EEPROMADD = (UInt32)(i * 128);
-                ReadCmdBuf[0] = 0x03;
-                ReadCmdBuf[1] = 0x92;
-                // Name rows are addressed with 0xFF as the top address byte, which separates them
-                // from the macro blocks.
-                ReadCmdBuf[2] = 0xFF;
-                ReadCmdBuf[3] = (byte)(u32EEPROMADD >> 0x8);
-                ReadCmdBuf[4] = (byte)u32EEPROMADD;
-                ReadCmdBuf[5] = 0x40;
-                ReadWriteBulkHJ(ref ReadCmdBuf, ref WriteData, false);
-                Thread.Sleep(10);
-
-                for (int j = 0; j < 64; j++)
-                {
-                    MainWindow._Window1.MacroinfoDataBuf[i, j] = WriteData[j];
-                }
-                ReadCmdBuf[0] = 0x03;
-                ReadCmdBuf[1] = 0x92;
-                ReadCmdBuf[2] = 0xFF;
-                ReadCmdBuf[3] = (byte)(u32EEPROMADD >> 0x8);
-                // Adding 64 to the low byte never carries, because row*128 has a low byte of 0x00
-                // or 0x80. Row 3 = 0x180 reads 01 80 and then 01 C0.
-                ReadCmdBuf[4] = (byte)(u32EEPROMADD + 64);
-                ReadCmdBuf[5] = 0x40;
-                ReadWriteBulkHJ(ref ReadCmdBuf, ref WriteData, false);
-                Thread.Sleep(10);
-
-                for (int j = 0; j < 64; j++)
-                {
-                    MainWindow._Window1.MacroinfoDataBuf[i, j + 64] = WriteData[j];
-                }
-            }
+            GetMacroAllMacroName(Native.currentId);
         }
 
         /// <summary>
@@ -1235,8 +1194,7 @@ namespace ObvoTra
         }
 
         /// <summary>
-        /// Reads all 13 name rows into MacroinfoDataBuf, as ReadMacroinfo does, and decodes eight
-        /// names per row into Native.StructMacro[0..103]. StructMacro needs at least 104 entries.
+        /// Reads all 13 name rows into MacroinfoDataBuf and decodes eight names per row into Native.StructMacro[0..103]. StructMacro needs at least 104 entries.
         /// </summary>
         public static void GetMacroAllMacroName(int deviceIndex)
         {
@@ -3989,8 +3947,15 @@ namespace ObvoTra
         /// 8 entries and DATABuf at least 64. Only DATABuf[0..63] ever crosses the wire, so the
         /// 80-byte buffer from SetHoltekProfileInfo sends just its first 64 bytes.
         /// </summary>
-        private static bool ReadWriteBulkHJ(ref byte[] FIFOBuf, ref byte[] DATABuf, bool RW)
+        internal static bool ReadWriteBulkHJ(ref byte[] FIFOBuf, ref byte[] DATABuf, bool RW)
         {
+            // 7A04 and 7A05 are read through the DLL (LoadMacroData, save_K7_*), so their frames
+            // go through its export as well.
+            if (MainWindow._Window1.IsDllDevice())
+            {
+                MainWindow._Window1.DllExport<MainWindow.ReadWriteBulkRW>("ReadWriteBulkRW")(FIFOBuf, DATABuf, RW, Native.currentId);
+                return true;
+            }
             byte[] writebuffer = new byte[65];
             byte[] CmdBuf = new byte[9];
             byte ByteTemp;
@@ -4106,8 +4071,13 @@ namespace ObvoTra
         /// fetches a 9-byte feature report and copies bytes 1-8 back into arrData[0..7]. arrData
         /// must hold at least 8 bytes. The method returns true whatever the HID calls report.
         /// </summary>
-        private static bool ReadWriteFIFO(ref byte[] arrData, bool RW)
+        internal static bool ReadWriteFIFO(ref byte[] arrData, bool RW)
         {
+            if (MainWindow._Window1.IsDllDevice())
+            {
+                MainWindow._Window1.DllExport<MainWindow.ReadWriteFIFORW>("ReadWriteFIFORW")(arrData, RW, Native.currentId);
+                return true;
+            }
             byte[] Datatemp = new byte[16];
             byte ByteTemp;
             for (int i = 1; i < 9; i++)

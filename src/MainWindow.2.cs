@@ -112,42 +112,11 @@ namespace ObvoTra
         }
 
         /// <summary>
-        /// Sends an 8-byte command as a 9-byte HID feature report. Byte 0 is report id 0 and bytes
-        /// 1–8 carry arrData[0..7]. Byte 8 is then replaced by a checksum, so arrData[7] never
-        /// reaches the device.
+        /// The same command transfer as MacroService's, which holds the one body.
         /// </summary>
         private bool ReadWriteFIFO(ref byte[] arrData, bool RW)
         {
-            byte[] arrS = new byte[16];
-            byte bCheckSum = 0;
-            for (int i = 1; i < 8 + 1; i++)
-                arrS[i] = arrData[i - 1];
-            // Checksum is WM_INPUT minus the byte sum of arrData[0..6], truncated to a byte.
-            // Example: {0, 0xB0, 2, 0, 0, 0, 0} sums to 0xB2, so byte 8 = (byte)(WM_INPUT − 0xB2).
-            bCheckSum = arrData[0];
-            bCheckSum = (byte)(bCheckSum + arrData[1]);
-            bCheckSum = (byte)(bCheckSum + arrData[2]);
-            bCheckSum = (byte)(bCheckSum + arrData[3]);
-            bCheckSum = (byte)(bCheckSum + arrData[4]);
-            bCheckSum = (byte)(bCheckSum + arrData[5]);
-            bCheckSum = (byte)(bCheckSum + arrData[6]);
-            arrS[8] = (byte)(WM_INPUT - bCheckSum);
-            arrS[0] = 0;
-
-            Win32.HidD_SetFeature(_deviceHandleHoltek, ref arrS[0], 9);
-
-            // On a read the report is fetched back and bytes 1–8 overwrite arrData[0..7]. On a
-            // write arrData is left as passed. The method returns true either way.
-            if (RW == false)
-            {
-                for (int i = 0; i < 16; i++)
-                    arrS[i] = 0;
-
-                Win32.HidD_GetFeature(_deviceHandleHoltek, ref arrS[0], 9);
-                for (int i = 0; i < 8; i++)
-                    arrData[i] = arrS[i + 1];
-            }
-            return true;
+            return MacroService.ReadWriteFIFO(ref arrData, RW);
         }
 
         public string getFwVersion()

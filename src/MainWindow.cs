@@ -14,18 +14,18 @@ namespace ObvoTra
     public partial class MainWindow : Window
     {
         #region Mouse Call Only
-        /// <summary>
-        /// The body is empty, so a call leaves both the basic-function list and the device
-        /// untouched.
-        /// </summary>
         public void PopulateBasics_Krypton()
         {
             
         }
 
+        /// <summary>
+        /// Entry i is the basic function FormatFlashMemory writes at 0x7F000 + i * 64.
+        /// </summary>
         public void PopulateBasics_Osmium()
         {
-            
+            for (int i = 0; i < System.Convert.ToInt32(Native.Totallist); i++)
+                _BasicsOsmium.Add(new HotkeyMacro((i + 1).ToString(), Native.BasicOsmiumStr[i], null, "0", "1"));
         }
         #endregion
     }
