@@ -105,6 +105,9 @@ namespace ObvoTra
         /// </summary>
         internal string[] GetDllDeviceIds()
         {
+            // Only the 7A04 and 7A05 need the DLL; without it the other mice are still found.
+            if (NorranoDeviceDLL == IntPtr.Zero)
+                return new string[0];
             string[] ids = new string[DllExport<GetMacroEngineDevice>("GetMacroEngineDevice")()];
             for (int i = 0; i < ids.Length; i++)
                 ids[i] = GetDevicePid(i);

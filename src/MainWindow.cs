@@ -24,8 +24,8 @@ namespace ObvoTra
         /// </summary>
         public void PopulateBasics_Osmium()
         {
-            for (int i = 0; i < System.Convert.ToInt32(Native.Totallist); i++)
-                _BasicsOsmium.Add(new HotkeyMacro((i + 1).ToString(), Native.BasicOsmiumStr[i], null, "0", "1"));
+            for (int i = 0; i < Native.Totallist; i++)
+                _BasicsOsmium.Add(new HotkeyMacro((i + 1).ToString(), Native.BasicStr[i], null, "0", "1"));
         }
         #endregion
     }
