@@ -30,12 +30,12 @@ namespace ObvoTra
         /// * 0x1000) on both paths. Decoders fill it from the device, and encoders build their
         /// output in it after a 0xFF prefill.
         /// </summary>
-        static byte[] Macrotemp = new byte[4096];
+        internal static byte[] Macrotemp = new byte[4096];
         /// <summary>
         /// Write cursor into Macrotemp while encoding. It equals the number of bytes produced so
         /// far, and every encoder sets it back to 0 when done.
         /// </summary>
-        static int buffercount;
+        internal static int buffercount;
         /// <summary>
         /// Local copy of the window's press and release title prefixes: [1] marks press titles and
         /// [2] marks release titles.
@@ -47,11 +47,11 @@ namespace ObvoTra
         /// 0xFF is the fill value for empty storage. Readers take runs of 0xFF as the end of the
         /// data, and records use it as padding.
         /// </summary>
-        static byte initialValue = 0xFF;
+        internal static byte initialValue = 0xFF;
         /// <summary>
         /// Payload bytes in one data report or page.
         /// </summary>
-        static int size = 64;
+        internal static int size = 64;
 
         /// <summary>
         /// Reads the Cypress macro block for button btnindex into Macrotemp and rebuilds

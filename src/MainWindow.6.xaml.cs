@@ -67,7 +67,7 @@ namespace ObvoTra
         }
 
         private static int oldSelectedIndex = 0;
-        public static MainWindow _Window1 = new MainWindow();
+        public static MainWindow _Window1;
     }
     public static class ProgramInfo
     {
