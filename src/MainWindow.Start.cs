@@ -41,6 +41,7 @@ namespace ObvoTra
             GetVersionNumber();
 
             totalGigabyteGadgets = ObvoTra.Helper.FindDevices();
+            Native.deviceCount = totalGigabyteGadgets;
             // The Holtek basic-function table is checked once per start: formatted when blank,
             // repaired when a block fails.
             if (Native.existHoltek)

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Windows.Controls;
@@ -75,7 +74,7 @@ namespace ObvoTra
         /// Compared with msg as the raw-input message and written into buffers as the 0xFF fill
         /// byte.
         /// </summary>
-        public const int WM_INPUT = 0x00FF;
+        const int WM_INPUT = 0x00FF;
         byte[] Macrotemp => MacroService.Macrotemp;
         int buffercount
         {
