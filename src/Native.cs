@@ -98,6 +98,7 @@ namespace ObvoTra
 
         // Key assignments, macros and profiles.
         public static KeyAddress[] keyaddress = Fill<KeyAddress>(20);
+        // The resets loop over StructMacro up to WM_INPUT (255).
         public static MacroInfo[] StructMacro = Fill<MacroInfo>(255);
         public static DpiStage[] StructDPI = Fill<DpiStage>(4);
         public static ProfileColor[] StructProfile = Fill<ProfileColor>(5);
@@ -120,7 +121,10 @@ namespace ObvoTra
         public static bool isWaiting;
         public static bool afterAssign;
         public static bool afterEraseMemory;
-        /// <summary>Entries in the Cypress basic-function table (ICON1028.ini [basic-0] to [basic-37]).</summary>
+        /// <summary>
+        /// Entries in the Cypress basic-function table, ICON1028.ini [basic-0] to [basic-37];
+        /// CheckIsBasicMemFormated_Cypress probes entry 37 (522560) as the last one.
+        /// </summary>
         public static int Totallist = 38;
         /// <summary>Macro icon of each slot: "null", a one- or two-digit picture number, or a file path.</summary>
         public static string[] IconPath = Enumerable.Repeat("null", 100).ToArray();
