@@ -1,0 +1,10 @@
+namespace ObvoTra.Helpers
+{
+    public static class Helper
+    {
+        public static void clearAppData()
+        {
+            ObvoTra.Helper.clearAppData();
+        }
+    }
+}
