@@ -1194,7 +1194,8 @@ namespace ObvoTra
         }
 
         /// <summary>
-        /// Reads all 13 name rows into MacroinfoDataBuf and decodes eight names per row into Native.StructMacro[0..103]. StructMacro needs at least 104 entries.
+        /// Reads all 13 name rows into MacroinfoDataBuf and decodes eight names per row into
+        /// Native.StructMacro[0..103]. StructMacro needs at least 104 entries.
         /// </summary>
         public static void GetMacroAllMacroName(int deviceIndex)
         {
