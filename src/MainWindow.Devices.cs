@@ -250,7 +250,6 @@ namespace ObvoTra
             else if (Native.deviceId[deviceIndex].ToUpper().Contains("KRYPTON"))
             {
                 Load_Mouse_Settings();
-                MacroService.PopulateMacros();
             }
         }
 
