@@ -14,6 +14,10 @@ namespace ObvoTra
     public partial class MainWindow : Window
     {
         #region Mouse Call Only
+        /// <summary>
+        /// The body is empty, so a call leaves both the basic-function list and the device
+        /// untouched.
+        /// </summary>
         public void PopulateBasics_Krypton()
         {
             
