@@ -817,7 +817,7 @@ namespace ObvoTra
 
         /// <summary>
         /// selectedMacroIndex picks the mapping. Below 0 does nothing and 0 clears the slot. 1–88
-        /// writes 0x84, 0x22, iconindex[n]. 89 and up writes 0x84, iconindex[n].
+        /// writes 0x84, 0x22, iconindex[n]. 89 and up writes 0x84, iconindex[n − 89].
         /// </summary>
         public void save_K7_keymapping(int buttonG, int selectedMacroIndex, int deviceIndex)
         {
@@ -839,8 +839,9 @@ namespace ObvoTra
             else if (selectedMacroIndex >= 89)
             {
                 int arr_index = Native.groupid * 8;
-                // The value goes into byte 1 rather than byte 2.
-                byte seg = (byte)iconindex[selectedMacroIndex];
+                // Indexing restarts at zero here: 89 reads iconindex[0], and the value goes into
+                // byte 1 rather than byte 2.
+                byte seg = (byte)iconindex[selectedMacroIndex - 89];
                 Native.keyaddress[Native.selectby].DataBuf[arr_index] = 0x84;
                 Native.keyaddress[Native.selectby].DataBuf[arr_index + 1] = seg;
                 Native.keyaddress[Native.selectby].DataBuf[arr_index + 2] = 0xFF;

@@ -55,22 +55,21 @@ namespace ObvoTra
         };
 
         /// <summary>
-        /// K7 key-mapping codes, the HID usage of each _Keymapping entry (Native.keyMapping): 0
-        /// clears the slot, 1-26 A-Z, 27-36 1-0, 37-48 F1-F12, 49-65 Enter, Esc, Backspace, Tab,
-        /// Space, Caps Lock, - = [ ] \ ; ' ` , . /, 66-78 Print Screen, Scroll Lock, Pause, Insert,
-        /// Home, Page Up, Delete, End, Page Down, Up, Down, Left, Right, 79-88 Num 0-9, 89-95 left
-        /// Ctrl, Shift, Alt, Win, right Ctrl, Shift, Alt.
+        /// K7 key-mapping codes, the HID usage of each _Keymapping entry (Native.keyMapping): 1-26
+        /// A-Z, 27-36 1-0, 37-48 F1-F12, 49-65 Enter, Esc, Backspace, Tab, Space, Caps Lock,
+        /// - = [ ] \ ; ' ` , . /, 66-78 Print Screen, Scroll Lock, Pause, Insert, Home, Page Up,
+        /// Delete, End, Page Down, Up, Down, Left, Right, 79-88 Num 0-9. Entry 0 (the cleared slot)
+        /// is read only for the first modifier, 89 Left Ctrl (save_K7_keymapping).
         /// </summary>
-        int[] iconindex =
+        public int[] iconindex =
         {
-            0xFF,
+            0xE0,
             0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0A, 0x0B, 0x0C, 0x0D, 0x0E, 0x0F, 0x10, 0x11, 0x12, 0x13, 0x14, 0x15, 0x16, 0x17, 0x18, 0x19, 0x1A, 0x1B, 0x1C, 0x1D,
             0x1E, 0x1F, 0x20, 0x21, 0x22, 0x23, 0x24, 0x25, 0x26, 0x27,
             0x3A, 0x3B, 0x3C, 0x3D, 0x3E, 0x3F, 0x40, 0x41, 0x42, 0x43, 0x44, 0x45,
             0x28, 0x29, 0x2A, 0x2B, 0x2C, 0x39, 0x2D, 0x2E, 0x2F, 0x30, 0x31, 0x33, 0x34, 0x35, 0x36, 0x37, 0x38,
             0x46, 0x47, 0x48, 0x49, 0x4A, 0x4B, 0x4C, 0x4D, 0x4E, 0x52, 0x51, 0x50, 0x4F,
-            0x62, 0x59, 0x5A, 0x5B, 0x5C, 0x5D, 0x5E, 0x5F, 0x60, 0x61,
-            0xE0, 0xE1, 0xE2, 0xE3, 0xE4, 0xE5, 0xE6
+            0x62, 0x59, 0x5A, 0x5B, 0x5C, 0x5D, 0x5E, 0x5F, 0x60, 0x61
         };
 
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
@@ -214,8 +213,9 @@ namespace ObvoTra
         }
 
         /// <summary>
-        /// Reads the five key blocks of the 7A06. Button b is group b / 5 of key (b % 5) * 4, as in
-        /// save_holtek_hotkey; a button holding a macro keeps the macro's index plus one.
+        /// Reads the five key blocks of the 7A06 (of the 7A04 and 7A05 through the DLL). Button b
+        /// is group b / 5 of key (b % 5) * 4, as in save_holtek_hotkey; a button holding a macro
+        /// keeps the macro's index plus one.
         /// </summary>
         public void Get25Buttons4Holtek(int deviceIndex)
         {
@@ -230,12 +230,19 @@ namespace ObvoTra
         }
 
         /// <summary>
-        /// Reads what the picked device's pages show: for a 7A06 the buttons and the profiles, for
-        /// a Krypton its settings and macros.
+        /// Reads what the picked device's pages show: the buttons and, for the 7A04 and 7A05, the
+        /// macros (the 7A06 pick reads them next), for a 7A06 the profiles, for a Krypton its
+        /// settings and macros.
         /// </summary>
         public void getDeviceAssignInfo(int deviceIndex)
         {
-            if (Native.deviceId[deviceIndex].ToUpper().Contains("7A06"))
+            if (IsDllDevice())
+            {
+                // Nothing else reads the K7 and 7A04 names, which their saves rewrite by row.
+                Get25Buttons4Holtek(deviceIndex);
+                ReadMacroinfo();
+            }
+            else if (Native.deviceId[deviceIndex].ToUpper().Contains("7A06"))
             {
                 Get25Buttons4Holtek(deviceIndex);
                 GetProfileinfo_Holtek();
