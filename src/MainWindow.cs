@@ -28,7 +28,7 @@ namespace ObvoTra
         /// </summary>
         public void PopulateBasics_Osmium()
         {
-            for (int i = 0; i < Native.Totallist; i++)
+            for (int i = 0; i < Native.BasicStr.Length; i++)
                 _BasicsOsmium.Add(new HotkeyMacro((i + 1).ToString(), Native.BasicStr[i], null, "0", "1"));
         }
         #endregion

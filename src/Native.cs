@@ -126,6 +126,17 @@ namespace ObvoTra
         /// CheckIsBasicMemFormated_Cypress probes entry 37 (522560) as the last one.
         /// </summary>
         public static int Totallist = 38;
+        /// <summary>
+        /// Names of the basic functions, entry i being Basicmem.ini [basic-(i+1)] and ICON1028.ini
+        /// [basic-i]; each names what its record sends (MacroService.CheckBasicHotkeyInFlashrom_2).
+        /// </summary>
+        public static string[] BasicStr = {
+            "Media Player", "Calculator", "Left Click", "Ctrl Shortcut 1", "Ctrl Shortcut 2",
+            "Ctrl Shortcut 3", "Ctrl Shortcut 4", "Ctrl Shortcut 5", "Ctrl Shortcut 6", "Ctrl Shortcut 7",
+            "Alt Shortcut 1", "Alt Shortcut 2", "Ctrl Shortcut 8", "Ctrl Shortcut 9", "Alt Shortcut 3",
+            "Volume Up", "Volume Down", "Mute", "Win Shortcut 1", "Win Shortcut 2", "Browser Home",
+            "Browser Refresh", "Alt Shortcut 4", "Mail", "Play/Pause", "Previous Track", "Next Track",
+            "Win Shortcut 3" };
         /// <summary>Macro icon of each slot: "null", a one- or two-digit picture number, or a file path.</summary>
         public static string[] IconPath = Enumerable.Repeat("null", 100).ToArray();
 
