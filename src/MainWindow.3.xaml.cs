@@ -111,6 +111,12 @@ namespace ObvoTra
 
         private void CleanButtonMacro(int btnIndex)
         {
+            Native.btnMacroIndex[btnIndex] = -1;
+            Native.IsMacro[btnIndex] = false;
+            Native.IndexOfHotkeyMacro[btnIndex] = -1;
+            // A button's record is 4 KB block btnIndex (macros start at block 25); erasing it
+            // unbinds the button as the Cypress reset does.
+            CleanMacro(btnIndex - 25);
         }
 
         private void WriteIconIndex(int macroIndex, int PictureIndex, int isMacro)
