@@ -23,8 +23,6 @@ namespace ObvoTra
 
 		private System.Windows.Forms.Timer LoadMacroDataTimer;
 
-		private System.Windows.Forms.Timer XyTimer;
-
 		private bool hasChangeMacroDetails;
 
 		private bool bFlash;
@@ -1281,7 +1279,14 @@ namespace ObvoTra
 			if (item.Title.IndexOf("X") > -1 && item.Title.IndexOf("Y") > -1)
 			{
 				Native.dropOption = 6;
-				this.XyTimer.Enabled = true;
+				this.XyDlgWpf = new XyFormWpf();
+				MainWindow._Window1.getMainXY();
+				this.XyDlgWpf.InitForm();
+				this.XyDlgWpf.ShowDialog();
+				Native.dropOption = -1;
+				MainWindow._Window1._MacroDetails.Remove(item);
+				MainWindow._Window1._MacroDetails.Insert(selectedIndex, new HotkeyMacro("", "X:" + Native.newXPos + ",Y:" + Native.newYPos, this.imgXYPoint, "", ""));
+				this.XyDlgWpf = null;
 			}
 		}
 
