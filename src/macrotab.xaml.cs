@@ -38,7 +38,7 @@ namespace ObvoTra
                 // The current index is saved before 13 overwrites it.
                 Native.lastSelectedIndex = Native.nowSelectedIndex;
                 Native.nowSelectedIndex = 13;
-                listBoxMacros.ItemsSource = MainWindow._Window1._MacrosK7;
+                listBoxMacros.ItemsSource = Native.deviceId[Native.currentId].Contains("7A04") ? MainWindow._Window1._Macros : MainWindow._Window1._MacrosK7;
 
             
 
@@ -125,11 +125,10 @@ namespace ObvoTra
             MainWindow._Window1.showGoBackButton();
             Native.lastSelectedIndex = 9;
 
-            // Both template buttons carry the same Id in Tag, so either can raise this handler.
+            // Both template buttons carry the same slot number in Tag, so either can raise this handler.
             var Sende = (Button)sender;
             string value = Sende.Tag.ToString();
-            // Tag holds the macro Id, which counts from 1; Id 1 becomes editor index 0. A
-            // non-numeric Tag makes Convert.ToInt32 throw.
+            // Tag holds the 1-based slot number; 1 becomes editor index 0.
             int integerValue = Convert.ToInt32(value) - 1;
             Native.editMacroIndex = integerValue;
             
