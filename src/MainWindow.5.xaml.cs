@@ -639,13 +639,14 @@ namespace ObvoTra
             }
             // Start the background worker
             BackgroundWorker backgroundWorker = new BackgroundWorker();
-            // The Cypress worker is chosen only when the ID equals "7a03" ignoring case, while
-            // "7a06" only has to appear in the ID. If neither matches, no DoWork handler is
-            // attached and the worker completes at once with the bar already shown.
-            if (Native.deviceId[Native.currentId].ToLower() == "7a03")
+            // 7a03 takes the Cypress worker, 7a06 the reset with default macros, any other id
+            // (7A04, 7A05) the plain reset.
+            if (Native.deviceId[Native.currentId].ToLower().Contains("7a03"))
                 backgroundWorker.DoWork += new DoWorkEventHandler(worker_DoWork_Cypress);
             else if (Native.deviceId[Native.currentId].ToLower().Contains("7a06"))
                 backgroundWorker.DoWork += new DoWorkEventHandler(worker_Holtek_Dowork_LoadDefault);
+            else
+                backgroundWorker.DoWork += new DoWorkEventHandler(worker_Holtek_Dowork);
             // WorkerReportsProgress must be set before RunWorkerAsync, or ReportProgress throws
             // InvalidOperationException.
             backgroundWorker.WorkerReportsProgress = true;
@@ -660,9 +661,9 @@ namespace ObvoTra
             txtBarValue.Visibility = Visibility.Visible;
             // Start the background worker
             BackgroundWorker backgroundWorker = new BackgroundWorker();
-            // Same device choice as Erase_Memory, but the 7a06 path uses the zero-init worker and
-            // the bar margins are not changed for isP64.
-            if (Native.deviceId[Native.currentId].ToLower() == "7a03")
+            // Same 7a03/7a06 choice as Erase_Memory, but the 7a06 path uses the zero-init worker
+            // and the bar margins are not changed for isP64.
+            if (Native.deviceId[Native.currentId].ToLower().Contains("7a03"))
                 backgroundWorker.DoWork += new DoWorkEventHandler(worker_DoWork_Cypress);
             else if (Native.deviceId[Native.currentId].ToLower().Contains("7a06"))
                 backgroundWorker.DoWork += new DoWorkEventHandler(worker_Holtek_Dowork_LoadDefault_ZeroInit);
