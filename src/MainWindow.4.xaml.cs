@@ -967,14 +967,15 @@ namespace ObvoTra
         }
         /// <summary>
         /// The open page is chosen by a case-insensitive substring of the frame's source URI, and
-        /// "editmacros" is tested first. The cast assumes the frame's content matches that page. If
-        /// neither matches, nothing changes, so the switch and the back button stay as they are.
+        /// "editmacros" is tested first; it also matches the Krypton and Osmium editors, which have
+        /// the same setStopRecord. If neither matches, nothing changes, so the switch and the back
+        /// button stay as they are.
         /// </summary>
         private void StopRecord()
         {
             if (f.CurrentSource.ToString().ToLower().Contains("editmacros"))
             {
-                EditMacros em = (EditMacros)f.Content;
+                dynamic em = f.Content;
                 em.setStopRecord();
                 setOnOff(true);
                 this.btnBack.Visibility = Visibility.Visible;
