@@ -566,9 +566,9 @@ namespace ObvoTra
                         _MacroDetails.Insert(selIndex, newItem);
 
                     }
-                    else if (f.CurrentSource.ToString().ToLower().Contains("editmacros"))
+                    else if (f.CurrentSource.ToString().ToLower().Contains("editmacros") || f.CurrentSource.ToString().ToLower().Contains("recordmacro"))
                     {
-                        var page = f.Content as EditMacros;
+                        dynamic page = f.Content;
                         int selIndex = page.getSelectedIndex();
                         if (selIndex < 0)
                             return;
@@ -607,9 +607,9 @@ namespace ObvoTra
                         _MacroDetails.Insert(selIndex, newItem);
 
                     }
-                    else if (f.CurrentSource.ToString().ToLower().Contains("editmacros"))
+                    else if (f.CurrentSource.ToString().ToLower().Contains("editmacros") || f.CurrentSource.ToString().ToLower().Contains("recordmacro"))
                     {
-                        var page = f.Content as EditMacros;
+                        dynamic page = f.Content;
                         int selIndex = page.getSelectedIndex();
                         if (selIndex < 0)
                             return;

@@ -1262,8 +1262,8 @@ namespace ObvoTra
 			}
 			if (item.Title.IndexOf(Native.KeyboardString[1]) > -1)
 			{
-				// Keyboard edits use options 14/15, unlike 4/5 for a new drop. The entry is not
-				// replaced here.
+				// Keyboard edits use options 14/15, unlike 4/5 for a new drop. The entry is replaced
+				// by MainWindow once the key is captured.
 				MainWindow._Window1.selectOptionNo = 14;
 				Native.dropOption = 14;
 				MainWindow._Window1.setKeyboardDialog();
@@ -1443,6 +1443,16 @@ namespace ObvoTra
 			this.optionStartStop = 1;
 			this.txtRecord.Text = Native.StartStr;
 			this.txtRed.Foreground = System.Windows.Media.Brushes.Transparent;
+		}
+
+		public int getSelectedIndex()
+		{
+			return this.listViewMacros.SelectedIndex;
+		}
+
+		public object getSelectedObject()
+		{
+			return this.listViewMacros.SelectedItem;
 		}
 	}
 }
