@@ -424,7 +424,7 @@ namespace ObvoTra
             // page's toggle only here, after the delay; turning them on updates it at once.
             afterToggleOff.Enabled = false;
             if (!Native.MacrokeysEnabled && f.CurrentSource.ToString().ToLower().Contains("assign"))
-                ((AssignX7)f.Content).switchToggleButton(false);
+                (f.Content as AssignX7)?.switchToggleButton(false);
         }
 
         private void ToggleButton_Click_Macrokeys(object sender, RoutedEventArgs e)
@@ -439,7 +439,7 @@ namespace ObvoTra
             {
                 Native.MacrokeysEnabled = true;
                 if (f.CurrentSource.ToString().ToLower().Contains("assign"))
-                    ((AssignX7)f.Content).switchToggleButton(true);
+                    (f.Content as AssignX7)?.switchToggleButton(true);
             }
             afterToggleOff.Enabled = true;
             blockTimer.Enabled = true;

@@ -70,9 +70,10 @@ namespace ObvoTra
 
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
-            // Input is ignored unless some device needs raw input: a Cypress handle is open, the
-            // current device id is "7a04", a Holtek device exists, or a macro is being recorded.
-            if (_deviceHandleCyp == IntPtr.Zero && Native.deviceId[Native.currentId].ToLower() != "7a04" && !Native.existHoltek && !Native.isRecording)
+            // Input is ignored unless some device needs raw input: a Cypress or Krypton handle is
+            // open, the current device id contains "7a04", a Holtek device exists, a macro is being
+            // recorded, or a single key is being captured.
+            if (_deviceHandleCyp == IntPtr.Zero && _deviceHandleKrypton == IntPtr.Zero && !Native.deviceId[Native.currentId].ToLower().Contains("7a04") && !Native.existHoltek && !Native.isRecording && Native.dropOption != 4 && Native.dropOption != 5 && Native.dropOption != 14 && Native.dropOption != 15)
             {
                 return IntPtr.Zero;
             }
@@ -216,7 +217,7 @@ namespace ObvoTra
                         else if (f.CurrentSource.ToString().ToLower().Contains("assign"))
                         {
                             var page = f.Content as Assign;
-                            page.setCurrentProfile(Native.CurrentProfile);
+                            page?.setCurrentProfile(Native.CurrentProfile);
                         }
 
                     }
