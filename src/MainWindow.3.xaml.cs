@@ -367,7 +367,6 @@ namespace ObvoTra
                 isExistRecordingDlg = false;
                 return;
             }
-            Process savingDlg = null;
             // While a saving.exe from an earlier save is still tracked, the call returns and
             // nothing is saved.
             if (HoltekLoadingProcess != null)
@@ -412,10 +411,6 @@ namespace ObvoTra
                 if (Native.editMacroIndex > 91)
                     clearAppMacro(Native.editMacroIndex);
                 macroOK = false;
-            }
-            if (!Native.existHoltek)
-            {
-                savingDlg.Kill();
             }
         }
         private void afterToggleOff_Tick(object sender, EventArgs e)
