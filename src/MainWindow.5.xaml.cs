@@ -505,8 +505,9 @@ namespace ObvoTra
             }
         }
         /// <summary>
-        /// Follows back_click for the cases they share. It leaves btnBack and btnHome alone except
-        /// in the page 0 branch, and it blocks input and starts blockTimer before switching.
+        /// Follows back_click for the cases they share, and hands the Krypton and Osmium editors'
+        /// cases to it. Otherwise it leaves btnBack and btnHome alone except in the page 0 branch,
+        /// and it blocks input and starts blockTimer before switching.
         /// </summary>
         public void goBack()
         {
@@ -524,6 +525,11 @@ namespace ObvoTra
                     mainTab.Visibility = Visibility.Visible;
                     setBlock(false);
                 }
+            }
+            else if (((Native.lastSelectedIndex == 18) && (Native.nowSelectedIndex == 20)) || (Native.nowSelectedIndex == 30))
+            {
+                back_click(null, null);
+                setBlock(Native.hasChangeMacroDetails);
             }
             else
             {
