@@ -575,6 +575,7 @@ namespace ObvoTra
 
         private void yes_save_click(object sender, RoutedEventArgs e)
         {
+            askDialog.Visibility = System.Windows.Visibility.Hidden;
 
             
 
