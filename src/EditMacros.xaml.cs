@@ -570,8 +570,8 @@ namespace ObvoTra
 
                 /// <summary>
                 /// Device-specific save. An id of exactly "7a04" (any case) goes through
-                /// LeaveSaveTimer, which saves and then leaves the editor 500 ms later. "7a06" and
-                /// ids containing "krypton" save at once.
+                /// LeaveSaveTimer, which saves and then leaves the editor 500 ms later. Ids containing
+                /// "7a06" or "krypton" save at once.
                 /// </summary>
                 public void SaveNewMacroData()
                 {
@@ -584,11 +584,12 @@ namespace ObvoTra
                     MainWindow._Window1.optionTimePeriod = optionTimePeriod;
                     if (Native.deviceId[Native.currentId].ToLower() == "7a04")
                         LeaveSaveTimer.Enabled = true;
-                    else if (Native.deviceId[Native.currentId].ToLower() == "7a06")
+                    else if (Native.deviceId[Native.currentId].ToLower().Contains("7a06"))
                         MainWindow._Window1.saveNewMacroData();
                     else if (Native.deviceId[Native.currentId].ToLower().Contains("krypton"))
                         MainWindow._Window1.saveNewMacroData_krypton();
                     hasChangeMacroDetails = false;
+                    Native.hasChangeMacroDetails = false;
                 }
 
                 /// <summary>

@@ -671,6 +671,7 @@ namespace ObvoTra.Krypton
             MainWindow._Window1.optionTimePeriod = optionTimePeriod;
             MainWindow._Window1.saveNewMacroData_krypton();
             hasChangeMacroDetails = false;
+            Native.hasChangeMacroDetails = false;
         }
 
         private void saveEditData_click(object sender, EventArgs e)
@@ -696,7 +697,6 @@ namespace ObvoTra.Krypton
             MainWindow._Window1.optionTimePeriod = optionTimePeriod;
             MainWindow._Window1.saveNewMacroData_krypton();
             hasChangeMacroDetails = false;
-            // Unlike SaveNewMacroData, this also clears the global change flag.
             Native.hasChangeMacroDetails = false;
 
         }
