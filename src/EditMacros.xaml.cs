@@ -987,6 +987,7 @@ namespace ObvoTra
                         }
                         SetMacroList(return_total_int);
                         hasChangeMacroDetails = true;
+                        Native.hasChangeMacroDetails = true;
                 }
 
                 private void SetMacroList(int total)
@@ -1437,6 +1438,7 @@ namespace ObvoTra
                 if (listViewMacros.SelectedIndex < 0)
                         return;
 
+                Native.hasChangeMacroDetails = true;
                 object obj = listViewMacros.SelectedItem;
                 HotkeyMacro item = (HotkeyMacro)obj;
                 int items_selectedIndex = listViewMacros.SelectedIndex;
@@ -1595,6 +1597,7 @@ namespace ObvoTra
             MainWindow._Window1._MacroDetails.Clear();
             this.listViewMacros.ItemsSource = MainWindow._Window1._MacroDetails;
             hasChangeMacroDetails = true;
+            Native.hasChangeMacroDetails = true;
         }
 
         private void click_removeOneMacro(object sender, RoutedEventArgs e)
@@ -1606,6 +1609,7 @@ namespace ObvoTra
             HotkeyMacro item = (HotkeyMacro)obj;
             MainWindow._Window1._MacroDetails.Remove(item);
             hasChangeMacroDetails = true;
+            Native.hasChangeMacroDetails = true;
         }
 
         private void g_no1b_MouseDown(object sender, MouseButtonEventArgs e)

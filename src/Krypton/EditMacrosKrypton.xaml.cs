@@ -1190,6 +1190,7 @@ namespace ObvoTra.Krypton
             // The current steps are replaced only after the whole file has been read.
             SetMacroList(nCount);
             hasChangeMacroDetails = true;
+            Native.hasChangeMacroDetails = true;
         }
 
         /// <summary>
@@ -1730,6 +1731,7 @@ namespace ObvoTra.Krypton
                 return;
             }
 
+            Native.hasChangeMacroDetails = true;
             object item = listViewMacros.SelectedItem;
             HotkeyMacro oneMacro = (HotkeyMacro)item;
             int ItemIndex = listViewMacros.SelectedIndex;
@@ -1934,6 +1936,7 @@ namespace ObvoTra.Krypton
             MainWindow._Window1._MacroDetails.Clear();
             listViewMacros.ItemsSource = MainWindow._Window1._MacroDetails;
             hasChangeMacroDetails = true;
+            Native.hasChangeMacroDetails = true;
         }
 
         private void click_removeOneMacro(object sender, RoutedEventArgs e)
@@ -1947,6 +1950,7 @@ namespace ObvoTra.Krypton
 
             MainWindow._Window1._MacroDetails.Remove(oneMacro);
             hasChangeMacroDetails = true;
+            Native.hasChangeMacroDetails = true;
         }
 
         #endregion

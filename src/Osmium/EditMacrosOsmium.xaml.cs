@@ -1061,6 +1061,7 @@ namespace ObvoTra.Osmium
             SetMacroList(index);
 
             hasChangeMacroDetails = true;  
+            Native.hasChangeMacroDetails = true;
             
         }
 
@@ -1592,6 +1593,7 @@ namespace ObvoTra.Osmium
         {
             if (listViewMacros.SelectedIndex < 0)
                 return;
+            Native.hasChangeMacroDetails = true;
             object obj = listViewMacros.SelectedItem;
             HotkeyMacro hotMacro = (HotkeyMacro)obj;
             int removedIdx = listViewMacros.SelectedIndex;
@@ -1780,6 +1782,7 @@ namespace ObvoTra.Osmium
             MainWindow._Window1._MacroDetails.Clear();
             this.listViewMacros.ItemsSource = MainWindow._Window1._MacroDetails;
             hasChangeMacroDetails = true; 
+            Native.hasChangeMacroDetails = true;
         }
 
         private void click_removeOneMacro(object sender, RoutedEventArgs e)
@@ -1791,6 +1794,7 @@ namespace ObvoTra.Osmium
             HotkeyMacro hotM = (HotkeyMacro)obj;
             MainWindow._Window1._MacroDetails.Remove(hotM); 
             hasChangeMacroDetails = true; 
+            Native.hasChangeMacroDetails = true;
         }
 
         private void g_no1b_MouseDown(object sender, MouseButtonEventArgs e)
