@@ -1588,7 +1588,7 @@ namespace ObvoTra
                     {
                         Macrotemp[buffercount] = 0x83;
                         buffercount++;
-                        Macrotemp[buffercount] = (byte)0xff;
+                        Macrotemp[buffercount] = (byte)(idvalue & 0xff);
                         buffercount++;
                     }
                 }
