@@ -47,7 +47,7 @@ namespace ObvoTra.Osmium
 
         int optionStartStop = 1;
         int optionKeyboardMouse = 0;
-        int optionTimePeriod = 1;
+        int optionTimePeriod = 0;
         int optionRun = 0;
         int optionPause = 1;
         
@@ -155,8 +155,7 @@ namespace ObvoTra.Osmium
                 newFontWidth2.Width = 12;
             }
 
-            // Only the main window's period type is reset here; this control's optionTimePeriod
-            // keeps its value.
+            // The main window's period type starts at 0, as this control's optionTimePeriod does.
             MainWindow._Window1.optionTimePeriod = 0;
             optionStartStop = 1; 
         }
