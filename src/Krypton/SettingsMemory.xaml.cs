@@ -88,6 +88,7 @@ namespace ObvoTra.Krypton
             Native.DialogType = "backup";
             ExportFileForm.changePos();
             ExportFileForm.ShowDialog();
+            Native.DialogType = "";
 
             if (Native.exportFileName.Length < 1)
                 return;
@@ -109,11 +110,12 @@ namespace ObvoTra.Krypton
             Native.DialogType = "restore";
             OpenFileForm.changePos();
             OpenFileForm.ShowDialog();
+            Native.DialogType = "";
 
             if (Native.importFileName.Length < 1)
                 return;
 
-            MainWindow._Window1.RestoreDatafromFile("backup.txt");
+            MainWindow._Window1.RestoreDatafromFile(Native.importFileName);
 
         }
     }
