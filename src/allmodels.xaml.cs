@@ -259,7 +259,6 @@ namespace ObvoTra
             // Clicking an empty slot does nothing beyond clearing enablemainTab.
             if (Native.deviceCount > 0)
             {
-                MainWindow._Window1.setBlock(true);
                 Native.currentId = 0;
                 if (Native.deviceId[0].ToUpper().Contains("7A03"))
                 {                    
