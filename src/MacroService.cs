@@ -1089,10 +1089,9 @@ namespace ObvoTra
             int strlen = str.Length * 2;
             if (strlen > 0)
             {
-                // The Big5 bytes of the name must fit the 16-byte buf, or the copy throws. Only
-                // the first 11 bytes are stored.
+                // Only the first 11 Big5 bytes of the name are copied; they are all that is stored.
                 byte[] ByteArray = Encoding.GetEncoding("Big5").GetBytes(str);
-                for (int i = 0; i < ByteArray.Length; i++)
+                for (int i = 0; i < Math.Min(ByteArray.Length, 11); i++)
                 {
                     buf[i] = ByteArray[i];
                 }

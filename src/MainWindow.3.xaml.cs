@@ -292,8 +292,8 @@ namespace ObvoTra
                 buf[i] = (byte)0;
             byte[] byteStr = Encoding.GetEncoding("Big5").GetBytes(str);
             int aa = Enumerable.Count(byteStr);
-            // A name longer than 50 Big5 bytes overruns buf and throws.
-            for (int j = 0; j < byteStr.Length; j++)
+            // Only the first 12 Big5 bytes are copied; they are all that is stored.
+            for (int j = 0; j < Math.Min(byteStr.Length, 12); j++)
             {
                 buf[j] = byteStr[j];
             }
