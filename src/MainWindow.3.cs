@@ -103,10 +103,10 @@ namespace ObvoTra
 
             uint add;
 
-            // Twelve writes whose address advances in steps of 128 and is split into bytes 3 and
+            // Thirteen writes whose address advances in steps of 128 and is split into bytes 3 and
             // 4, high byte first (i = 11 gives 1408 = 0x05, 0x80). Bytes 5..8 still hold the fill
             // from the start.
-            for (i = 0; i < 12; i++)
+            for (i = 0; i < 13; i++)
             {
                 add = (uint)(i * 128);
 
@@ -357,7 +357,7 @@ namespace ObvoTra
 
             uint add;
 
-            for (i = 0; i < 12; i++)
+            for (i = 0; i < 13; i++)
             {
                 add = (uint)(i * 128);
 

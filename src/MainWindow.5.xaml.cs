@@ -756,9 +756,9 @@ namespace ObvoTra
                 }
             }
 
-            for (k = 0; k < 12; k++)
+            for (k = 0; k < 13; k++)
             {
-                // Twelve blocks of 128 bytes, 1536 bytes in all. The address goes out high byte
+                // Thirteen blocks of 128 bytes, 1664 bytes in all. The address goes out high byte
                 // first: k = 11 gives 1408 = 0x0580, so tmp[3] = 0x05 and tmp[4] = 0x80.
                 address = (UInt32)(k * 128);
                 tmp[0] = 0x03;
