@@ -333,7 +333,7 @@ namespace ObvoTra
                                 // An empty key name falls back to a "Pause" title.
                                 if (asciiChar.Length == 0)
                                 {
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Pause", MainWindow._Window1.imgKeyDown, "", Macrotemp[i].ToString()));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Pause", MainWindow._Window1.imgKeyDown, "", Macrotemp[i].ToString()));
 
                                 }
                                 else
@@ -907,7 +907,7 @@ namespace ObvoTra
 
                             if (asciiChar.Length == 0)
                             {
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Pause", MainWindow._Window1.imgKeyDown, "", Macrotemp[i].ToString()));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Pause", MainWindow._Window1.imgKeyDown, "", Macrotemp[i].ToString()));
 
                             }
                             else

@@ -281,7 +281,7 @@ namespace ObvoTra
                             // either way.
                             if (name.Length == 0)
                             {
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Pause", imgKeyDown, "",
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Pause", imgKeyDown, "",
                                     Macrotemp[num].ToString()));
                             }
                             else
@@ -698,7 +698,7 @@ namespace ObvoTra
                             GetKeyNameText(itemp, name, 100);
                             if (name.Length == 0)
                             {
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Pause", imgKeyDown, "",
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Pause", imgKeyDown, "",
                                     Macrotemp[num].ToString()));
                             }
                             else
