@@ -269,7 +269,7 @@ namespace ObvoTra
                             }
 
                         // Consumer press, code stored low byte first. A zero first byte is shown
-                        // as a release entry. These entries get an empty Id.
+                        // as a release entry; a press keeps the code as its Id.
                         case 0x32:	//CONSUMER_CONTROL_DOWN
                             {
 
@@ -286,14 +286,14 @@ namespace ObvoTra
                                 int HL = h + l;
                                 if (a == 0x00)
                                 {
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), MainWindow._Window1.imgMouseUp, "", ""));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
                                     bufindex += 1;
 
                                 }
                                 else
                                 {
                                     MainWindow._Window1.sc_convert_consumer_key(HL);
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), MainWindow._Window1.imgMouseDown, "", ""));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", MainWindow._Window1.imgMouseDown, "", HL.ToString()));
                                     bufindex += 1;
                                 }
 
@@ -525,14 +525,14 @@ namespace ObvoTra
                                 int HL = h + l;
                                 if (a == 0x00)
                                 {
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), MainWindow._Window1.imgMouseUp, "", ""));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
                                     bufindex += 1;
 
                                 }
                                 else
                                 {
                                     MainWindow._Window1.sc_convert_consumer_key(HL);
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), MainWindow._Window1.imgMouseDown, "", ""));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", MainWindow._Window1.imgMouseDown, "", HL.ToString()));
                                     bufindex += 1;
                                 }
                                 break;
@@ -864,14 +864,14 @@ namespace ObvoTra
                             int HL = h + l;
                             if (a == 0x00)
                             {
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), MainWindow._Window1.imgMouseUp, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
                                 bufindex += 1;
 
                             }
                             else
                             {
                                 MainWindow._Window1.sc_convert_consumer_key(HL);
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), MainWindow._Window1.imgMouseDown, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", MainWindow._Window1.imgMouseDown, "", HL.ToString()));
                                 bufindex += 1;
                             }
 
@@ -978,14 +978,14 @@ namespace ObvoTra
                             int HL = h + l;
                             if (a == 0x00)
                             {
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), MainWindow._Window1.imgMouseUp, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
                                 bufindex += 1;
 
                             }
                             else
                             {
                                 MainWindow._Window1.sc_convert_consumer_key(HL);
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), MainWindow._Window1.imgMouseDown, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", MainWindow._Window1.imgMouseDown, "", HL.ToString()));
                                 bufindex += 1;
                             }
                             break;

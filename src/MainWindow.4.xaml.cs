@@ -311,13 +311,13 @@ namespace ObvoTra
                             int num6 = num4 + num5;
                             if (num4 == 0)
                             {
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), imgMouseUp, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", imgMouseUp, "", ""));
                                 num3++;
                             }
                             else
                             {
                                 sc_convert_consumer_key(num6);
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), imgMouseDown, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", num6.ToString()));
                                 num3++;
                             }
                             break;
@@ -347,13 +347,13 @@ namespace ObvoTra
                             int num13 = num7 + num8;
                             if (num7 == 0)
                             {
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), imgMouseUp, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", imgMouseUp, "", ""));
                                 num3++;
                             }
                             else
                             {
                                 sc_convert_consumer_key(num13);
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), imgMouseDown, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", num13.ToString()));
                                 num3++;
                             }
                             break;
@@ -724,13 +724,13 @@ namespace ObvoTra
                             int num6 = num4 + num5;
                             if (num4 == 0)
                             {
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), imgMouseUp, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", imgMouseUp, "", ""));
                                 num3++;
                             }
                             else
                             {
                                 sc_convert_consumer_key(num6);
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), imgMouseDown, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", num6.ToString()));
                                 num3++;
                             }
                             break;
@@ -757,13 +757,13 @@ namespace ObvoTra
                             int num13 = num7 + num8;
                             if (num7 == 0)
                             {
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), imgMouseUp, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", imgMouseUp, "", ""));
                                 num3++;
                             }
                             else
                             {
                                 sc_convert_consumer_key(num13);
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), imgMouseDown, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", num13.ToString()));
                                 num3++;
                             }
                             break;
