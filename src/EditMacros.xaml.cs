@@ -1100,17 +1100,16 @@ namespace ObvoTra
                                     int hkey2 = dataInt[1] * 0x100;
                                     int newKeyCode = hkey1 + hkey2;
                                     // 0x32 and 0x52 share this reader. A zero low byte comes back
-                                    // as a KeyboardString[2] entry with no key name, which is what
-                                    // the 0x52 00 00 record from the export turns into.
+                                    // as a KeyboardString[2] Multi-Media entry, which is what the
+                                    // 0x52 00 00 record from the export turns into.
                                     if (hkey1 == 0x00)
-                                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString(), imgMouseDown, "", ""));
+                                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " Multi-Media", imgMouseDown, "", ""));
                                     else
                                     {
                                         // sc_convert_consumer_key receives the full 16-bit code,
-                                        // while the list entry gets only KeyboardString[1] as its
-                                        // title.
+                                        // and the list entry keeps it as its Id.
                                         MainWindow._Window1.sc_convert_consumer_key(newKeyCode);
-                                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString(), imgMouseDown, "", ""));
+                                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " Multi-Media", imgMouseDown, "", newKeyCode.ToString()));
                                     }
                             }
                             else if (m_str_char[i] == 0x11)

@@ -908,16 +908,16 @@ namespace ObvoTra
 					int num4 = (int)array[1] * 256;
 					int key = num3 + num4;
 					// The release encodings (tag 82, or 50/82 with a zero low byte) become a
-					// key-release entry without a key name. Otherwise the two bytes form the
-					// consumer key passed to sc_convert_consumer_key.
+					// Multi-Media release entry. Otherwise the two bytes form the consumer key,
+					// kept as the entry's Id.
 					if (num3 == 0)
 					{
-						MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString(), this.imgMouseDown, "", ""));
+						MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " Multi-Media", this.imgMouseDown, "", ""));
 					}
 					else
 					{
 						MainWindow._Window1.sc_convert_consumer_key(key);
-						MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString(), this.imgMouseDown, "", ""));
+						MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " Multi-Media", this.imgMouseDown, "", key.ToString()));
 					}
 				}
 				else if (this.m_str_char[i] == 17)

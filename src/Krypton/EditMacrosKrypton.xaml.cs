@@ -1317,15 +1317,15 @@ namespace ObvoTra.Krypton
                     int multiKeyGpKeyValue = (firstByteValue + secondByteValue);
 
                     // A zero low byte is the three-byte release form written for listed ids
-                    // without Alt, and it becomes a plain key-release title.
+                    // without Alt, and it becomes a Multi-Media release; a press keeps the id.
                     if (firstByteValue == 0)
                     {
-                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString(), imgMouseDown, "", ""));
+                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " Multi-Media", imgMouseDown, "", ""));
                     }
                     else
                     {
                         MainWindow._Window1.sc_convert_consumer_key(multiKeyGpKeyValue);
-                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString(), imgMouseDown, "", ""));
+                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " Multi-Media", imgMouseDown, "", multiKeyGpKeyValue.ToString()));
                     }
                 }
                 else if (m_str_char[i] == 0x11)

@@ -1163,8 +1163,8 @@ namespace ObvoTra.Osmium
                 else if (m_str_char[i] == 0x32 || m_str_char[i] == 0x52)
                 {
                     // Two-byte payload, low byte first, matching the 0x32 export. A zero low byte
-                    // becomes a KeyboardString[2] step, and every 0x52 written by the export
-                    // carries zeros, so it lands there.
+                    // becomes a KeyboardString[2] Multi-Media step, and every 0x52 written by the
+                    // export carries zeros, so it lands there.
                     byte[] twoBytes = new byte[2];
                     i++;
                     twoBytes[0] = m_str_char[i];
@@ -1177,15 +1177,15 @@ namespace ObvoTra.Osmium
                     if (p1 == 0)
                     {
                         MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("",
-                            Native.KeyboardString[2].ToString(), this.imgMouseDown, "", ""));
+                            Native.KeyboardString[2].ToString() + " Multi-Media", this.imgMouseDown, "", ""));
                     }
                     else
                     {
-                        // A non-zero id goes through sc_convert_consumer_key. The added step's
-                        // title is KeyboardString[1] with no key name after it.
+                        // A non-zero id goes through sc_convert_consumer_key and is kept as the
+                        // step's Id.
                         MainWindow._Window1.sc_convert_consumer_key(param);
                         MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("",
-                            Native.KeyboardString[1].ToString(), this.imgMouseDown, "", ""));
+                            Native.KeyboardString[1].ToString() + " Multi-Media", this.imgMouseDown, "", param.ToString()));
                     }
                 }
                 else if (m_str_char[i] == 0x11)
