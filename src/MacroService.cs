@@ -2635,20 +2635,16 @@ namespace ObvoTra
             // The header is fixed at 0x82, which the decoders read as optionRun 0 with
             // optionTimePeriod 2, whatever the current options are.
             Macrotemp[0] = 0x82;
-            // This overwrites MainWindow's KeyboardStr[1] and [2] with MouseString[13] and [14].
-            // The change stays on the window after this method returns, and later copies of
-            // KeyboardStr pick it up.
-            MainWindow._Window1.KeyboardStr[1] = Native.MouseString[13];
-            MainWindow._Window1.KeyboardStr[2] = Native.MouseString[14];
+            // The presets use MouseString[13] and [14] as key prefixes, in this class's own copy
+            // only; MainWindow's KeyboardStr stays as it is.
+            KeyboardStr[1] = Native.MouseString[13];
+            KeyboardStr[2] = Native.MouseString[14];
             buffercount++;
             int designCount = 0;
 
             // The preset entries go into _MacroDetails1. _MacroDetails, the list being edited, is
             // not touched.
             MainWindow._Window1._MacroDetails1.Clear();
-            KeyboardStr[0] = MainWindow._Window1.KeyboardStr[0];
-            KeyboardStr[1] = MainWindow._Window1.KeyboardStr[1];
-            KeyboardStr[2] = MainWindow._Window1.KeyboardStr[2];
 
             // Preset key titles are KeyboardStr plus the key text with no space between. Their Ids
             // are decimal key codes, so "81" is written as code byte 0x51.
