@@ -54,9 +54,8 @@ namespace ObvoTra.Krypton
 
         /// <summary>
         /// The device values are read into Native.StructDPI before the sliders are set, because
-        /// each slider's ValueChanged writes back into StructDPI. The lock flags are still all true
-        /// while the sliders are set, so each X assignment also copies X into Y. Y is assigned
-        /// after X, so the stored y is the value that remains.
+        /// each slider's ValueChanged writes back into StructDPI. The lock flags are set from those
+        /// values first, so only a locked stage (X equal to Y) copies X into Y.
         /// </summary>
         private void OnLoad(object sender, RoutedEventArgs e)
         {
@@ -104,17 +103,6 @@ namespace ObvoTra.Krypton
                 Native.StructDPI[i].y = y;
             }
 
-            // One stored unit is 200 DPI, so x = 8 shows 1600. The slider range of 200 to 8200
-            // covers stored values 1 to 41.
-            Slider1X.Value = Native.StructDPI[0].x * 200;
-            Slider1Y.Value = Native.StructDPI[0].y * 200;
-            Slider2X.Value = Native.StructDPI[1].x * 200;
-            Slider2Y.Value = Native.StructDPI[1].y * 200;
-            Slider3X.Value = Native.StructDPI[2].x * 200;
-            Slider3Y.Value = Native.StructDPI[2].y * 200;
-            Slider4X.Value = Native.StructDPI[3].x * 200;
-            Slider4Y.Value = Native.StructDPI[3].y * 200;
-
             // A stage whose X and Y differ opens unlocked, so its Y slider stays enabled.
             if (Native.StructDPI[0].x != Native.StructDPI[0].y)
             {
@@ -136,6 +124,17 @@ namespace ObvoTra.Krypton
                 lock4.Source = imgUnlock;
                 bLock4 = false;
             }
+
+            // One stored unit is 200 DPI, so x = 8 shows 1600. The slider range of 200 to 8200
+            // covers stored values 1 to 41.
+            Slider1X.Value = Native.StructDPI[0].x * 200;
+            Slider1Y.Value = Native.StructDPI[0].y * 200;
+            Slider2X.Value = Native.StructDPI[1].x * 200;
+            Slider2Y.Value = Native.StructDPI[1].y * 200;
+            Slider3X.Value = Native.StructDPI[2].x * 200;
+            Slider3Y.Value = Native.StructDPI[2].y * 200;
+            Slider4X.Value = Native.StructDPI[3].x * 200;
+            Slider4Y.Value = Native.StructDPI[3].y * 200;
 
             if (bLock1) Slider1Y.IsEnabled = false;
             if (bLock2) Slider2Y.IsEnabled = false;
