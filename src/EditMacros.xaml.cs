@@ -366,6 +366,8 @@ namespace ObvoTra
                         btnRecord.Text = Native.StopStr;
                         optionStartStop = 0;
                         Native.optionKeyboardMouse = optionKeyboardMouse;
+                        Native.keyboardonly = optionKeyboardMouse <= 1 ? 0 : optionKeyboardMouse;
+                        MainWindow._Window1.bRecordMousePoint = optionKeyboardMouse != 1 && optionKeyboardMouse != 4;
                         Native.optionTimePeriod = optionTimePeriod;
                         
                         MainWindow._Window1.optionTimePeriod = optionTimePeriod;

@@ -302,6 +302,8 @@ namespace ObvoTra
 					txtRecord.Text = Native.StopStr;
 					optionStartStop = 0;
 					Native.optionKeyboardMouse = this.optionKeyboardMouse;
+					Native.keyboardonly = this.optionKeyboardMouse <= 1 ? 0 : this.optionKeyboardMouse;
+					MainWindow._Window1.bRecordMousePoint = this.optionKeyboardMouse != 1 && this.optionKeyboardMouse != 4;
 					Native.optionTimePeriod = this.optionTimePeriod;
 					MainWindow._Window1.optionTimePeriod = this.optionTimePeriod;
 					MainWindow._Window1.bTimerStart = false;

@@ -408,6 +408,7 @@ namespace ObvoTra.Krypton
                     // isRecording turns on, so recording starts with the values chosen on this
                     // screen.
                     Native.optionKeyboardMouse = optionKeyboardMouse;
+                    Native.keyboardonly = optionKeyboardMouse <= 1 ? 0 : optionKeyboardMouse;
                     Native.optionTimePeriod = optionTimePeriod;
                     MainWindow._Window1.optionTimePeriod = optionTimePeriod;
                     MainWindow._Window1.bTimerStart = false;

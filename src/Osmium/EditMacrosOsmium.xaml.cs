@@ -335,6 +335,8 @@ namespace ObvoTra.Osmium
                     optionStartStop = 0;
                     // Options go to Native and the main window before isRecording is set.
                     Native.optionKeyboardMouse = this.optionKeyboardMouse;
+                    Native.keyboardonly = this.optionKeyboardMouse <= 1 ? 0 : this.optionKeyboardMouse;
+                    MainWindow._Window1.bRecordMousePoint = this.optionKeyboardMouse != 1 && this.optionKeyboardMouse != 4;
                     Native.optionTimePeriod = this.optionTimePeriod;
 
                     MainWindow._Window1.optionTimePeriod = this.optionTimePeriod;
