@@ -318,9 +318,9 @@ namespace ObvoTra.Krypton
         /// <summary>
         /// Enabling a profile only updates the flag and opacity before the mask is written.
         /// Disabling profile 1 while it is active moves the active index to the next enabled
-        /// profile in the order 2, 3, 4, 5. If none of those is enabled, the flag and opacity are
-        /// restored and the method returns before writing the mask, so the device never has every
-        /// profile disabled.
+        /// profile in the order 2, 3, 4, 5. If none of those is enabled, the flag, toggle and
+        /// opacity are restored and the method returns before writing the mask, so the device
+        /// never has every profile disabled.
         /// </summary>
         private void ToggleButton_P1(object sender, RoutedEventArgs e)
         {
@@ -358,6 +358,7 @@ namespace ObvoTra.Krypton
                                 {
                                     p1 = true;
                                     imgP1.Opacity = 1;
+                                    toggleP1.IsChecked = true;
                                     return;
                                 }
                             }
@@ -438,6 +439,7 @@ namespace ObvoTra.Krypton
                                 {
                                     p2 = true;
                                     imgP2.Opacity = 1;
+                                    toggleP2.IsChecked = true;
                                     return;
                                 }
                             }
@@ -514,6 +516,7 @@ namespace ObvoTra.Krypton
                                 {
                                     p3 = true;
                                     imgP3.Opacity = 1;
+                                    toggleP3.IsChecked = true;
                                     return;
                                 }
                             }
@@ -589,6 +592,7 @@ namespace ObvoTra.Krypton
                                 {
                                     p4 = true;
                                     imgP4.Opacity = 1;
+                                    toggleP4.IsChecked = true;
                                     return;
                                 }
                             }
@@ -667,6 +671,7 @@ namespace ObvoTra.Krypton
                                 {                                  
                                     p5 = true;
                                     imgP5.Opacity = 1;
+                                    toggleP5.IsChecked = true;
                                     return;
                                 }
                             }
