@@ -77,6 +77,12 @@ namespace ObvoTra
             // selected.
             Hide();
         }
+        // The close box hides the window too, since its instance is shown again.
+        protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
+        {
+            e.Cancel = true;
+            Hide();
+        }
         private void OnMyEvent()
         {
             if (MyEvent != null)

@@ -126,5 +126,12 @@ namespace ObvoTra
 				this.txtTimeInterval.Text = "";
 			}
 		}
+
+		// The close box hides the dialog too, since its instance is shown again.
+		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
+		{
+			e.Cancel = true;
+			base.Hide();
+		}
 	}
 }
