@@ -160,7 +160,7 @@ namespace ObvoTra
             ListBox lb = sender as ListBox;
             ImageBrush bgNow = new ImageBrush();
             bgNow.ImageSource = ImgBackground;
-            if (previousIndexKeyMapping >= 0)
+            if (previousIndexKeyMapping >= 0 && listBoxKeyMapping.ItemContainerGenerator.ContainerFromIndex(previousIndexKeyMapping) != null)
             {
                 ListBoxItem itPreKeyMapping = (ListBoxItem)listBoxKeyMapping.ItemContainerGenerator.ContainerFromIndex(previousIndexKeyMapping);
                 ContentPresenter cpPreKeyMapping = FindVisualChild<ContentPresenter>(itPreKeyMapping);
@@ -180,7 +180,7 @@ namespace ObvoTra
             ListBox lb = sender as ListBox;
             ImageBrush bgNow = new ImageBrush();
             bgNow.ImageSource = ImgBackground;
-            if (previousIndex >= 0)
+            if (previousIndex >= 0 && listBoxBasic.ItemContainerGenerator.ContainerFromIndex(previousIndex) != null)
             {
                 ListBoxItem itPre = (ListBoxItem)listBoxBasic.ItemContainerGenerator.ContainerFromIndex(previousIndex);
                 ContentPresenter cpPre = FindVisualChild<ContentPresenter>(itPre);

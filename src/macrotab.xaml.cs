@@ -50,8 +50,9 @@ namespace ObvoTra
         {
             var listBox = (ListBox)sender;
 
-            // -1 means nothing is highlighted yet, so there is no old background to clear.
-            if (previousIndexMacro >= 0)
+            // -1 means nothing is highlighted yet, and an item scrolled out of view has no
+            // container, so there is no old background to clear.
+            if (previousIndexMacro >= 0 && listBoxMacros.ItemContainerGenerator.ContainerFromIndex(previousIndexMacro) != null)
             {
                 var previousContainer = listBoxMacros.ItemContainerGenerator.ContainerFromIndex(previousIndexMacro) as ListBoxItem;
                 var previousContentPresenter = FindVisualChild<ContentPresenter>(previousContainer);
