@@ -366,6 +366,8 @@ namespace ObvoTra
                         btnRecord.Text = Native.StopStr;
                         optionStartStop = 0;
                         Native.optionKeyboardMouse = optionKeyboardMouse;
+                        Native.keyboardonly = optionKeyboardMouse <= 1 ? 0 : optionKeyboardMouse;
+                        MainWindow._Window1.bRecordMousePoint = optionKeyboardMouse != 1 && optionKeyboardMouse != 4;
                         Native.optionTimePeriod = optionTimePeriod;
                         
                         MainWindow._Window1.optionTimePeriod = optionTimePeriod;
@@ -570,8 +572,8 @@ namespace ObvoTra
 
                 /// <summary>
                 /// Device-specific save. An id of exactly "7a04" (any case) goes through
-                /// LeaveSaveTimer, which saves and then leaves the editor 500 ms later. "7a06" and
-                /// ids containing "krypton" save at once.
+                /// LeaveSaveTimer, which saves and then leaves the editor 500 ms later. Ids containing
+                /// "7a06" or "krypton" save at once.
                 /// </summary>
                 public void SaveNewMacroData()
                 {
@@ -584,11 +586,12 @@ namespace ObvoTra
                     MainWindow._Window1.optionTimePeriod = optionTimePeriod;
                     if (Native.deviceId[Native.currentId].ToLower() == "7a04")
                         LeaveSaveTimer.Enabled = true;
-                    else if (Native.deviceId[Native.currentId].ToLower() == "7a06")
+                    else if (Native.deviceId[Native.currentId].ToLower().Contains("7a06"))
                         MainWindow._Window1.saveNewMacroData();
                     else if (Native.deviceId[Native.currentId].ToLower().Contains("krypton"))
                         MainWindow._Window1.saveNewMacroData_krypton();
                     hasChangeMacroDetails = false;
+                    Native.hasChangeMacroDetails = false;
                 }
 
                 /// <summary>
@@ -986,6 +989,7 @@ namespace ObvoTra
                         }
                         SetMacroList(return_total_int);
                         hasChangeMacroDetails = true;
+                        Native.hasChangeMacroDetails = true;
                 }
 
                 private void SetMacroList(int total)
@@ -1098,17 +1102,16 @@ namespace ObvoTra
                                     int hkey2 = dataInt[1] * 0x100;
                                     int newKeyCode = hkey1 + hkey2;
                                     // 0x32 and 0x52 share this reader. A zero low byte comes back
-                                    // as a KeyboardString[2] entry with no key name, which is what
-                                    // the 0x52 00 00 record from the export turns into.
+                                    // as a KeyboardString[2] Multi-Media entry, which is what the
+                                    // 0x52 00 00 record from the export turns into.
                                     if (hkey1 == 0x00)
-                                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString(), imgMouseDown, "", ""));
+                                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " Multi-Media", imgMouseDown, "", ""));
                                     else
                                     {
                                         // sc_convert_consumer_key receives the full 16-bit code,
-                                        // while the list entry gets only KeyboardString[1] as its
-                                        // title.
+                                        // and the list entry keeps it as its Id.
                                         MainWindow._Window1.sc_convert_consumer_key(newKeyCode);
-                                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString(), imgMouseDown, "", ""));
+                                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " Multi-Media", imgMouseDown, "", newKeyCode.ToString()));
                                     }
                             }
                             else if (m_str_char[i] == 0x11)
@@ -1436,6 +1439,7 @@ namespace ObvoTra
                 if (listViewMacros.SelectedIndex < 0)
                         return;
 
+                Native.hasChangeMacroDetails = true;
                 object obj = listViewMacros.SelectedItem;
                 HotkeyMacro item = (HotkeyMacro)obj;
                 int items_selectedIndex = listViewMacros.SelectedIndex;
@@ -1594,6 +1598,7 @@ namespace ObvoTra
             MainWindow._Window1._MacroDetails.Clear();
             this.listViewMacros.ItemsSource = MainWindow._Window1._MacroDetails;
             hasChangeMacroDetails = true;
+            Native.hasChangeMacroDetails = true;
         }
 
         private void click_removeOneMacro(object sender, RoutedEventArgs e)
@@ -1605,6 +1610,7 @@ namespace ObvoTra
             HotkeyMacro item = (HotkeyMacro)obj;
             MainWindow._Window1._MacroDetails.Remove(item);
             hasChangeMacroDetails = true;
+            Native.hasChangeMacroDetails = true;
         }
 
         private void g_no1b_MouseDown(object sender, MouseButtonEventArgs e)

@@ -269,7 +269,7 @@ namespace ObvoTra
                             }
 
                         // Consumer press, code stored low byte first. A zero first byte is shown
-                        // as a release entry. These entries get an empty Id.
+                        // as a release entry; a press keeps the code as its Id.
                         case 0x32:	//CONSUMER_CONTROL_DOWN
                             {
 
@@ -286,14 +286,14 @@ namespace ObvoTra
                                 int HL = h + l;
                                 if (a == 0x00)
                                 {
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), MainWindow._Window1.imgMouseUp, "", ""));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
                                     bufindex += 1;
 
                                 }
                                 else
                                 {
                                     MainWindow._Window1.sc_convert_consumer_key(HL);
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), MainWindow._Window1.imgMouseDown, "", ""));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", MainWindow._Window1.imgMouseDown, "", HL.ToString()));
                                     bufindex += 1;
                                 }
 
@@ -333,7 +333,7 @@ namespace ObvoTra
                                 // An empty key name falls back to a "Pause" title.
                                 if (asciiChar.Length == 0)
                                 {
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Pause", MainWindow._Window1.imgKeyDown, "", Macrotemp[i].ToString()));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Pause", MainWindow._Window1.imgKeyDown, "", Macrotemp[i].ToString()));
 
                                 }
                                 else
@@ -525,14 +525,14 @@ namespace ObvoTra
                                 int HL = h + l;
                                 if (a == 0x00)
                                 {
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), MainWindow._Window1.imgMouseUp, "", ""));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
                                     bufindex += 1;
 
                                 }
                                 else
                                 {
                                     MainWindow._Window1.sc_convert_consumer_key(HL);
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), MainWindow._Window1.imgMouseDown, "", ""));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", MainWindow._Window1.imgMouseDown, "", HL.ToString()));
                                     bufindex += 1;
                                 }
                                 break;
@@ -864,14 +864,14 @@ namespace ObvoTra
                             int HL = h + l;
                             if (a == 0x00)
                             {
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), MainWindow._Window1.imgMouseUp, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
                                 bufindex += 1;
 
                             }
                             else
                             {
                                 MainWindow._Window1.sc_convert_consumer_key(HL);
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), MainWindow._Window1.imgMouseDown, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", MainWindow._Window1.imgMouseDown, "", HL.ToString()));
                                 bufindex += 1;
                             }
 
@@ -907,7 +907,7 @@ namespace ObvoTra
 
                             if (asciiChar.Length == 0)
                             {
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Pause", MainWindow._Window1.imgKeyDown, "", Macrotemp[i].ToString()));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Pause", MainWindow._Window1.imgKeyDown, "", Macrotemp[i].ToString()));
 
                             }
                             else
@@ -978,14 +978,14 @@ namespace ObvoTra
                             int HL = h + l;
                             if (a == 0x00)
                             {
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), MainWindow._Window1.imgMouseUp, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
                                 bufindex += 1;
 
                             }
                             else
                             {
                                 MainWindow._Window1.sc_convert_consumer_key(HL);
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), MainWindow._Window1.imgMouseDown, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", MainWindow._Window1.imgMouseDown, "", HL.ToString()));
                                 bufindex += 1;
                             }
                             break;
@@ -1048,10 +1048,9 @@ namespace ObvoTra
             int strlen = str.Length * 2;
             if (strlen > 0)
             {
-                // The Big5 bytes of the name must fit the 16-byte buf, or the copy throws. Only
-                // the first 11 bytes are stored.
+                // Only the first 11 Big5 bytes of the name are copied; they are all that is stored.
                 byte[] ByteArray = Encoding.GetEncoding("Big5").GetBytes(str);
-                for (int i = 0; i < ByteArray.Length; i++)
+                for (int i = 0; i < Math.Min(ByteArray.Length, 11); i++)
                 {
                     buf[i] = ByteArray[i];
                 }
@@ -1547,7 +1546,7 @@ namespace ObvoTra
                     {
                         Macrotemp[buffercount] = 0x83;
                         buffercount++;
-                        Macrotemp[buffercount] = (byte)0xff;
+                        Macrotemp[buffercount] = (byte)(idvalue & 0xff);
                         buffercount++;
                     }
                 }
@@ -2595,20 +2594,16 @@ namespace ObvoTra
             // The header is fixed at 0x82, which the decoders read as optionRun 0 with
             // optionTimePeriod 2, whatever the current options are.
             Macrotemp[0] = 0x82;
-            // This overwrites MainWindow's KeyboardStr[1] and [2] with MouseString[13] and [14].
-            // The change stays on the window after this method returns, and later copies of
-            // KeyboardStr pick it up.
-            MainWindow._Window1.KeyboardStr[1] = Native.MouseString[13];
-            MainWindow._Window1.KeyboardStr[2] = Native.MouseString[14];
+            // The presets use MouseString[13] and [14] as key prefixes, in this class's own copy
+            // only; MainWindow's KeyboardStr stays as it is.
+            KeyboardStr[1] = Native.MouseString[13];
+            KeyboardStr[2] = Native.MouseString[14];
             buffercount++;
             int designCount = 0;
 
             // The preset entries go into _MacroDetails1. _MacroDetails, the list being edited, is
             // not touched.
             MainWindow._Window1._MacroDetails1.Clear();
-            KeyboardStr[0] = MainWindow._Window1.KeyboardStr[0];
-            KeyboardStr[1] = MainWindow._Window1.KeyboardStr[1];
-            KeyboardStr[2] = MainWindow._Window1.KeyboardStr[2];
 
             // Preset key titles are KeyboardStr plus the key text with no space between. Their Ids
             // are decimal key codes, so "81" is written as code byte 0x51.

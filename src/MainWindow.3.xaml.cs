@@ -111,6 +111,12 @@ namespace ObvoTra
 
         private void CleanButtonMacro(int btnIndex)
         {
+            Native.btnMacroIndex[btnIndex] = -1;
+            Native.IsMacro[btnIndex] = false;
+            Native.IndexOfHotkeyMacro[btnIndex] = -1;
+            // A button's record is 4 KB block btnIndex (macros start at block 25); erasing it
+            // unbinds the button as the Cypress reset does.
+            CleanMacro(btnIndex - 25);
         }
 
         private void WriteIconIndex(int macroIndex, int PictureIndex, int isMacro)
@@ -286,8 +292,8 @@ namespace ObvoTra
                 buf[i] = (byte)0;
             byte[] byteStr = Encoding.GetEncoding("Big5").GetBytes(str);
             int aa = Enumerable.Count(byteStr);
-            // A name longer than 50 Big5 bytes overruns buf and throws.
-            for (int j = 0; j < byteStr.Length; j++)
+            // Only the first 12 Big5 bytes are copied; they are all that is stored.
+            for (int j = 0; j < Math.Min(byteStr.Length, 12); j++)
             {
                 buf[j] = byteStr[j];
             }
@@ -361,7 +367,6 @@ namespace ObvoTra
                 isExistRecordingDlg = false;
                 return;
             }
-            Process savingDlg = null;
             // While a saving.exe from an earlier save is still tracked, the call returns and
             // nothing is saved.
             if (HoltekLoadingProcess != null)
@@ -407,10 +412,6 @@ namespace ObvoTra
                     clearAppMacro(Native.editMacroIndex);
                 macroOK = false;
             }
-            if (!Native.existHoltek)
-            {
-                savingDlg.Kill();
-            }
         }
         private void afterToggleOff_Tick(object sender, EventArgs e)
         {
@@ -418,7 +419,7 @@ namespace ObvoTra
             // page's toggle only here, after the delay; turning them on updates it at once.
             afterToggleOff.Enabled = false;
             if (!Native.MacrokeysEnabled && f.CurrentSource.ToString().ToLower().Contains("assign"))
-                ((AssignX7)f.Content).switchToggleButton(false);
+                (f.Content as AssignX7)?.switchToggleButton(false);
         }
 
         private void ToggleButton_Click_Macrokeys(object sender, RoutedEventArgs e)
@@ -433,7 +434,7 @@ namespace ObvoTra
             {
                 Native.MacrokeysEnabled = true;
                 if (f.CurrentSource.ToString().ToLower().Contains("assign"))
-                    ((AssignX7)f.Content).switchToggleButton(true);
+                    (f.Content as AssignX7)?.switchToggleButton(true);
             }
             afterToggleOff.Enabled = true;
             blockTimer.Enabled = true;

@@ -505,8 +505,9 @@ namespace ObvoTra
             }
         }
         /// <summary>
-        /// Follows back_click for the cases they share. It leaves btnBack and btnHome alone except
-        /// in the page 0 branch, and it blocks input and starts blockTimer before switching.
+        /// Follows back_click for the cases they share, and hands the Krypton and Osmium editors'
+        /// cases to it. Otherwise it leaves btnBack and btnHome alone except in the page 0 branch,
+        /// and it blocks input and starts blockTimer before switching.
         /// </summary>
         public void goBack()
         {
@@ -524,6 +525,11 @@ namespace ObvoTra
                     mainTab.Visibility = Visibility.Visible;
                     setBlock(false);
                 }
+            }
+            else if (((Native.lastSelectedIndex == 18) && (Native.nowSelectedIndex == 20)) || (Native.nowSelectedIndex == 30))
+            {
+                back_click(null, null);
+                setBlock(Native.hasChangeMacroDetails);
             }
             else
             {
@@ -639,13 +645,14 @@ namespace ObvoTra
             }
             // Start the background worker
             BackgroundWorker backgroundWorker = new BackgroundWorker();
-            // The Cypress worker is chosen only when the ID equals "7a03" ignoring case, while
-            // "7a06" only has to appear in the ID. If neither matches, no DoWork handler is
-            // attached and the worker completes at once with the bar already shown.
-            if (Native.deviceId[Native.currentId].ToLower() == "7a03")
+            // 7a03 takes the Cypress worker, 7a06 the reset with default macros, any other id
+            // (7A04, 7A05) the plain reset.
+            if (Native.deviceId[Native.currentId].ToLower().Contains("7a03"))
                 backgroundWorker.DoWork += new DoWorkEventHandler(worker_DoWork_Cypress);
             else if (Native.deviceId[Native.currentId].ToLower().Contains("7a06"))
                 backgroundWorker.DoWork += new DoWorkEventHandler(worker_Holtek_Dowork_LoadDefault);
+            else
+                backgroundWorker.DoWork += new DoWorkEventHandler(worker_Holtek_Dowork);
             // WorkerReportsProgress must be set before RunWorkerAsync, or ReportProgress throws
             // InvalidOperationException.
             backgroundWorker.WorkerReportsProgress = true;
@@ -660,9 +667,9 @@ namespace ObvoTra
             txtBarValue.Visibility = Visibility.Visible;
             // Start the background worker
             BackgroundWorker backgroundWorker = new BackgroundWorker();
-            // Same device choice as Erase_Memory, but the 7a06 path uses the zero-init worker and
-            // the bar margins are not changed for isP64.
-            if (Native.deviceId[Native.currentId].ToLower() == "7a03")
+            // Same 7a03/7a06 choice as Erase_Memory, but the 7a06 path uses the zero-init worker
+            // and the bar margins are not changed for isP64.
+            if (Native.deviceId[Native.currentId].ToLower().Contains("7a03"))
                 backgroundWorker.DoWork += new DoWorkEventHandler(worker_DoWork_Cypress);
             else if (Native.deviceId[Native.currentId].ToLower().Contains("7a06"))
                 backgroundWorker.DoWork += new DoWorkEventHandler(worker_Holtek_Dowork_LoadDefault_ZeroInit);
@@ -749,9 +756,9 @@ namespace ObvoTra
                 }
             }
 
-            for (k = 0; k < 12; k++)
+            for (k = 0; k < 13; k++)
             {
-                // Twelve blocks of 128 bytes, 1536 bytes in all. The address goes out high byte
+                // Thirteen blocks of 128 bytes, 1664 bytes in all. The address goes out high byte
                 // first: k = 11 gives 1408 = 0x0580, so tmp[3] = 0x05 and tmp[4] = 0x80.
                 address = (UInt32)(k * 128);
                 tmp[0] = 0x03;

@@ -23,8 +23,6 @@ namespace ObvoTra
 
 		private System.Windows.Forms.Timer LoadMacroDataTimer;
 
-		private System.Windows.Forms.Timer XyTimer;
-
 		private bool hasChangeMacroDetails;
 
 		private bool bFlash;
@@ -304,6 +302,8 @@ namespace ObvoTra
 					txtRecord.Text = Native.StopStr;
 					optionStartStop = 0;
 					Native.optionKeyboardMouse = this.optionKeyboardMouse;
+					Native.keyboardonly = this.optionKeyboardMouse <= 1 ? 0 : this.optionKeyboardMouse;
+					MainWindow._Window1.bRecordMousePoint = this.optionKeyboardMouse != 1 && this.optionKeyboardMouse != 4;
 					Native.optionTimePeriod = this.optionTimePeriod;
 					MainWindow._Window1.optionTimePeriod = this.optionTimePeriod;
 					MainWindow._Window1.bTimerStart = false;
@@ -910,16 +910,16 @@ namespace ObvoTra
 					int num4 = (int)array[1] * 256;
 					int key = num3 + num4;
 					// The release encodings (tag 82, or 50/82 with a zero low byte) become a
-					// key-release entry without a key name. Otherwise the two bytes form the
-					// consumer key passed to sc_convert_consumer_key.
+					// Multi-Media release entry. Otherwise the two bytes form the consumer key,
+					// kept as the entry's Id.
 					if (num3 == 0)
 					{
-						MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString(), this.imgMouseDown, "", ""));
+						MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " Multi-Media", this.imgMouseDown, "", ""));
 					}
 					else
 					{
 						MainWindow._Window1.sc_convert_consumer_key(key);
-						MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString(), this.imgMouseDown, "", ""));
+						MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " Multi-Media", this.imgMouseDown, "", key.ToString()));
 					}
 				}
 				else if (this.m_str_char[i] == 17)
@@ -1264,8 +1264,8 @@ namespace ObvoTra
 			}
 			if (item.Title.IndexOf(Native.KeyboardString[1]) > -1)
 			{
-				// Keyboard edits use options 14/15, unlike 4/5 for a new drop. The entry is not
-				// replaced here.
+				// Keyboard edits use options 14/15, unlike 4/5 for a new drop. The entry is replaced
+				// by MainWindow once the key is captured.
 				MainWindow._Window1.selectOptionNo = 14;
 				Native.dropOption = 14;
 				MainWindow._Window1.setKeyboardDialog();
@@ -1281,7 +1281,14 @@ namespace ObvoTra
 			if (item.Title.IndexOf("X") > -1 && item.Title.IndexOf("Y") > -1)
 			{
 				Native.dropOption = 6;
-				this.XyTimer.Enabled = true;
+				this.XyDlgWpf = new XyFormWpf();
+				MainWindow._Window1.getMainXY();
+				this.XyDlgWpf.InitForm();
+				this.XyDlgWpf.ShowDialog();
+				Native.dropOption = -1;
+				MainWindow._Window1._MacroDetails.Remove(item);
+				MainWindow._Window1._MacroDetails.Insert(selectedIndex, new HotkeyMacro("", "X:" + Native.newXPos + ",Y:" + Native.newYPos, this.imgXYPoint, "", ""));
+				this.XyDlgWpf = null;
 			}
 		}
 
@@ -1438,6 +1445,16 @@ namespace ObvoTra
 			this.optionStartStop = 1;
 			this.txtRecord.Text = Native.StartStr;
 			this.txtRed.Foreground = System.Windows.Media.Brushes.Transparent;
+		}
+
+		public int getSelectedIndex()
+		{
+			return this.listViewMacros.SelectedIndex;
+		}
+
+		public object getSelectedObject()
+		{
+			return this.listViewMacros.SelectedItem;
 		}
 	}
 }

@@ -408,6 +408,7 @@ namespace ObvoTra.Krypton
                     // isRecording turns on, so recording starts with the values chosen on this
                     // screen.
                     Native.optionKeyboardMouse = optionKeyboardMouse;
+                    Native.keyboardonly = optionKeyboardMouse <= 1 ? 0 : optionKeyboardMouse;
                     Native.optionTimePeriod = optionTimePeriod;
                     MainWindow._Window1.optionTimePeriod = optionTimePeriod;
                     MainWindow._Window1.bTimerStart = false;
@@ -671,6 +672,7 @@ namespace ObvoTra.Krypton
             MainWindow._Window1.optionTimePeriod = optionTimePeriod;
             MainWindow._Window1.saveNewMacroData_krypton();
             hasChangeMacroDetails = false;
+            Native.hasChangeMacroDetails = false;
         }
 
         private void saveEditData_click(object sender, EventArgs e)
@@ -696,7 +698,6 @@ namespace ObvoTra.Krypton
             MainWindow._Window1.optionTimePeriod = optionTimePeriod;
             MainWindow._Window1.saveNewMacroData_krypton();
             hasChangeMacroDetails = false;
-            // Unlike SaveNewMacroData, this also clears the global change flag.
             Native.hasChangeMacroDetails = false;
 
         }
@@ -1190,6 +1191,7 @@ namespace ObvoTra.Krypton
             // The current steps are replaced only after the whole file has been read.
             SetMacroList(nCount);
             hasChangeMacroDetails = true;
+            Native.hasChangeMacroDetails = true;
         }
 
         /// <summary>
@@ -1316,15 +1318,15 @@ namespace ObvoTra.Krypton
                     int multiKeyGpKeyValue = (firstByteValue + secondByteValue);
 
                     // A zero low byte is the three-byte release form written for listed ids
-                    // without Alt, and it becomes a plain key-release title.
+                    // without Alt, and it becomes a Multi-Media release; a press keeps the id.
                     if (firstByteValue == 0)
                     {
-                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString(), imgMouseDown, "", ""));
+                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " Multi-Media", imgMouseDown, "", ""));
                     }
                     else
                     {
                         MainWindow._Window1.sc_convert_consumer_key(multiKeyGpKeyValue);
-                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString(), imgMouseDown, "", ""));
+                        MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " Multi-Media", imgMouseDown, "", multiKeyGpKeyValue.ToString()));
                     }
                 }
                 else if (m_str_char[i] == 0x11)
@@ -1730,6 +1732,7 @@ namespace ObvoTra.Krypton
                 return;
             }
 
+            Native.hasChangeMacroDetails = true;
             object item = listViewMacros.SelectedItem;
             HotkeyMacro oneMacro = (HotkeyMacro)item;
             int ItemIndex = listViewMacros.SelectedIndex;
@@ -1934,6 +1937,7 @@ namespace ObvoTra.Krypton
             MainWindow._Window1._MacroDetails.Clear();
             listViewMacros.ItemsSource = MainWindow._Window1._MacroDetails;
             hasChangeMacroDetails = true;
+            Native.hasChangeMacroDetails = true;
         }
 
         private void click_removeOneMacro(object sender, RoutedEventArgs e)
@@ -1947,6 +1951,7 @@ namespace ObvoTra.Krypton
 
             MainWindow._Window1._MacroDetails.Remove(oneMacro);
             hasChangeMacroDetails = true;
+            Native.hasChangeMacroDetails = true;
         }
 
         #endregion
