@@ -23,9 +23,13 @@ namespace ObvoTra
             
         }
 
+        /// <summary>
+        /// Entry i is the basic function FormatFlashMemory writes at 0x7F000 + i * 64.
+        /// </summary>
         public void PopulateBasics_Osmium()
         {
-            
+            for (int i = 0; i < Native.BasicStr.Length; i++)
+                _BasicsOsmium.Add(new HotkeyMacro((i + 1).ToString(), Native.BasicStr[i], null, "0", "1"));
         }
         #endregion
     }

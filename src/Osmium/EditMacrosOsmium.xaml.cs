@@ -47,7 +47,7 @@ namespace ObvoTra.Osmium
 
         int optionStartStop = 1;
         int optionKeyboardMouse = 0;
-        int optionTimePeriod = 1;
+        int optionTimePeriod = 0;
         int optionRun = 0;
         int optionPause = 1;
         
@@ -155,8 +155,7 @@ namespace ObvoTra.Osmium
                 newFontWidth2.Width = 12;
             }
 
-            // Only the main window's period type is reset here; this control's optionTimePeriod
-            // keeps its value.
+            // The main window's period type starts at 0, as this control's optionTimePeriod does.
             MainWindow._Window1.optionTimePeriod = 0;
             optionStartStop = 1; 
         }
@@ -336,6 +335,8 @@ namespace ObvoTra.Osmium
                     optionStartStop = 0;
                     // Options go to Native and the main window before isRecording is set.
                     Native.optionKeyboardMouse = this.optionKeyboardMouse;
+                    Native.keyboardonly = this.optionKeyboardMouse <= 1 ? 0 : this.optionKeyboardMouse;
+                    MainWindow._Window1.bRecordMousePoint = this.optionKeyboardMouse != 1 && this.optionKeyboardMouse != 4;
                     Native.optionTimePeriod = this.optionTimePeriod;
 
                     MainWindow._Window1.optionTimePeriod = this.optionTimePeriod;
@@ -1061,6 +1062,7 @@ namespace ObvoTra.Osmium
             SetMacroList(index);
 
             hasChangeMacroDetails = true;  
+            Native.hasChangeMacroDetails = true;
             
         }
 
@@ -1163,8 +1165,8 @@ namespace ObvoTra.Osmium
                 else if (m_str_char[i] == 0x32 || m_str_char[i] == 0x52)
                 {
                     // Two-byte payload, low byte first, matching the 0x32 export. A zero low byte
-                    // becomes a KeyboardString[2] step, and every 0x52 written by the export
-                    // carries zeros, so it lands there.
+                    // becomes a KeyboardString[2] Multi-Media step, and every 0x52 written by the
+                    // export carries zeros, so it lands there.
                     byte[] twoBytes = new byte[2];
                     i++;
                     twoBytes[0] = m_str_char[i];
@@ -1177,15 +1179,15 @@ namespace ObvoTra.Osmium
                     if (p1 == 0)
                     {
                         MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("",
-                            Native.KeyboardString[2].ToString(), this.imgMouseDown, "", ""));
+                            Native.KeyboardString[2].ToString() + " Multi-Media", this.imgMouseDown, "", ""));
                     }
                     else
                     {
-                        // A non-zero id goes through sc_convert_consumer_key. The added step's
-                        // title is KeyboardString[1] with no key name after it.
+                        // A non-zero id goes through sc_convert_consumer_key and is kept as the
+                        // step's Id.
                         MainWindow._Window1.sc_convert_consumer_key(param);
                         MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("",
-                            Native.KeyboardString[1].ToString(), this.imgMouseDown, "", ""));
+                            Native.KeyboardString[1].ToString() + " Multi-Media", this.imgMouseDown, "", param.ToString()));
                     }
                 }
                 else if (m_str_char[i] == 0x11)
@@ -1592,6 +1594,7 @@ namespace ObvoTra.Osmium
         {
             if (listViewMacros.SelectedIndex < 0)
                 return;
+            Native.hasChangeMacroDetails = true;
             object obj = listViewMacros.SelectedItem;
             HotkeyMacro hotMacro = (HotkeyMacro)obj;
             int removedIdx = listViewMacros.SelectedIndex;
@@ -1780,6 +1783,7 @@ namespace ObvoTra.Osmium
             MainWindow._Window1._MacroDetails.Clear();
             this.listViewMacros.ItemsSource = MainWindow._Window1._MacroDetails;
             hasChangeMacroDetails = true; 
+            Native.hasChangeMacroDetails = true;
         }
 
         private void click_removeOneMacro(object sender, RoutedEventArgs e)
@@ -1791,6 +1795,7 @@ namespace ObvoTra.Osmium
             HotkeyMacro hotM = (HotkeyMacro)obj;
             MainWindow._Window1._MacroDetails.Remove(hotM); 
             hasChangeMacroDetails = true; 
+            Native.hasChangeMacroDetails = true;
         }
 
         private void g_no1b_MouseDown(object sender, MouseButtonEventArgs e)
