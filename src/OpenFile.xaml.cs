@@ -138,7 +138,7 @@ namespace ObvoTra
             if (txtFileName.Text.Length > 0 && File.Exists(fileName))
             {
                 Native.importFileName = fileName;
-                leave();
+                this.Hide();
             }
         }
 
@@ -147,25 +147,16 @@ namespace ObvoTra
         /// </summary>
         private void cancel_Click(object sender, RoutedEventArgs e)
         {
-            leave();
+            this.Hide();
         }
 
         /// <summary>
         /// The close box is Cancel too. The window is never closed, since callers keep the instance
         /// and a closed WPF window cannot be shown again.
         /// </summary>
-        private void this_Closing(object sender, CancelEventArgs e)
+        protected override void OnClosing(CancelEventArgs e)
         {
             e.Cancel = true;
-            leave();
-        }
-
-        /// <summary>
-        /// The macro-file callers do not set Native.DialogType, so it goes back to "" for them.
-        /// </summary>
-        private void leave()
-        {
-            Native.DialogType = "";
             this.Hide();
         }
     }
