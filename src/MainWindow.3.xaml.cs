@@ -502,7 +502,14 @@ namespace ObvoTra
         }
         private void WriteMacroInfo_krypton(int macroindex, string str)
         {
-
+            // The name takes bytes 0 to 12 of the info record, zero padded; the icon follows.
+            Native.StructMacro[macroindex].MacroListString = str;
+            byte[] name = new byte[MacroNameLength];
+            byte[] big5 = Encoding.GetEncoding("Big5").GetBytes(str);
+            Array.Copy(big5, name, Math.Min(big5.Length, MacroNameLength));
+            this.Write_To_Eeprom2(Native.currentId, MacroInfoAddress[macroindex], name, MacroNameLength);
+            _MacrosKrypton[macroindex].Title = str;
+            _MacrosKrypton[macroindex].Id = "1";
         }
 
         private void WriteIconOnly(int macroindex, int iconindex)

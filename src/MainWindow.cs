@@ -15,12 +15,13 @@ namespace ObvoTra
     {
         #region Mouse Call Only
         /// <summary>
-        /// The body is empty, so a call leaves both the basic-function list and the device
-        /// untouched.
+        /// Fills _BasicsKrypton with the basic functions of a Krypton button, named by their
+        /// Native.MouseString steps.
         /// </summary>
         public void PopulateBasics_Krypton()
         {
-            
+            for (int i = 0; i < KryptonBasicSteps.Length; i++)
+                _BasicsKrypton.Add(new HotkeyMacro((i + 1).ToString(), Native.MouseString[KryptonBasicSteps[i]], imgMouseDown, "0", "1"));
         }
 
         public void PopulateBasics_Osmium()
