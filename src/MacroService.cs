@@ -30,12 +30,12 @@ namespace ObvoTra
         /// * 0x1000) on both paths. Decoders fill it from the device, and encoders build their
         /// output in it after a 0xFF prefill.
         /// </summary>
-        static byte[] Macrotemp = new byte[4096];
+        internal static byte[] Macrotemp = new byte[4096];
         /// <summary>
         /// Write cursor into Macrotemp while encoding. It equals the number of bytes produced so
         /// far, and every encoder sets it back to 0 when done.
         /// </summary>
-        static int buffercount;
+        internal static int buffercount;
         /// <summary>
         /// Local copy of the window's press and release title prefixes: [1] marks press titles and
         /// [2] marks release titles.
@@ -47,11 +47,11 @@ namespace ObvoTra
         /// 0xFF is the fill value for empty storage. Readers take runs of 0xFF as the end of the
         /// data, and records use it as padding.
         /// </summary>
-        static byte initialValue = 0xFF;
+        internal static byte initialValue = 0xFF;
         /// <summary>
         /// Payload bytes in one data report or page.
         /// </summary>
-        static int size = 64;
+        internal static int size = 64;
 
         /// <summary>
         /// Reads the Cypress macro block for button btnindex into Macrotemp and rebuilds
@@ -269,7 +269,7 @@ namespace ObvoTra
                             }
 
                         // Consumer press, code stored low byte first. A zero first byte is shown
-                        // as a release entry. These entries get an empty Id.
+                        // as a release entry; a press keeps the code as its Id.
                         case 0x32:	//CONSUMER_CONTROL_DOWN
                             {
 
@@ -286,14 +286,14 @@ namespace ObvoTra
                                 int HL = h + l;
                                 if (a == 0x00)
                                 {
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), MainWindow._Window1.imgMouseUp, "", ""));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
                                     bufindex += 1;
 
                                 }
                                 else
                                 {
                                     MainWindow._Window1.sc_convert_consumer_key(HL);
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), MainWindow._Window1.imgMouseDown, "", ""));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", MainWindow._Window1.imgMouseDown, "", HL.ToString()));
                                     bufindex += 1;
                                 }
 
@@ -333,7 +333,7 @@ namespace ObvoTra
                                 // An empty key name falls back to a "Pause" title.
                                 if (asciiChar.Length == 0)
                                 {
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Pause", MainWindow._Window1.imgKeyDown, "", Macrotemp[i].ToString()));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Pause", MainWindow._Window1.imgKeyDown, "", Macrotemp[i].ToString()));
 
                                 }
                                 else
@@ -525,14 +525,14 @@ namespace ObvoTra
                                 int HL = h + l;
                                 if (a == 0x00)
                                 {
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), MainWindow._Window1.imgMouseUp, "", ""));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
                                     bufindex += 1;
 
                                 }
                                 else
                                 {
                                     MainWindow._Window1.sc_convert_consumer_key(HL);
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), MainWindow._Window1.imgMouseDown, "", ""));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", MainWindow._Window1.imgMouseDown, "", HL.ToString()));
                                     bufindex += 1;
                                 }
                                 break;
@@ -864,14 +864,14 @@ namespace ObvoTra
                             int HL = h + l;
                             if (a == 0x00)
                             {
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), MainWindow._Window1.imgMouseUp, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
                                 bufindex += 1;
 
                             }
                             else
                             {
                                 MainWindow._Window1.sc_convert_consumer_key(HL);
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), MainWindow._Window1.imgMouseDown, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", MainWindow._Window1.imgMouseDown, "", HL.ToString()));
                                 bufindex += 1;
                             }
 
@@ -907,7 +907,7 @@ namespace ObvoTra
 
                             if (asciiChar.Length == 0)
                             {
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Pause", MainWindow._Window1.imgKeyDown, "", Macrotemp[i].ToString()));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Pause", MainWindow._Window1.imgKeyDown, "", Macrotemp[i].ToString()));
 
                             }
                             else
@@ -978,14 +978,14 @@ namespace ObvoTra
                             int HL = h + l;
                             if (a == 0x00)
                             {
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), MainWindow._Window1.imgMouseUp, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
                                 bufindex += 1;
 
                             }
                             else
                             {
                                 MainWindow._Window1.sc_convert_consumer_key(HL);
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), MainWindow._Window1.imgMouseDown, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", MainWindow._Window1.imgMouseDown, "", HL.ToString()));
                                 bufindex += 1;
                             }
                             break;
@@ -996,54 +996,13 @@ namespace ObvoTra
         #endregion
 
         /// <summary>
-        /// Loads all 13 name rows, each 128 bytes, into MacroinfoDataBuf[row, 0..127]. The rows sit
-        /// at 0xFF0000 + row*128 and are read in two 64-byte halves. WriteMacroInfo_Holtek rewrites
-        /// whole rows from this cache.
+        /// Loads all 13 name rows into MacroinfoDataBuf and decodes their names into
+        /// Native.StructMacro (GetMacroAllMacroName). WriteMacroInfo_Holtek rewrites whole rows
+        /// from this cache.
         /// </summary>
         public static void ReadMacroinfo()
         {
-            byte[] ReadCmdBuf = new byte[9];
-            byte[] WriteData = new byte[64];
-            Parallel.For(0, size - 1, index =>
-            {
-                WriteData[index] = 0;
-            });
-
-            for (int i = 0; i < 13; i++)
-            {
-
-                UInt32 u32EEPROMADD = (UInt32)(i * 128);
-                ReadCmdBuf[0] = 0x03;
-                ReadCmdBuf[1] = 0x92;
-                // Name rows are addressed with 0xFF as the top address byte, which separates them
-                // from the macro blocks.
-                ReadCmdBuf[2] = 0xFF;
-                ReadCmdBuf[3] = (byte)(u32EEPROMADD >> 0x8);
-                ReadCmdBuf[4] = (byte)u32EEPROMADD;
-                ReadCmdBuf[5] = 0x40;
-                ReadWriteBulkHJ(ref ReadCmdBuf, ref WriteData, false);
-                Thread.Sleep(10);
-
-                for (int j = 0; j < 64; j++)
-                {
-                    MainWindow._Window1.MacroinfoDataBuf[i, j] = WriteData[j];
-                }
-                ReadCmdBuf[0] = 0x03;
-                ReadCmdBuf[1] = 0x92;
-                ReadCmdBuf[2] = 0xFF;
-                ReadCmdBuf[3] = (byte)(u32EEPROMADD >> 0x8);
-                // Adding 64 to the low byte never carries, because row*128 has a low byte of 0x00
-                // or 0x80. Row 3 = 0x180 reads 01 80 and then 01 C0.
-                ReadCmdBuf[4] = (byte)(u32EEPROMADD + 64);
-                ReadCmdBuf[5] = 0x40;
-                ReadWriteBulkHJ(ref ReadCmdBuf, ref WriteData, false);
-                Thread.Sleep(10);
-
-                for (int j = 0; j < 64; j++)
-                {
-                    MainWindow._Window1.MacroinfoDataBuf[i, j + 64] = WriteData[j];
-                }
-            }
+            GetMacroAllMacroName(Native.currentId);
         }
 
         /// <summary>
@@ -1089,10 +1048,9 @@ namespace ObvoTra
             int strlen = str.Length * 2;
             if (strlen > 0)
             {
-                // The Big5 bytes of the name must fit the 16-byte buf, or the copy throws. Only
-                // the first 11 bytes are stored.
+                // Only the first 11 Big5 bytes of the name are copied; they are all that is stored.
                 byte[] ByteArray = Encoding.GetEncoding("Big5").GetBytes(str);
-                for (int i = 0; i < ByteArray.Length; i++)
+                for (int i = 0; i < Math.Min(ByteArray.Length, 11); i++)
                 {
                     buf[i] = ByteArray[i];
                 }
@@ -1235,8 +1193,8 @@ namespace ObvoTra
         }
 
         /// <summary>
-        /// Reads all 13 name rows into MacroinfoDataBuf, as ReadMacroinfo does, and decodes eight
-        /// names per row into Native.StructMacro[0..103]. StructMacro needs at least 104 entries.
+        /// Reads all 13 name rows into MacroinfoDataBuf and decodes eight names per row into
+        /// Native.StructMacro[0..103]. StructMacro needs at least 104 entries.
         /// </summary>
         public static void GetMacroAllMacroName(int deviceIndex)
         {
@@ -1588,7 +1546,7 @@ namespace ObvoTra
                     {
                         Macrotemp[buffercount] = 0x83;
                         buffercount++;
-                        Macrotemp[buffercount] = (byte)0xff;
+                        Macrotemp[buffercount] = (byte)(idvalue & 0xff);
                         buffercount++;
                     }
                 }
@@ -2636,20 +2594,16 @@ namespace ObvoTra
             // The header is fixed at 0x82, which the decoders read as optionRun 0 with
             // optionTimePeriod 2, whatever the current options are.
             Macrotemp[0] = 0x82;
-            // This overwrites MainWindow's KeyboardStr[1] and [2] with MouseString[13] and [14].
-            // The change stays on the window after this method returns, and later copies of
-            // KeyboardStr pick it up.
-            MainWindow._Window1.KeyboardStr[1] = Native.MouseString[13];
-            MainWindow._Window1.KeyboardStr[2] = Native.MouseString[14];
+            // The presets use MouseString[13] and [14] as key prefixes, in this class's own copy
+            // only; MainWindow's KeyboardStr stays as it is.
+            KeyboardStr[1] = Native.MouseString[13];
+            KeyboardStr[2] = Native.MouseString[14];
             buffercount++;
             int designCount = 0;
 
             // The preset entries go into _MacroDetails1. _MacroDetails, the list being edited, is
             // not touched.
             MainWindow._Window1._MacroDetails1.Clear();
-            KeyboardStr[0] = MainWindow._Window1.KeyboardStr[0];
-            KeyboardStr[1] = MainWindow._Window1.KeyboardStr[1];
-            KeyboardStr[2] = MainWindow._Window1.KeyboardStr[2];
 
             // Preset key titles are KeyboardStr plus the key text with no space between. Their Ids
             // are decimal key codes, so "81" is written as code byte 0x51.
@@ -3989,8 +3943,15 @@ namespace ObvoTra
         /// 8 entries and DATABuf at least 64. Only DATABuf[0..63] ever crosses the wire, so the
         /// 80-byte buffer from SetHoltekProfileInfo sends just its first 64 bytes.
         /// </summary>
-        private static bool ReadWriteBulkHJ(ref byte[] FIFOBuf, ref byte[] DATABuf, bool RW)
+        internal static bool ReadWriteBulkHJ(ref byte[] FIFOBuf, ref byte[] DATABuf, bool RW)
         {
+            // 7A04 and 7A05 are read through the DLL (LoadMacroData, save_K7_*), so their frames
+            // go through its export as well.
+            if (MainWindow._Window1.IsDllDevice())
+            {
+                MainWindow._Window1.DllExport<MainWindow.ReadWriteBulkRW>("ReadWriteBulkRW")(FIFOBuf, DATABuf, RW, Native.currentId);
+                return true;
+            }
             byte[] writebuffer = new byte[65];
             byte[] CmdBuf = new byte[9];
             byte ByteTemp;
@@ -4106,8 +4067,13 @@ namespace ObvoTra
         /// fetches a 9-byte feature report and copies bytes 1-8 back into arrData[0..7]. arrData
         /// must hold at least 8 bytes. The method returns true whatever the HID calls report.
         /// </summary>
-        private static bool ReadWriteFIFO(ref byte[] arrData, bool RW)
+        internal static bool ReadWriteFIFO(ref byte[] arrData, bool RW)
         {
+            if (MainWindow._Window1.IsDllDevice())
+            {
+                MainWindow._Window1.DllExport<MainWindow.ReadWriteFIFORW>("ReadWriteFIFORW")(arrData, RW, Native.currentId);
+                return true;
+            }
             byte[] Datatemp = new byte[16];
             byte ByteTemp;
             for (int i = 1; i < 9; i++)

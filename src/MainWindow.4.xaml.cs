@@ -281,7 +281,7 @@ namespace ObvoTra
                             // either way.
                             if (name.Length == 0)
                             {
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Pause", imgKeyDown, "",
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Pause", imgKeyDown, "",
                                     Macrotemp[num].ToString()));
                             }
                             else
@@ -311,13 +311,13 @@ namespace ObvoTra
                             int num6 = num4 + num5;
                             if (num4 == 0)
                             {
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), imgMouseUp, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", imgMouseUp, "", ""));
                                 num3++;
                             }
                             else
                             {
                                 sc_convert_consumer_key(num6);
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), imgMouseDown, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", num6.ToString()));
                                 num3++;
                             }
                             break;
@@ -347,13 +347,13 @@ namespace ObvoTra
                             int num13 = num7 + num8;
                             if (num7 == 0)
                             {
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), imgMouseUp, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", imgMouseUp, "", ""));
                                 num3++;
                             }
                             else
                             {
                                 sc_convert_consumer_key(num13);
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), imgMouseDown, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", num13.ToString()));
                                 num3++;
                             }
                             break;
@@ -698,7 +698,7 @@ namespace ObvoTra
                             GetKeyNameText(itemp, name, 100);
                             if (name.Length == 0)
                             {
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Pause", imgKeyDown, "",
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Pause", imgKeyDown, "",
                                     Macrotemp[num].ToString()));
                             }
                             else
@@ -724,13 +724,13 @@ namespace ObvoTra
                             int num6 = num4 + num5;
                             if (num4 == 0)
                             {
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), imgMouseUp, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", imgMouseUp, "", ""));
                                 num3++;
                             }
                             else
                             {
                                 sc_convert_consumer_key(num6);
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), imgMouseDown, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", num6.ToString()));
                                 num3++;
                             }
                             break;
@@ -757,13 +757,13 @@ namespace ObvoTra
                             int num13 = num7 + num8;
                             if (num7 == 0)
                             {
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString(), imgMouseUp, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", imgMouseUp, "", ""));
                                 num3++;
                             }
                             else
                             {
                                 sc_convert_consumer_key(num13);
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString(), imgMouseDown, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", num13.ToString()));
                                 num3++;
                             }
                             break;
@@ -967,14 +967,15 @@ namespace ObvoTra
         }
         /// <summary>
         /// The open page is chosen by a case-insensitive substring of the frame's source URI, and
-        /// "editmacros" is tested first. The cast assumes the frame's content matches that page. If
-        /// neither matches, nothing changes, so the switch and the back button stay as they are.
+        /// "editmacros" is tested first; it also matches the Krypton and Osmium editors, which have
+        /// the same setStopRecord. If neither matches, nothing changes, so the switch and the back
+        /// button stay as they are.
         /// </summary>
         private void StopRecord()
         {
             if (f.CurrentSource.ToString().ToLower().Contains("editmacros"))
             {
-                EditMacros em = (EditMacros)f.Content;
+                dynamic em = f.Content;
                 em.setStopRecord();
                 setOnOff(true);
                 this.btnBack.Visibility = Visibility.Visible;
