@@ -92,7 +92,7 @@ namespace ObvoTra
 
         public ObservableCollection<HotkeyMacro> _BasicsKrypton = new ObservableCollection<HotkeyMacro>();
         /// <summary>
-        /// The button records of the five profiles as last read or written.
+        /// The button records of the five profiles as last read.
         /// </summary>
         private byte[] kryptonButtons = new byte[KryptonProfiles * KryptonKeyCount * ButtonRecordLength];
 
@@ -390,6 +390,7 @@ namespace ObvoTra
 
         /// <summary>
         /// index is the SelectedIndex in _MacrosKrypton when isMacro, in _BasicsKrypton otherwise.
+        /// The record is written only; the caller reads the assignments back.
         /// </summary>
         public void Set_Button_Function_Krypton(int deviceIndex, int profile, int keyIndex, bool isMacro, int index)
         {
@@ -397,8 +398,6 @@ namespace ObvoTra
             byte[] record = { (byte)(isMacro ? KryptonButton.Macro : KryptonButton.Basic), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
             int at = (profile * KryptonKeyCount + keyIndex) * ButtonRecordLength;
             Write_To_Eeprom2(deviceIndex, ButtonTable + at, record, ButtonRecordLength);
-            record.CopyTo(kryptonButtons, at);
-            FillProfileAssigns(profile);
         }
 
         /// <summary>
