@@ -66,13 +66,14 @@ namespace ObvoTra
         private const int MacroInfoLength = 16;
         private const int ButtonRecordLength = 4;
         private const int ButtonTable = 0x0480;
-        private const int KryptonMacroSize = 0x400;
+        private const int KryptonMacroSize = 0x600;
 
         /// <summary>
         /// Memory map: the 16-byte info records of the 70 macros from 0 (name in bytes 0-12, zero
         /// padded Big5; icon + 1 in byte 13), the 'macro used' bitmap at 0x460 (bit n % 8 of byte
-        /// n / 8), the button records of the five profiles at 0x480, and the 1 KB macro streams
-        /// from 0x800 (header, steps, 0x00). The whole map ends at 0x12000.
+        /// n / 8), the button records of the five profiles at 0x480, and from 0x800 the macro
+        /// streams (header, steps, 0x00), 0x600 bytes each: 300 point steps take 1502. The whole
+        /// map ends at 0x1AC00.
         /// </summary>
         public int[] MacroAddress = Enumerable.Range(0, KryptonMacros).Select(i => 0x0800 + i * KryptonMacroSize).ToArray();
         public int[] MacroInfoAddress = Enumerable.Range(0, KryptonMacros).Select(i => i * MacroInfoLength).ToArray();
