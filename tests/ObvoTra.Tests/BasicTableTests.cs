@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using ObvoTra;
+using Xunit;
+
+namespace ObvoTra.Tests
+{
+    public class BasicTableTests
+    {
+        // FormatBasicMemHoltek writes [basic-n] of Basicmem.ini to the mouse; CheckFlashRom2Data
+        // later tests each block with CheckBasicHotkeyInFlashrom_2 and rewrites it when that fails.
+        [Fact]
+        public void ShippedHoltekTable_PassesTheCheckOfEveryBasicFunction()
+        {
+            IniParser parser = new IniParser(Path.Combine(AppContext.BaseDirectory, "Basicmem.ini"));
+            for (int n = 1; n <= 28; n++)
+            {
+                string section = "basic-" + n;
+                int total = Convert.ToInt32(parser.GetSetting(section, "total"));
+                Assert.InRange(total, 4, 64);
+                byte[] block = new byte[4];
+                for (int m = 0; m < 4; m++)
+                    block[m] = (byte)Convert.ToInt32(parser.GetSetting(section, m.ToString()));
+                Assert.True(MacroService.CheckBasicHotkeyInFlashrom_2(n, block[0], block[1], block[2], block[3]), section);
+            }
+        }
+
+        [Fact]
+        public void BasicCheck_RefusesAnotherFunctionsRecord()
+        {
+            // Volume Up's record (consumer 0xE9) is not Mute's (0xE2), nor a Ctrl shortcut.
+            Assert.True(MacroService.CheckBasicHotkeyInFlashrom_2(16, 0x82, 0x32, 0xE9, 0x00));
+            Assert.False(MacroService.CheckBasicHotkeyInFlashrom_2(18, 0x82, 0x32, 0xE9, 0x00));
+            Assert.False(MacroService.CheckBasicHotkeyInFlashrom_2(4, 0x82, 0x32, 0xE9, 0x00));
+        }
+    }
+}
