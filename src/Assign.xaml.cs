@@ -38,6 +38,7 @@ namespace ObvoTra
                 Native.lastId = Native.currentId;
                 MainWindow._Window1.getDeviceAssignInfo(Native.currentId);
             }
+            MainWindow._Window1.KeepButtonMacros();
             setCurrentProfile(Native.CurrentProfile);
             listBoxAssign.ItemsSource = AssignX7.profileAssigns(tab_HksMas.SelectedIndex, MainWindow._Window1._BasicsK7);
             Native.doSwitchTab = true;

@@ -38,11 +38,12 @@ namespace ObvoTra
         }
 
         /// <summary>
-        /// Shows the device's current profile and the assignments held in Native.keyaddress again,
-        /// e.g. after the zero-init reset has re-read them.
+        /// Shows the device's current profile and the assignments held in Native.keyaddress again
+        /// (the buttons' macros kept from them too), e.g. after the zero-init reset has re-read them.
         /// </summary>
         public void freshZeroInit()
         {
+            MainWindow._Window1.KeepButtonMacros();
             setCurrentBar(Native.CurrentProfile);
             listBoxAssign.ItemsSource = profileAssigns(tab_HksMas.SelectedIndex, MainWindow._Window1._Basics);
         }

@@ -213,14 +213,22 @@ namespace ObvoTra
         }
 
         /// <summary>
-        /// Reads the five key blocks of the 7A06 (of the 7A04 and 7A05 through the DLL). Button b
-        /// is group b / 5 of key (b % 5) * 4, as in save_holtek_hotkey; a button holding a macro
-        /// keeps the macro's index plus one.
+        /// Reads the five key blocks of the 7A06 (of the 7A04 and 7A05 through the DLL).
         /// </summary>
         public void Get25Buttons4Holtek(int deviceIndex)
         {
             for (int key = 0; key < 20; key += 4)
                 GetKeyAddress(key, deviceIndex);
+            KeepButtonMacros();
+        }
+
+        /// <summary>
+        /// Button b is group b / 5 of key (b % 5) * 4, as in save_holtek_hotkey; a button holding
+        /// a macro keeps the macro's index plus one, which the macro deletes look for. The assign
+        /// pages call it again, since the saves change only Native.keyaddress.
+        /// </summary>
+        public void KeepButtonMacros()
+        {
             for (int b = 0; b < 25; b++)
             {
                 int key = b % 5 * 4, group = b / 5;
