@@ -41,15 +41,15 @@ namespace ObvoTra
         }
 
         /// <summary>
-        /// _Basics holds the 28 entries of the Holtek basic table (27, the last, empties a button
-        /// on the X7 page), _BasicsFront its first 12 (shown while the page loads), _BasicsK7 the
-        /// 27 functions.
+        /// _Basics holds the 28 entries of the Holtek basic table, the last named "None" because it
+        /// empties a button on the X7 page; _BasicsFront its first 12 (shown while the page loads),
+        /// _BasicsK7 the 27 functions.
         /// </summary>
         public static void PopulateBasics()
         {
             for (int i = 0; i < 28; i++)
             {
-                MainWindow._Window1._Basics.Add(new HotkeyMacro((i + 1).ToString(), Native.BasicStr[i], null, "0", "1"));
+                MainWindow._Window1._Basics.Add(new HotkeyMacro((i + 1).ToString(), i == 27 ? Native.keyMapping[0] : Native.BasicStr[i], null, "0", "1"));
                 if (i < 12)
                     MainWindow._Window1._BasicsFront.Add(new HotkeyMacro((i + 1).ToString(), Native.BasicStr[i], null, "0", "1"));
                 if (i < 27)
