@@ -39,6 +39,8 @@ namespace ObvoTra
             PopulateBasics();
             Reposition();
             GetVersionNumber();
+            // The main tabs' headers, the ones the returns from the assignment lists set again.
+            changeTabTitle();
 
             totalGigabyteGadgets = ObvoTra.Helper.FindDevices();
             Native.deviceCount = totalGigabyteGadgets;
