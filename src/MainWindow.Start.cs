@@ -45,11 +45,14 @@ namespace ObvoTra
             totalGigabyteGadgets = ObvoTra.Helper.FindDevices();
             Native.deviceCount = totalGigabyteGadgets;
             // The Holtek basic-function table is checked once per start: formatted when blank,
-            // repaired when a block fails.
+            // repaired when a block fails. The transport picks its channel by Native.currentId,
+            // so it points at the 7A06 meanwhile.
             if (Native.existHoltek)
             {
+                Native.currentId = Array.IndexOf(Native.deviceId, "7A06");
                 CheckIsBasicMemFormated();
                 CheckFlashRom2Data();
+                Native.currentId = 0;
             }
 
             SourceInitialized += MainWindow_SourceInitialized;
