@@ -118,6 +118,9 @@ namespace ObvoTra
 
                 ReadWriteFIFO(ref WriteData, true);
                 Thread.Sleep(10);
+                // The cached row is erased too: WriteMacroInfo_Holtek rewrites whole rows from it.
+                for (int b = 0; b < 128; b++)
+                    MacroinfoDataBuf[i, b] = WM_INPUT;
 
                 Application.Current.Dispatcher.Invoke(
                   new Action(() =>
@@ -369,6 +372,9 @@ namespace ObvoTra
 
                 ReadWriteFIFO(ref WriteData, true);
                 Thread.Sleep(10);
+                // The cached row is erased too: WriteMacroInfo_Holtek rewrites whole rows from it.
+                for (int b = 0; b < 128; b++)
+                    MacroinfoDataBuf[i, b] = WM_INPUT;
 
                 Application.Current.Dispatcher.Invoke(
                   new Action(() =>

@@ -768,6 +768,9 @@ namespace ObvoTra
                 tmp[4] = (byte)(address);
                 ReadWriteFIFO(ref tmp, true);
                 System.Threading.Thread.Sleep(10);
+                // The cached row is erased too: WriteMacroInfo_Holtek rewrites whole rows from it.
+                for (int b = 0; b < 128; b++)
+                    MacroinfoDataBuf[k, b] = 0xFF;
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
                     myProgressBar.Value = myProgressBar.Value + 2;
