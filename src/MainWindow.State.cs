@@ -47,8 +47,8 @@ namespace ObvoTra
         bool isHitEnter;
         System.Windows.Point lastPoint;
         /// <summary>
-        /// A copy, not Native.KeyboardString itself: [1] and [2] are overwritten on the window
-        /// (DatatoTempbuffer_Holtek_Auto) while export and import keep reading Native's.
+        /// The key prefixes the window's recording writes into titles: a copy of
+        /// Native.KeyboardString, which export and import read.
         /// </summary>
         public string[] KeyboardStr = (string[])Native.KeyboardString.Clone();
         public BitmapImage imgKeyDown;
