@@ -24,7 +24,9 @@ namespace ObvoTra
                 Process proc = Process.GetCurrentProcess();
                 int count = Process.GetProcesses().Where(p => p.ProcessName == proc.ProcessName).Count();
                 if (count > 1) {
-                   
+                    // Without this the second copy still opens its own MainWindow, which scans
+                    // and writes the mice, before the shutdown takes effect.
+                    StartupUri = null;
                     App.Current.Shutdown();
                 }     
             }
