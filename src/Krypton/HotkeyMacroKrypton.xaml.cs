@@ -58,14 +58,13 @@ namespace ObvoTra.Krypton
         }
 
         /// <summary>
-        /// AssignKrypton.OpenList set the profile (groupid) and the key (selectby). The assignments
-        /// are read back so that AssignKrypton's lists show the new one.
+        /// AssignKrypton.OpenList set the profile (groupid) and the key (selectby). That profile's
+        /// assignments are read back so that AssignKrypton's list shows the new one.
         /// </summary>
         private void assign(bool isMacro, int index)
         {
             MainWindow._Window1.Set_Button_Function_Krypton(Native.currentId, Native.groupid, Native.selectby, isMacro, index);
-            MainWindow._Window1.getDeviceAssignInfo(Native.currentId);
-            MainWindow._Window1.assignProfileDetails_Krypton();
+            MainWindow._Window1.LoadMouseButtonFunctionAll(Native.groupid);
         }
 
         public void setPageIndex(int index)
