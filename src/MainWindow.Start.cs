@@ -46,13 +46,13 @@ namespace ObvoTra
             Native.deviceCount = totalGigabyteGadgets;
             // The Holtek basic-function table is checked once per start: formatted when blank,
             // repaired when a block fails. The transport picks its channel by Native.currentId,
-            // so it points at the 7A06 meanwhile.
+            // so it points at the 7A06 until a mouse is picked: CheckFlashRom2Data's worker reads
+            // and repairs after this returns.
             if (Native.existHoltek)
             {
                 Native.currentId = Array.IndexOf(Native.deviceId, "7A06");
                 CheckIsBasicMemFormated();
                 CheckFlashRom2Data();
-                Native.currentId = 0;
             }
 
             SourceInitialized += MainWindow_SourceInitialized;
