@@ -152,8 +152,7 @@ namespace ObvoTra
         {
             for(int i = 0; i < Native.deviceCount; i++)
             {
-                // Gets null for an unrecognised id, so that slot shows no picture. A null entry in
-                // deviceId throws here.
+                // A null entry in deviceId throws here.
                 BitmapImage tempImage = getImageFromDeviceId(Native.deviceId[i]);
 
                 switch (i)
@@ -243,6 +242,12 @@ namespace ObvoTra
             else if (id.ToLower().Contains("krypton"))
             {
                 tmp = new BitmapImage(new Uri(@"pics\krypton.jpg", UriKind.Relative));
+            }
+            else
+            {
+                // Any other id is a mouse of the vendor DLL (7A04, 7A05), which has no photo of
+                // its own.
+                tmp = new BitmapImage(new Uri(@"pics\P37.png", UriKind.Relative));
             }
 
             return tmp;
@@ -363,6 +368,12 @@ namespace ObvoTra
                         MainWindow._Window1.viewList.SelectedIndex = 16;
                     }
                 }
+                else
+                {
+                    // A mouse of the vendor DLL (7A04, 7A05) opens as tab1 opens it.
+                    MainWindow._Window1.showTabs();
+                    openDllDevice();
+                }
                 
             }
         }
@@ -385,10 +396,32 @@ namespace ObvoTra
                 }
                 else
                 {
-                    Native.doSwitchTab = false;
-                    MainWindow._Window1.setTitle("K7");
-                    MainWindow._Window1.viewList.SelectedIndex = 12;
+                    openDllDevice();
                 }
+            }
+        }
+
+        /// <summary>
+        /// Opens the mouse in slot Native.currentId on the pages tab_changed gives it: a 7A04 the
+        /// X7 pages, its buttons and macros read here unless they are the ones loaded last, as the
+        /// K7 page reads a K7's; any other the K7 page.
+        /// </summary>
+        private void openDllDevice()
+        {
+            MainWindow._Window1.setTitle("K7");
+            if (Native.deviceId[Native.currentId].Contains("7A04"))
+            {
+                if (Native.lastId != Native.currentId)
+                {
+                    Native.lastId = Native.currentId;
+                    MainWindow._Window1.getDeviceAssignInfo(Native.currentId);
+                }
+                MainWindow._Window1.viewList.SelectedIndex = 1;
+            }
+            else
+            {
+                Native.doSwitchTab = false;
+                MainWindow._Window1.viewList.SelectedIndex = 12;
             }
         }
 
@@ -496,6 +529,12 @@ namespace ObvoTra
                         MainWindow._Window1.viewList.SelectedIndex = 16;
                     }
                 }                
+                else
+                {
+                    // A mouse of the vendor DLL (7A04, 7A05) opens as tab1 opens it.
+                    MainWindow._Window1.showTabs();
+                    openDllDevice();
+                }
             }
         }
 
@@ -598,6 +637,12 @@ namespace ObvoTra
                         MainWindow._Window1.viewList.SelectedIndex = 16;
                     }
                 }                
+                else
+                {
+                    // A mouse of the vendor DLL (7A04, 7A05) opens as tab1 opens it.
+                    MainWindow._Window1.showTabs();
+                    openDllDevice();
+                }
             }
         }
 
