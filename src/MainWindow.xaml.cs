@@ -41,6 +41,8 @@ namespace ObvoTra
             {
                 totalGigabyteGadgets = totalcount;
                 ObvoTra.Native.deviceCount = totalGigabyteGadgets;
+                // The slots are counted again, so the data loaded last belongs to none of them.
+                ObvoTra.Native.lastId = -1;
                 if (f.CurrentSource.ToString().ToLower().Contains("allmodels"))
                 {
                     var page = f.Content as AllModels;

@@ -271,11 +271,14 @@ namespace ObvoTra
                     Native.currentDevice = "osmium" ;
                     // A full reload runs when the slot or device type differs from the last one
                     // compared. Otherwise the handler jumps straight to the device page. Only
-                    // lastDevice is updated in this handler.
+                    // lastDevice is kept here; lastId is kept by the pages that read their mouse
+                    // (the K7 and Krypton assign pages, a 7A04's pick), and a reload clears it
+                    // so that they read theirs again.
                     if (Native.lastId != Native.currentId
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         // Only one helper runs at a time, and a quick second pick reuses the
                         // running one. Process.Start throws if saving.exe cannot be started.
@@ -315,6 +318,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
 						if (HoltekLoadingProcess == null)
                         {
@@ -347,6 +351,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         if (HoltekLoadingProcess == null)
                         {
@@ -448,6 +453,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         if (HoltekLoadingProcess == null)
                         {
@@ -477,6 +483,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         if (HoltekLoadingProcess == null)
                         {
@@ -508,6 +515,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         if (HoltekLoadingProcess == null)
                         {
@@ -555,6 +563,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         if (HoltekLoadingProcess == null)
                         {
@@ -584,6 +593,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         if (HoltekLoadingProcess == null)
                         {
@@ -615,6 +625,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         if (HoltekLoadingProcess == null)
                         {
