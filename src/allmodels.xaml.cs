@@ -63,8 +63,8 @@ namespace ObvoTra
         }        	
 
         /// <summary>
-        /// Runs once per Loaded. It lays out the device pictures and hides the back button and
-        /// model name on the overview.
+        /// Runs once per Loaded. It lays out the device pictures and hides the back button, the
+        /// model name and the X7's macro-keys toggle on the overview.
         /// </summary>
         private void Timer1_Tick(object sender, EventArgs e)
         {
@@ -72,6 +72,7 @@ namespace ObvoTra
             placeDevicePhoto();
             MainWindow._Window1.showBack(false);
             MainWindow._Window1.showModelName(false);
+            MainWindow._Window1.showToggleButton(false);
         }
         private void Timer2_Tick(object sender, EventArgs e)
         {
