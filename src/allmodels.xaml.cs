@@ -63,8 +63,8 @@ namespace ObvoTra
         }        	
 
         /// <summary>
-        /// Runs once per Loaded. It lays out the device pictures and hides the back button and
-        /// model name on the overview.
+        /// Runs once per Loaded. It lays out the device pictures and hides the back button, the
+        /// model name and the X7's macro-keys toggle on the overview.
         /// </summary>
         private void Timer1_Tick(object sender, EventArgs e)
         {
@@ -72,6 +72,7 @@ namespace ObvoTra
             placeDevicePhoto();
             MainWindow._Window1.showBack(false);
             MainWindow._Window1.showModelName(false);
+            MainWindow._Window1.showToggleButton(false);
         }
         private void Timer2_Tick(object sender, EventArgs e)
         {
@@ -152,8 +153,7 @@ namespace ObvoTra
         {
             for(int i = 0; i < Native.deviceCount; i++)
             {
-                // Gets null for an unrecognised id, so that slot shows no picture. A null entry in
-                // deviceId throws here.
+                // A null entry in deviceId throws here.
                 BitmapImage tempImage = getImageFromDeviceId(Native.deviceId[i]);
 
                 switch (i)
@@ -244,6 +244,12 @@ namespace ObvoTra
             {
                 tmp = new BitmapImage(new Uri(@"pics\krypton.jpg", UriKind.Relative));
             }
+            else
+            {
+                // Any other id is a mouse of the vendor DLL (7A04, 7A05), which has no photo of
+                // its own.
+                tmp = new BitmapImage(new Uri(@"pics\P37.png", UriKind.Relative));
+            }
 
             return tmp;
         }
@@ -266,11 +272,14 @@ namespace ObvoTra
                     Native.currentDevice = "osmium" ;
                     // A full reload runs when the slot or device type differs from the last one
                     // compared. Otherwise the handler jumps straight to the device page. Only
-                    // lastDevice is updated in this handler.
+                    // lastDevice is kept here; lastId is kept by the pages that read their mouse
+                    // (the K7 and Krypton assign pages, a 7A04's pick), and a reload clears it
+                    // so that they read theirs again.
                     if (Native.lastId != Native.currentId
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         // Only one helper runs at a time, and a quick second pick reuses the
                         // running one. Process.Start throws if saving.exe cannot be started.
@@ -310,6 +319,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
 						if (HoltekLoadingProcess == null)
                         {
@@ -342,6 +352,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         if (HoltekLoadingProcess == null)
                         {
@@ -362,6 +373,12 @@ namespace ObvoTra
                         MainWindow._Window1.showTabs();
                         MainWindow._Window1.viewList.SelectedIndex = 16;
                     }
+                }
+                else
+                {
+                    // A mouse of the vendor DLL (7A04, 7A05) opens as tab1 opens it.
+                    MainWindow._Window1.showTabs();
+                    openDllDevice();
                 }
                 
             }
@@ -385,10 +402,32 @@ namespace ObvoTra
                 }
                 else
                 {
-                    Native.doSwitchTab = false;
-                    MainWindow._Window1.setTitle("K7");
-                    MainWindow._Window1.viewList.SelectedIndex = 12;
+                    openDllDevice();
                 }
+            }
+        }
+
+        /// <summary>
+        /// Opens the mouse in slot Native.currentId on the pages tab_changed gives it: a 7A04 the
+        /// X7 pages, its buttons and macros read here unless they are the ones loaded last, as the
+        /// K7 page reads a K7's; any other the K7 page.
+        /// </summary>
+        private void openDllDevice()
+        {
+            MainWindow._Window1.setTitle("K7");
+            if (Native.deviceId[Native.currentId].Contains("7A04"))
+            {
+                if (Native.lastId != Native.currentId)
+                {
+                    Native.lastId = Native.currentId;
+                    MainWindow._Window1.getDeviceAssignInfo(Native.currentId);
+                }
+                MainWindow._Window1.viewList.SelectedIndex = 1;
+            }
+            else
+            {
+                Native.doSwitchTab = false;
+                MainWindow._Window1.viewList.SelectedIndex = 12;
             }
         }
 
@@ -415,6 +454,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         if (HoltekLoadingProcess == null)
                         {
@@ -444,6 +484,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         if (HoltekLoadingProcess == null)
                         {
@@ -475,6 +516,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         if (HoltekLoadingProcess == null)
                         {
@@ -496,6 +538,12 @@ namespace ObvoTra
                         MainWindow._Window1.viewList.SelectedIndex = 16;
                     }
                 }                
+                else
+                {
+                    // A mouse of the vendor DLL (7A04, 7A05) opens as tab1 opens it.
+                    MainWindow._Window1.showTabs();
+                    openDllDevice();
+                }
             }
         }
 
@@ -516,6 +564,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         if (HoltekLoadingProcess == null)
                         {
@@ -545,6 +594,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         if (HoltekLoadingProcess == null)
                         {
@@ -576,6 +626,7 @@ namespace ObvoTra
                         || Native.currentDevice != Native.lastDevice)
                     {
                         MainWindow._Window1.setBlock(true);
+                        Native.lastId = -1;
                         Native.lastDevice = Native.currentDevice;
                         if (HoltekLoadingProcess == null)
                         {
@@ -598,6 +649,12 @@ namespace ObvoTra
                         MainWindow._Window1.viewList.SelectedIndex = 16;
                     }
                 }                
+                else
+                {
+                    // A mouse of the vendor DLL (7A04, 7A05) opens as tab1 opens it.
+                    MainWindow._Window1.showTabs();
+                    openDllDevice();
+                }
             }
         }
 
