@@ -23,6 +23,8 @@ namespace ObvoTra
 
 		private System.Windows.Forms.Timer LoadMacroDataTimer;
 
+		private System.Windows.Forms.Timer XyTimer;
+
 		private bool hasChangeMacroDetails;
 
 		private bool bFlash;
@@ -79,6 +81,9 @@ namespace ObvoTra
 			this.FlashRecordTimer = new System.Windows.Forms.Timer();
 			this.FlashRecordTimer.Interval = 600;
 			this.FlashRecordTimer.Tick += new System.EventHandler(this.FlashRecordTimer_Tick);
+			this.XyTimer = new System.Windows.Forms.Timer();
+			this.XyTimer.Interval = 300;
+			this.XyTimer.Tick += new System.EventHandler(this.XyTimer_Tick);
 			this.imgKeyDown = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("..\\Pics\\Hotkey\\key-press.png", System.UriKind.Relative));
 			this.imgKeyUp = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("..\\Pics\\Hotkey\\key-release.png", System.UriKind.Relative));
 			this.imgMouseUp = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("..\\Pics\\Hotkey\\release.png", System.UriKind.Relative));
@@ -1281,15 +1286,32 @@ namespace ObvoTra
 			if (item.Title.IndexOf("X") > -1 && item.Title.IndexOf("Y") > -1)
 			{
 				Native.dropOption = 6;
-				this.XyDlgWpf = new XyFormWpf();
-				MainWindow._Window1.getMainXY();
-				this.XyDlgWpf.InitForm();
-				this.XyDlgWpf.ShowDialog();
-				Native.dropOption = -1;
-				MainWindow._Window1._MacroDetails.Remove(item);
-				MainWindow._Window1._MacroDetails.Insert(selectedIndex, new HotkeyMacro("", "X:" + Native.newXPos + ",Y:" + Native.newYPos, this.imgXYPoint, "", ""));
-				this.XyDlgWpf = null;
+				// The XY dialog opens from XyTimer_Tick 300 ms later, not from inside this
+				// mouse handler, so its hook does not take the release of this double-click.
+				this.XyTimer.Enabled = true;
 			}
+		}
+
+		/// <summary>
+		/// One-shot. Replaces whatever is selected when the tick fires, at its index, with the
+		/// position returned in Native.newXPos/newYPos.
+		/// </summary>
+		private void XyTimer_Tick(object sender, System.EventArgs e)
+		{
+			this.XyTimer.Enabled = false;
+			if (this.XyDlgWpf == null)
+			{
+				this.XyDlgWpf = new XyFormWpf();
+			}
+			MainWindow._Window1.getMainXY();
+			this.XyDlgWpf.InitForm();
+			this.XyDlgWpf.ShowDialog();
+			Native.dropOption = -1;
+			this.XyDlgWpf = null;
+			HotkeyMacro item = this.listViewMacros.SelectedItem as HotkeyMacro;
+			int selectedIndex = this.listViewMacros.SelectedIndex;
+			MainWindow._Window1._MacroDetails.Remove(item);
+			MainWindow._Window1._MacroDetails.Insert(selectedIndex, new HotkeyMacro("", "X:" + Native.newXPos + ",Y:" + Native.newYPos, this.imgXYPoint, "", ""));
 		}
 
 		private void optionRun_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
