@@ -394,8 +394,9 @@ namespace ObvoTra
                         Native.isRecording = false;
                         optionStartStop = 1;
                         btnRecord.Text = Native.StartStr;
-                        this.ButtonDeleteAll.Visibility = Visibility.Visible;
-                        this.ButtonDeleteOne.Visibility = Visibility.Visible;
+                        tagRed.Visibility = Visibility.Hidden;
+                        this.gridDeleteAll.Visibility = Visibility.Visible;
+                        this.gridDeleteOne.Visibility = Visibility.Visible;
                 }
 
                 /// <summary>

@@ -430,8 +430,9 @@ namespace ObvoTra.Krypton
             Native.isRecording = false;
             optionStartStop = 1;
             btnRecord.Text = Native.StartStr;
-            this.ButtonDeleteAll.Visibility = Visibility.Visible;
-            this.ButtonDeleteOne.Visibility = Visibility.Visible;
+            tagRed.Visibility = Visibility.Hidden;
+            this.gridDeleteAll.Visibility = Visibility.Visible;
+            this.gridDeleteOne.Visibility = Visibility.Visible;
         }
 
         private void pause_click(object sender, RoutedEventArgs e)

@@ -364,8 +364,9 @@ namespace ObvoTra.Osmium
             Native.isRecording = false;
             optionStartStop = 1; 
             this.btnRecord.Text = Native.StartStr;  
-            this.ButtonDeleteAll.Visibility = System.Windows.Visibility.Visible;
-            this.ButtonDeleteOne.Visibility = System.Windows.Visibility.Visible;
+            this.tagRed.Visibility = System.Windows.Visibility.Hidden;
+            this.gridDeleteAll.Visibility = System.Windows.Visibility.Visible;
+            this.gridDeleteOne.Visibility = System.Windows.Visibility.Visible;
         }
 
         private void pause_click(object sender, RoutedEventArgs e)
