@@ -201,7 +201,7 @@ namespace ObvoTra
                 {
                         // Each no_1* text shows the current choice, and each no_2* holds the next
                         // one for the slide.
-                        btnPause.Text = Native.UsePauseStr;
+                        btnPause.Text = Native.Pause2Stop ? Native.UsePauseStr : Native.NotUsePauseStr;
 
                         btnRecord.Text = Native.StartStr;
 

@@ -106,7 +106,7 @@ namespace ObvoTra
 
 		private void InitStrings()
 		{
-			this.txtPause.Text = Native.UsePauseStr;
+			this.txtPause.Text = Native.Pause2Stop ? Native.UsePauseStr : Native.NotUsePauseStr;
 			this.txtRecord.Text = Native.StartStr;
 			this.txtDeleteAll.Text = Native.DeleteAllStr;
 			this.txtDeleteOne.Text = Native.DeleteStr;

@@ -162,7 +162,7 @@ namespace ObvoTra.Osmium
 
         private void InitStrings()
         {
-            btnPause.Text = Native.UsePauseStr;
+            btnPause.Text = Native.Pause2Stop ? Native.UsePauseStr : Native.NotUsePauseStr;
             btnRecord.Text = Native.StartStr;
             btnDeleteAll.Text = Native.DeleteAllStr;
             btnDelete.Text = Native.DeleteStr;
