@@ -18,11 +18,12 @@ namespace ObvoTra
 	{
                 /// <summary>
                 /// Ranges: optionKeyboardMouse 0..4, optionTimePeriod 0..2, optionRun 0..2.
-                /// optionStartStop is 1 when idle and 0 while recording.
+                /// optionStartStop is 1 when idle and 0 while recording. optionTimePeriod and
+                /// optionRun start as the opened macro's, which the loader left on the main window.
                 /// </summary>
                 protected int optionKeyboardMouse = 0;
-                protected int optionTimePeriod = 0;
-                protected int optionRun = 0;
+                protected int optionTimePeriod = MainWindow._Window1.optionTimePeriod;
+                protected int optionRun = MainWindow._Window1.optionRun;
                 protected int optionStartStop = 1;
                 protected int optionPause = 0;
 
@@ -120,9 +121,8 @@ namespace ObvoTra
                     // palette entries; loaded afterwards they would be null there.
                     InitSelectOptions();
                     InitStrings();
-                    // Matches the default optionTimePeriod 0, for which isRecordPeriodTime is
-                    // true.
-                    Native.isRecordPeriodTime = true;
+                    // As the timing selector sets it: false only for optionTimePeriod 2.
+                    Native.isRecordPeriodTime = optionTimePeriod != 2;
                 }
 
                 void OnLoad(object sender, RoutedEventArgs e)
@@ -151,9 +151,7 @@ namespace ObvoTra
                         newFontWidth.Width = 12;
                         newFontWidth2.Width = 12;
                     }
-                    // On each load the main window's timing mode goes back to 0, and this screen
-                    // starts idle.
-                    MainWindow._Window1.optionTimePeriod = 0;
+                    // On each load this screen starts idle.
                     optionStartStop = 1;
                     MainWindow._Window1.showToggleButton(false);
                     // isP64 switches to a compact 480-wide layout; the sizes and margins below are
@@ -217,11 +215,11 @@ namespace ObvoTra
                         no_1.Text = Native.KeyboardMouseXYStr[0];
                         no_2.Text = Native.KeyboardMouseXYStr[1];
 
-                        no_1a.Text = Native.TimeIntervalStr[1];
-                        no_2a.Text = Native.TimeIntervalStr[2];
+                        no_1a.Text = Native.TimeIntervalStr[(optionTimePeriod + 1) % 3];
+                        no_2a.Text = Native.TimeIntervalStr[(optionTimePeriod + 2) % 3];
 
-                        no_1b.Text = Native.RunModeStr[0];
-                        no_2b.Text = Native.RunModeStr[1];
+                        no_1b.Text = Native.RunModeStr[optionRun];
+                        no_2b.Text = Native.RunModeStr[(optionRun + 1) % 3];
                 }
 
                 /// <summary>

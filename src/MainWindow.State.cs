@@ -42,7 +42,11 @@ namespace ObvoTra
         long startTime;
         long endTime;
         long currentTime;
-        public string NewPeriodTime;
+        /// <summary>
+        /// The fixed delay of timing mode 1: "0", as Native.newTimeInterval starts, until one is
+        /// chosen, since an opened macro can start in that mode.
+        /// </summary>
+        public string NewPeriodTime = "0";
         int RecordItemsCount;
         bool isHitEnter;
         System.Windows.Point lastPoint;

@@ -33,9 +33,10 @@ namespace ObvoTra
 
 		private int optionKeyboardMouse;
 
-		private int optionTimePeriod;
+		// The opened macro's modes, which the loader left on the main window.
+		private int optionTimePeriod = MainWindow._Window1.optionTimePeriod;
 
-		private int optionRun;
+		private int optionRun = MainWindow._Window1.optionRun;
 
 		private int optionPause;
 
@@ -99,8 +100,7 @@ namespace ObvoTra
 			// Remembers the previous selection before marking this panel (8) as current.
 			Native.lastSelectedIndex = Native.nowSelectedIndex;
 			Native.nowSelectedIndex = 8;
-			MainWindow._Window1.optionTimePeriod = 0;
-			Native.isRecordPeriodTime = true;
+			Native.isRecordPeriodTime = this.optionTimePeriod != 2;
 			this.LoadMacroDataTimer.Enabled = true;
 		}
 
@@ -114,8 +114,8 @@ namespace ObvoTra
 			this.txtImport.Text = Native.ImportStr;
 			this.txtEditSave.Text = Native.SDStr[0];
 			this.txtNo_1.Text = Native.KeyboardMouseXYStr[0];
-			this.txtNo_1a.Text = Native.TimeIntervalStr[1];
-			this.txtNo_1b.Text = Native.RunModeStr[0];
+			this.txtNo_1a.Text = Native.TimeIntervalStr[(this.optionTimePeriod + 1) % 3];
+			this.txtNo_1b.Text = Native.RunModeStr[this.optionRun];
 		}
 
 		private void LoadMacroDataTimer_Tick(object sender, System.EventArgs e)

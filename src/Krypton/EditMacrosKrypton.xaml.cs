@@ -74,10 +74,11 @@ namespace ObvoTra.Krypton
         private ExportFile ExportFileForm;
 
         /// <summary>
-        /// optionTimePeriod and optionRun are 0 to 2 and go into byte 0 of an exported file.
+        /// optionTimePeriod and optionRun are 0 to 2 and go into byte 0 of an exported file. They
+        /// start as the opened macro's, which the loader left on the main window.
         /// </summary>
-        private int optionTimePeriod = 0;
-        private int optionRun = 0;
+        private int optionTimePeriod = MainWindow._Window1.optionTimePeriod;
+        private int optionRun = MainWindow._Window1.optionRun;
         private int optionPause = 0;
         private OpenFile OpenFileForm;
         /// <summary>
@@ -160,8 +161,8 @@ namespace ObvoTra.Krypton
 
             InitSelectOptions();
             InitStrings();
-            // Matches the starting time mode 0, for which the selector also sets it true.
-            Native.isRecordPeriodTime = true;   //默认为true
+            // As the time selector sets it: false only for optionTimePeriod 2.
+            Native.isRecordPeriodTime = optionTimePeriod != 2;
         }
 
         private void OnLoad(object sender, RoutedEventArgs e)
@@ -193,8 +194,6 @@ namespace ObvoTra.Krypton
             {
                 newFontWidth.Width = 10;
             }
-
-            MainWindow._Window1.optionTimePeriod = 0;
         }
         /// <summary>
         /// 界面语言资源加载设置
@@ -214,11 +213,11 @@ namespace ObvoTra.Krypton
             btnRecordSource.Text = Native.KeyboardMouseXYStr[0];
             no_1.Text = Native.kmString[0];
             no_2.Text = Native.kmString[1];
-            no_1a.Text = Native.TimeIntervalStr[1];
-            no_2a.Text = Native.TimeIntervalStr[2];
+            no_1a.Text = Native.TimeIntervalStr[(optionTimePeriod + 1) % 3];
+            no_2a.Text = Native.TimeIntervalStr[(optionTimePeriod + 2) % 3];
 
-            no_1b.Text = Native.RunModeStr[0];
-            no_2b.Text = Native.RunModeStr[1];
+            no_1b.Text = Native.RunModeStr[optionRun];
+            no_2b.Text = Native.RunModeStr[(optionRun + 1) % 3];
 
         }
         /// <summary>

@@ -47,8 +47,9 @@ namespace ObvoTra.Osmium
 
         int optionStartStop = 1;
         int optionKeyboardMouse = 0;
-        int optionTimePeriod = 0;
-        int optionRun = 0;
+        // The opened macro's modes, which the loader left on the main window.
+        int optionTimePeriod = MainWindow._Window1.optionTimePeriod;
+        int optionRun = MainWindow._Window1.optionRun;
         int optionPause = 1;
         
         OpenFile OpenFileForm = null;
@@ -122,7 +123,7 @@ namespace ObvoTra.Osmium
             this.imgTime = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"..\Pics\Hotkey\time.png", UriKind.Relative));
             InitSelectOptions();
             InitStrings();
-            Native.isRecordPeriodTime = true;
+            Native.isRecordPeriodTime = optionTimePeriod != 2;
         }
           
         private void OnLoad(object sender, RoutedEventArgs e)
@@ -155,8 +156,6 @@ namespace ObvoTra.Osmium
                 newFontWidth2.Width = 12;
             }
 
-            // The main window's period type starts at 0, as this control's optionTimePeriod does.
-            MainWindow._Window1.optionTimePeriod = 0;
             optionStartStop = 1; 
         }
 
@@ -179,11 +178,11 @@ namespace ObvoTra.Osmium
             no_1.Text = Native.KeyboardMouseXYStr[0];
             no_2.Text = Native.KeyboardMouseXYStr[1];
 
-            no_1a.Text = Native.TimeIntervalStr[1];
-            no_2a.Text = Native.TimeIntervalStr[2];
+            no_1a.Text = Native.TimeIntervalStr[(optionTimePeriod + 1) % 3];
+            no_2a.Text = Native.TimeIntervalStr[(optionTimePeriod + 2) % 3];
 
-            no_1b.Text = Native.RunModeStr[0];
-            no_2b.Text = Native.RunModeStr[1];
+            no_1b.Text = Native.RunModeStr[optionRun];
+            no_2b.Text = Native.RunModeStr[(optionRun + 1) % 3];
         }
 
         private void InitSelectOptions()
