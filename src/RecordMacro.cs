@@ -124,7 +124,7 @@ namespace ObvoTra
 			this.LoadMacroDataTimer.Enabled = false;
 			this.ImgMacroSelected.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("..\\Pics\\Macro\\macro-" + (Native.editMacroIndex + 1).ToString() + ".png", UriKind.Relative));
 			this.listViewMacros.ItemsSource = MainWindow._Window1._MacroDetails;
-			this.macroName.Text = Native.StructMacro[Native.editMacroIndex].MacroListString;
+			this.macroName.Text = MainWindow._Window1.parseMacroName(Native.StructMacro[Native.editMacroIndex].MacroListString);
 			if (macroName.Text.Length < 1)
 			{
 				// An empty stored name becomes MacroListStr[1] + "--" + slot number. Example:
