@@ -432,7 +432,7 @@ namespace ObvoTra
             Native.btnMacroIndex[Native.now25Index] = fileNo + 1;
         }
 
-        private void GetIconPath()
+        public static void GetIconPath()
         {
             XmlDocument xml = new XmlDocument();
             xml.XmlResolver = null;

@@ -39,6 +39,8 @@ namespace ObvoTra
             PopulateBasics();
             Reposition();
             GetVersionNumber();
+            // The macro icons chosen in earlier runs, kept in IconPicsData.xml.
+            HotkeyMacroX7.GetIconPath();
             // The main tabs' headers, the ones the returns from the assignment lists set again.
             changeTabTitle();
 
