@@ -90,7 +90,7 @@ namespace ObvoTra
 
             try
             {
-                string[] extensions = { ".jpg", ".jpeg", ".jpe", ".ifif", ".png", ".bmp" };
+                string[] extensions = { ".jpg", ".jpeg", ".jpe", ".jfif", ".png", ".bmp" };
                 var dirs = new List<string>(Directory.EnumerateDirectories(newPath));
                 var files = new List<string>(Directory.EnumerateFiles(newPath, "*.*").Where(s => extensions.Any(ext => ext == Path.GetExtension(s))));
 
@@ -163,7 +163,7 @@ namespace ObvoTra
 
             try
             {
-                string[] extensions = { ".jpg", ".jpeg", ".jpe", ".ifif", ".png", ".bmp" };
+                string[] extensions = { ".jpg", ".jpeg", ".jpe", ".jfif", ".png", ".bmp" };
                 var dirs = new List<string>(Directory.EnumerateDirectories(picPath));
                 var files = new List<string>(Directory.EnumerateFiles(picPath, "*.*").Where(s => extensions.Any(ext => ext == Path.GetExtension(s))));
                 BitmapImage bitmapImage = new BitmapImage(new Uri(@"..\\Pics\\folder.png", UriKind.Relative));
