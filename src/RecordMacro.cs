@@ -23,6 +23,8 @@ namespace ObvoTra
 
 		private System.Windows.Forms.Timer LoadMacroDataTimer;
 
+		private System.Windows.Forms.Timer XyTimer;
+
 		private bool hasChangeMacroDetails;
 
 		private bool bFlash;
@@ -31,9 +33,10 @@ namespace ObvoTra
 
 		private int optionKeyboardMouse;
 
-		private int optionTimePeriod;
+		// The opened macro's modes, which the loader left on the main window.
+		private int optionTimePeriod = MainWindow._Window1.optionTimePeriod;
 
-		private int optionRun;
+		private int optionRun = MainWindow._Window1.optionRun;
 
 		private int optionPause;
 
@@ -79,6 +82,9 @@ namespace ObvoTra
 			this.FlashRecordTimer = new System.Windows.Forms.Timer();
 			this.FlashRecordTimer.Interval = 600;
 			this.FlashRecordTimer.Tick += new System.EventHandler(this.FlashRecordTimer_Tick);
+			this.XyTimer = new System.Windows.Forms.Timer();
+			this.XyTimer.Interval = 300;
+			this.XyTimer.Tick += new System.EventHandler(this.XyTimer_Tick);
 			this.imgKeyDown = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("..\\Pics\\Hotkey\\key-press.png", System.UriKind.Relative));
 			this.imgKeyUp = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("..\\Pics\\Hotkey\\key-release.png", System.UriKind.Relative));
 			this.imgMouseUp = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("..\\Pics\\Hotkey\\release.png", System.UriKind.Relative));
@@ -94,14 +100,13 @@ namespace ObvoTra
 			// Remembers the previous selection before marking this panel (8) as current.
 			Native.lastSelectedIndex = Native.nowSelectedIndex;
 			Native.nowSelectedIndex = 8;
-			MainWindow._Window1.optionTimePeriod = 0;
-			Native.isRecordPeriodTime = true;
+			Native.isRecordPeriodTime = this.optionTimePeriod != 2;
 			this.LoadMacroDataTimer.Enabled = true;
 		}
 
 		private void InitStrings()
 		{
-			this.txtPause.Text = Native.UsePauseStr;
+			this.txtPause.Text = Native.Pause2Stop ? Native.UsePauseStr : Native.NotUsePauseStr;
 			this.txtRecord.Text = Native.StartStr;
 			this.txtDeleteAll.Text = Native.DeleteAllStr;
 			this.txtDeleteOne.Text = Native.DeleteStr;
@@ -109,8 +114,8 @@ namespace ObvoTra
 			this.txtImport.Text = Native.ImportStr;
 			this.txtEditSave.Text = Native.SDStr[0];
 			this.txtNo_1.Text = Native.KeyboardMouseXYStr[0];
-			this.txtNo_1a.Text = Native.TimeIntervalStr[1];
-			this.txtNo_1b.Text = Native.RunModeStr[0];
+			this.txtNo_1a.Text = Native.TimeIntervalStr[(this.optionTimePeriod + 1) % 3];
+			this.txtNo_1b.Text = Native.RunModeStr[this.optionRun];
 		}
 
 		private void LoadMacroDataTimer_Tick(object sender, System.EventArgs e)
@@ -119,7 +124,7 @@ namespace ObvoTra
 			this.LoadMacroDataTimer.Enabled = false;
 			this.ImgMacroSelected.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("..\\Pics\\Macro\\macro-" + (Native.editMacroIndex + 1).ToString() + ".png", UriKind.Relative));
 			this.listViewMacros.ItemsSource = MainWindow._Window1._MacroDetails;
-			this.macroName.Text = Native.StructMacro[Native.editMacroIndex].MacroListString;
+			this.macroName.Text = MainWindow._Window1.parseMacroName(Native.StructMacro[Native.editMacroIndex].MacroListString);
 			if (macroName.Text.Length < 1)
 			{
 				// An empty stored name becomes MacroListStr[1] + "--" + slot number. Example:
@@ -1281,15 +1286,32 @@ namespace ObvoTra
 			if (item.Title.IndexOf("X") > -1 && item.Title.IndexOf("Y") > -1)
 			{
 				Native.dropOption = 6;
-				this.XyDlgWpf = new XyFormWpf();
-				MainWindow._Window1.getMainXY();
-				this.XyDlgWpf.InitForm();
-				this.XyDlgWpf.ShowDialog();
-				Native.dropOption = -1;
-				MainWindow._Window1._MacroDetails.Remove(item);
-				MainWindow._Window1._MacroDetails.Insert(selectedIndex, new HotkeyMacro("", "X:" + Native.newXPos + ",Y:" + Native.newYPos, this.imgXYPoint, "", ""));
-				this.XyDlgWpf = null;
+				// The XY dialog opens from XyTimer_Tick 300 ms later, not from inside this
+				// mouse handler, so its hook does not take the release of this double-click.
+				this.XyTimer.Enabled = true;
 			}
+		}
+
+		/// <summary>
+		/// One-shot. Replaces whatever is selected when the tick fires, at its index, with the
+		/// position returned in Native.newXPos/newYPos.
+		/// </summary>
+		private void XyTimer_Tick(object sender, System.EventArgs e)
+		{
+			this.XyTimer.Enabled = false;
+			if (this.XyDlgWpf == null)
+			{
+				this.XyDlgWpf = new XyFormWpf();
+			}
+			MainWindow._Window1.getMainXY();
+			this.XyDlgWpf.InitForm();
+			this.XyDlgWpf.ShowDialog();
+			Native.dropOption = -1;
+			this.XyDlgWpf = null;
+			HotkeyMacro item = this.listViewMacros.SelectedItem as HotkeyMacro;
+			int selectedIndex = this.listViewMacros.SelectedIndex;
+			MainWindow._Window1._MacroDetails.Remove(item);
+			MainWindow._Window1._MacroDetails.Insert(selectedIndex, new HotkeyMacro("", "X:" + Native.newXPos + ",Y:" + Native.newYPos, this.imgXYPoint, "", ""));
 		}
 
 		private void optionRun_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
