@@ -31,6 +31,11 @@ namespace ObvoTra.Krypton
         public SettingsMode()
         {
             InitializeComponent();            
+            gridErase.Text = Native.edit;
+            gridColorP2.Text = Native.edit;
+            gridColorP3.Text = Native.edit;
+            gridColorP4.Text = Native.edit;
+            gridColorP5.Text = Native.edit;
         }
 
         private void OnLoad(object sender, RoutedEventArgs e)
