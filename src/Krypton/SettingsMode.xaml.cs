@@ -769,7 +769,7 @@ namespace ObvoTra.Krypton
         private void SetOrangeColor()
         {
             Native.StructProfile[ProfileNow].r = 2;
-            Native.StructProfile[ProfileNow].g = 2;
+            Native.StructProfile[ProfileNow].g = 1;
             Native.StructProfile[ProfileNow].b = 0;
 
             SetLedColor();
