@@ -867,8 +867,8 @@ namespace ObvoTra
                 WriteData[0] = WM_INPUT;
                 WriteData[1] = 0x4b;
                 WriteData[2] = 1;
-                // 522560 is 520192 + 37 * 64.
-                uint add = 522560;
+                // The last entry FormatFlashMemory writes.
+                uint add = (uint)(520192 + (Native.Totallist - 1) * 64);
 
                 WriteData[3] = (byte)(add >> 16);
                 WriteData[4] = (byte)(add >> 8);

@@ -122,10 +122,10 @@ namespace ObvoTra
         public static bool afterAssign;
         public static bool afterEraseMemory;
         /// <summary>
-        /// Entries in the Cypress basic-function table, ICON1028.ini [basic-0] to [basic-37];
-        /// CheckIsBasicMemFormated_Cypress probes entry 37 (522560) as the last one.
+        /// Entries in the Cypress basic-function table, ICON1028.ini [basic-0] to [basic-27], one
+        /// for each name in BasicStr; CheckIsBasicMemFormated_Cypress probes the last one.
         /// </summary>
-        public static int Totallist = 38;
+        public static int Totallist = 28;
         /// <summary>
         /// Names of the basic functions, entry i being Basicmem.ini [basic-(i+1)] and ICON1028.ini
         /// [basic-i]; each names what its record sends (MacroService.CheckBasicHotkeyInFlashrom_2).

@@ -25,6 +25,17 @@ namespace ObvoTra.Tests
             }
         }
 
+        // FormatFlashMemory writes Totallist sections of ICON1028.ini, [basic-0] on, to the 7A03, and
+        // CheckIsBasicMemFormated_Cypress rewrites the table whenever the last entry reads erased.
+        [Fact]
+        public void ShippedCypressTable_FillsEveryEntryTheOsmiumListNames()
+        {
+            IniParser parser = new IniParser(Path.Combine(AppContext.BaseDirectory, "ICON1028.ini"));
+            Assert.Equal(Native.BasicStr.Length, Native.Totallist);
+            for (int i = 0; i < Native.Totallist; i++)
+                Assert.InRange(Convert.ToInt32(parser.GetSetting("basic-" + i, "total")), 1, 57);
+        }
+
         [Fact]
         public void BasicCheck_RefusesAnotherFunctionsRecord()
         {
