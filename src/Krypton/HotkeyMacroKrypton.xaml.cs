@@ -37,10 +37,17 @@ namespace ObvoTra.Krypton
             if (e.ChangedButton != MouseButton.Left) return;
             if (e.ClickCount != 2) return;
 
-            assign(false, listBoxBasics.SelectedIndex);
-            MainWindow._Window1.showBack(false);
-            MainWindow._Window1.showTabs();
-            MainWindow._Window1.setView(16);
+            // With nothing selected the index is -1; the throw is caught and the page stays open.
+            try
+            {
+                assign(false, listBoxBasics.SelectedIndex);
+                MainWindow._Window1.showBack(false);
+                MainWindow._Window1.showTabs();
+                MainWindow._Window1.setView(16);
+            }
+            catch
+            {
+            }
         }
 
         private void listBoxMacros_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -48,13 +55,19 @@ namespace ObvoTra.Krypton
             if (e.ChangedButton != MouseButton.Left) return;
             if (e.ClickCount != 2) return;
 
-            // An empty macro slot is not assigned, but the view switches either way.
-            if (MainWindow._Window1.parseMacroName(Native.StructMacro[listBoxMacros.SelectedIndex].MacroListString) != "")
-                assign(true, listBoxMacros.SelectedIndex);
+            try
+            {
+                // An empty macro slot is not assigned, but the view switches either way.
+                if (MainWindow._Window1.parseMacroName(Native.StructMacro[listBoxMacros.SelectedIndex].MacroListString) != "")
+                    assign(true, listBoxMacros.SelectedIndex);
 
-            MainWindow._Window1.showBack(false);
-            MainWindow._Window1.showTabs();
-            MainWindow._Window1.setView(16);
+                MainWindow._Window1.showBack(false);
+                MainWindow._Window1.showTabs();
+                MainWindow._Window1.setView(16);
+            }
+            catch
+            {
+            }
         }
 
         /// <summary>
