@@ -9,6 +9,8 @@ namespace ObvoTra
         public Settings()
         {
             InitializeComponent();
+            this.txtUpdate.Text = Native.update;
+            this.txtClearMemory.Text = Native.CleanA;
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
