@@ -1035,7 +1035,7 @@ namespace ObvoTra
                 Width = 544;
                 y = -20;
                 isP64 = true;
-                this.viewer.Margin = new Thickness(-145, 0, 0, 0);
+                this.viewer.Width = 544;
                 this.btnShutdown.Margin = new Thickness(360, -55, 0, 0);
                 this.modelName.Margin = new Thickness(0, 33, 0, 0);
                 this.mainTab.Margin = new Thickness(-73, -5, 0, -2);

@@ -194,6 +194,9 @@ namespace ObvoTra.Krypton
             {
                 newFontWidth.Width = 10;
             }
+            // The compact window shows the page whole, at 0.65 of its size.
+            if (MainWindow._Window1.isP64)
+                this.LayoutTransform = new ScaleTransform(0.65, 0.65);
         }
         /// <summary>
         /// 界面语言资源加载设置
