@@ -78,6 +78,10 @@ namespace ObvoTra
             MainWindow._Window1.showButtons();
             MainWindow._Window1.showHome(true);
             MainWindow._Window1.showBack(true);
+            // The main tabs pick page 7's lists: basic functions, key mapping and macros.
+            MainWindow._Window1.tabPage1.Header = Native.ModeStr[0];
+            MainWindow._Window1.tabPage2.Header = Native.KeyboardString[0];
+            MainWindow._Window1.tabPage3.Header = Native.ModeStr[1];
             MainWindow._Window1.setView(7);
         }
     }

@@ -855,6 +855,10 @@ namespace ObvoTra
 				this.optionRun = 2;
 				this.optionTimePeriod = 2;
 			}
+			// The labels and the recorders take the header's options, as at the start.
+			this.txtNo_1a.Text = Native.TimeIntervalStr[(this.optionTimePeriod + 1) % 3];
+			this.txtNo_1b.Text = Native.RunModeStr[this.optionRun];
+			Native.isRecordPeriodTime = this.optionTimePeriod != 2;
 			StringBuilder stringBuilder = new StringBuilder(100);
 			System.Windows.Media.Imaging.BitmapImage image = null;
 			for (int i = 1; i < total; i++)

@@ -73,6 +73,10 @@ namespace ObvoTra
             MainWindow._Window1.showBack(false);
             MainWindow._Window1.showModelName(false);
             MainWindow._Window1.showToggleButton(false);
+            // The main tabs' titles again, should Home or an unplug have left page 7's.
+            MainWindow._Window1.tabPage1.Header = "      " + Native.TitleStr[1];
+            MainWindow._Window1.tabPage2.Header = Native.ModeStr[1];
+            MainWindow._Window1.tabPage3.Header = "         " + Native.TitleStr[2];
         }
         private void Timer2_Tick(object sender, EventArgs e)
         {

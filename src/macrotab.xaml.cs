@@ -39,6 +39,7 @@ namespace ObvoTra
                 Native.lastSelectedIndex = Native.nowSelectedIndex;
                 Native.nowSelectedIndex = 13;
                 listBoxMacros.ItemsSource = Native.deviceId[Native.currentId].Contains("7A04") ? MainWindow._Window1._Macros : MainWindow._Window1._MacrosK7;
+                MainWindow._Window1.showToggleButton(false);
 
             
 

@@ -28,6 +28,7 @@ namespace ObvoTra
             // AllModels selects to open it.
             Native.lastSelectedIndex = Native.nowSelectedIndex;
             Native.nowSelectedIndex = 4;
+            MainWindow._Window1.showToggleButton(false);
         }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)

@@ -1244,7 +1244,12 @@ namespace ObvoTra.Krypton
             {
                 optionRun = 2; optionTimePeriod = 2;
             }
-
+            // The labels and the recorders take the header's options, as at the start.
+            no_1a.Text = Native.TimeIntervalStr[(optionTimePeriod + 1) % 3];
+            no_2a.Text = Native.TimeIntervalStr[(optionTimePeriod + 2) % 3];
+            no_1b.Text = Native.RunModeStr[optionRun];
+            no_2b.Text = Native.RunModeStr[(optionRun + 1) % 3];
+            Native.isRecordPeriodTime = optionTimePeriod != 2;
 
             StringBuilder str = new StringBuilder(100);
             BitmapImage imgKeyDown = null;

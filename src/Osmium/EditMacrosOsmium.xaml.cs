@@ -1118,6 +1118,12 @@ namespace ObvoTra.Osmium
                 optionRun = 2;
                 optionTimePeriod = 2;
             }
+            // The labels and the recorders take the header's options, as at the start.
+            no_1a.Text = Native.TimeIntervalStr[(optionTimePeriod + 1) % 3];
+            no_2a.Text = Native.TimeIntervalStr[(optionTimePeriod + 2) % 3];
+            no_1b.Text = Native.RunModeStr[optionRun];
+            no_2b.Text = Native.RunModeStr[(optionRun + 1) % 3];
+            Native.isRecordPeriodTime = optionTimePeriod != 2;
 
             StringBuilder sb = new StringBuilder(100);
             BitmapImage IconImg = null;
