@@ -14,10 +14,14 @@ namespace ObvoTra.Krypton
 		{
 			Native.lastSelectedIndex = Native.nowSelectedIndex;
 			Native.nowSelectedIndex = 24;
-			// Shows the raw value read from the device, not a Hz label, and leaves the slider
-			// where it is.
+			// The device holds the value Rate_ValueChanged sends, 8 down to 1, so the slider goes
+			// to position 8 - value and the label to 1000 / the value of that position. The
+			// handler is off meanwhile, so opening the page writes nothing to the device.
 			int pollingTime = MainWindow._Window1.Get_Sensor_Polling_Time(0);
-			this.txtRate.Text = pollingTime.ToString();
+			this.sliderRate.ValueChanged -= this.Rate_ValueChanged;
+			this.sliderRate.Value = 8 - pollingTime;
+			this.sliderRate.ValueChanged += this.Rate_ValueChanged;
+			this.txtRate.Text = (1000 / (8 - (int)this.sliderRate.Value)).ToString() + "Hz";
 		}
 
 		private void Rate_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
