@@ -67,9 +67,11 @@ namespace ObvoTra.Krypton
             GetProfileState();
 
             // Set before choosing the tab so the tab_changed raised here writes the index back to
-            // the device and to Native.CurrentProfile.
+            // the device and to Native.CurrentProfile. A tab already selected raises no
+            // tab_changed, so Native.CurrentProfile is set from it here as well.
             doSwitchTab = true;
             tab_HksMas.SelectedIndex = (int)MainWindow._Window1.Get_Profile_Index(0);
+            Native.CurrentProfile = tab_HksMas.SelectedIndex;
             MainWindow._Window1.setBlock(false);
             // Enabled profiles dim to 0.3 and the selected one then goes to 1; disabled ones stay
             // at 0.
@@ -93,23 +95,39 @@ namespace ObvoTra.Krypton
             {
                 img5.Opacity = 0.3;
             }
-            // Index 5, the sixth tab, has no image, so nothing is highlighted for it.
+            // Index 5, the sixth tab, has no image, so nothing is highlighted for it. A disabled
+            // selected profile stays hidden.
             switch (tab_HksMas.SelectedIndex)
             {
                 case 0:
-                    img1.Opacity = 1;
+                    if (p1)
+                    {
+                        img1.Opacity = 1;
+                    }
                     break;
                 case 1:
-                    img2.Opacity = 1;
+                    if (p2)
+                    {
+                        img2.Opacity = 1;
+                    }
                     break;
                 case 2:
-                    img3.Opacity = 1;
+                    if (p3)
+                    {
+                        img3.Opacity = 1;
+                    }
                     break;
                 case 3:
-                    img4.Opacity = 1;
+                    if (p4)
+                    {
+                        img4.Opacity = 1;
+                    }
                     break;
                 case 4:
-                    img5.Opacity = 1;
+                    if (p5)
+                    {
+                        img5.Opacity = 1;
+                    }
                     break;
             }
         }
