@@ -1252,7 +1252,7 @@ namespace ObvoTra.Krypton
             Native.isRecordPeriodTime = optionTimePeriod != 2;
 
             StringBuilder str = new StringBuilder(100);
-            BitmapImage imgKeyDown = null;
+            BitmapImage imgKeyDown = this.imgKeyDown;
 
             // Each branch consumes its opcode and operand bytes by advancing i. Pad bytes written
             // by the export are not consumed: the 0xff after key and mouse steps and the 0x00
