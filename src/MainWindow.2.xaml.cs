@@ -188,7 +188,7 @@ namespace ObvoTra
                     Object obj = this.f.Content;
                     ((RecordMacro)obj).setMacros();
                     }
-                    if ((!this.bTimerStart && Native.isRecordPeriodTime) || (!this.bTimerStart && this.optionTimePeriod != 0))
+                    if ((!this.bTimerStart && Native.isRecordPeriodTime) || (!this.bTimerStart && this.optionTimePeriod != 2))
                     {
                         this.CreateTimer();
                         this.startTime = this.currentTime;
@@ -258,7 +258,7 @@ namespace ObvoTra
                     Object obj = this.f.Content;
                     ((RecordMacro)obj).setMacros();
                     }
-                    if ((!this.bTimerStart && Native.isRecordPeriodTime) || (!this.bTimerStart && this.optionTimePeriod != 0))
+                    if ((!this.bTimerStart && Native.isRecordPeriodTime) || (!this.bTimerStart && this.optionTimePeriod != 2))
                     {
                         this.CreateTimer();
                         this.startTime = this.currentTime;
@@ -385,7 +385,7 @@ namespace ObvoTra
                     Object obj = this.f.Content;
                     ((RecordMacro)obj).setMacros();
                     }
-                    if ((!this.bTimerStart && Native.isRecordPeriodTime) || (!this.bTimerStart && this.optionTimePeriod != 0))
+                    if ((!this.bTimerStart && Native.isRecordPeriodTime) || (!this.bTimerStart && this.optionTimePeriod != 2))
                     {
                         this.CreateTimer();
                         this.startTime = this.currentTime;
