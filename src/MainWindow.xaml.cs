@@ -100,6 +100,7 @@ namespace ObvoTra
                     IntPtr buffer = Marshal.AllocHGlobal((int)dataSize);
                     Win32.GetRawInputData(lParam, Constants.RID_INPUT, buffer, ref dataSize, size);
                     RAWINPUT rawInput = (RAWINPUT)Marshal.PtrToStructure(buffer, typeof(RAWINPUT));
+                    Marshal.FreeHGlobal(buffer);
 
                     // While a single key is being captured, only keyboard input is taken. After
                     // the first keyboard event, dropOption goes to -1, so exactly one key is
@@ -143,6 +144,7 @@ namespace ObvoTra
 
                 uint gg = Win32.GetRawInputData(lParam, Constants.RID_INPUT, buffer, ref dwSize, size);
                 RAWINPUT rawInput = (RAWINPUT)Marshal.PtrToStructure(buffer, typeof(RAWINPUT));
+                Marshal.FreeHGlobal(buffer);
 
                 if (rawInput.Header.dwType == Native.RIM_TYPEHID)
                 {
@@ -247,6 +249,7 @@ namespace ObvoTra
                     IntPtr buffer = Marshal.AllocHGlobal((int)dataSize);
                     Win32.GetRawInputData(lParam, Constants.RID_INPUT, buffer, ref dataSize, size);
                     RAWINPUT rawInput = (RAWINPUT)Marshal.PtrToStructure(buffer, typeof(RAWINPUT));
+                    Marshal.FreeHGlobal(buffer);
 
                     if (rawInput.Header.dwType == Native.RIM_TYPEKEYBOARD)
                     {
