@@ -95,6 +95,7 @@ namespace ObvoTra
             if (HoltekLoadingProcess != null)
             {
                 HoltekLoadingProcess.Kill();
+                HoltekLoadingProcess.Dispose();
                 HoltekLoadingProcess = null;
             }
             MainWindow._Window1.showTabs();
