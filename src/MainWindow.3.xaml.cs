@@ -236,6 +236,8 @@ namespace ObvoTra
             WriteData[0] = 0xFF;
             WriteData[1] = 0x4B;
             WriteData[2] = 0x00;
+            // A block without an end chunk is read whole, so all 64 chunks are written back.
+            temp = 63;
             for (int j = 0; j < 64; j++)
             {
                 // Reads the macro's 4 KB block as 64 chunks of 64 bytes; each read must follow a
@@ -257,12 +259,11 @@ namespace ObvoTra
                         process++;
                 }
                 // More than 3 of the first 6 bytes matching the request means the reply echoes the
-                // command rather than block data; from chunk 1 on, j is stepped back so the loop
-                // increment reads the same chunk again.
+                // command rather than block data; j is stepped back so the loop increment reads
+                // the same chunk again, chunk 0 included.
                 if (process > 3)
                 {
-                    if (j >= 1) j--;
-                    else j = 0;
+                    j--;
                     continue;
                 }
 
