@@ -39,71 +39,76 @@ namespace ObvoTra
             }
 
             Process savingDlg = null;
-            // saving.exe runs for the whole save and is killed at the end; an exception before
-            // that leaves it running.
+            // saving.exe runs for the whole save and is killed at the end, also when a step throws.
             savingDlg = Process.Start("saving.exe");
-
-            bool macroOK = true;
-
-            if (this.listViewMacrosItemsCount > 0)
+            try
             {
-                if (macroOK)
+                bool macroOK = true;
+
+                if (this.listViewMacrosItemsCount > 0)
                 {
-                    // An unnamed macro is called MacroListStr[1] + "--" + its 1-based number;
-                    // index 4 ends in "--5".
-                    if (this.macroNameText == "")
-                        this.macroNameText = Native.MacroListStr[1] + "--" + (Native.editMacroIndex + 1).ToString();
+                    if (macroOK)
+                    {
+                        // An unnamed macro is called MacroListStr[1] + "--" + its 1-based number;
+                        // index 4 ends in "--5".
+                        if (this.macroNameText == "")
+                            this.macroNameText = Native.MacroListStr[1] + "--" + (Native.editMacroIndex + 1).ToString();
 
-                    Native.StructMacro[Native.editMacroIndex].MacroListString = macroNameText;
+                        Native.StructMacro[Native.editMacroIndex].MacroListString = macroNameText;
 
-                    Native.ChangeButtonTitle = macroNameText;
-                    this.WriteMacroInfo(Native.editMacroIndex, macroNameText);
-                    MacroService.DatatoTempbuffer_Cypress(Native.editMacroIndex, macroNameText);
-                    this.WriteIconIndex(Native.editMacroIndex, Native.editMacroIndex + 1, 1);
+                        Native.ChangeButtonTitle = macroNameText;
+                        this.WriteMacroInfo(Native.editMacroIndex, macroNameText);
+                        MacroService.DatatoTempbuffer_Cypress(Native.editMacroIndex, macroNameText);
+                        this.WriteIconIndex(Native.editMacroIndex, Native.editMacroIndex + 1, 1);
+                        macroOK = false;
+                    }
+                }
+                if (this.listViewMacrosItemsCount <= 0)
+                {
+                    if (Native.StructMacro[Native.editMacroIndex].HaveMacro == 1)
+                    {
+                        this.CleanMacro(Native.editMacroIndex);
+                        this.WriteIconIndex(Native.editMacroIndex, WM_INPUT, WM_INPUT);
+                        Native.StructMacro[Native.editMacroIndex].HaveMacro = WM_INPUT;
+                        Native.StructMacro[Native.editMacroIndex].MacroListString = "";
+                        for (int ii = 0; ii < 25; ii++)
+                        {
+                            // btnMacroIndex holds 1-based macro numbers, so a button bound to this
+                            // macro holds editMacroIndex + 1.
+                            if (Native.btnMacroIndex[ii] == (Native.editMacroIndex + 1))
+                                CleanButtonMacro(ii);
+                        }
+                        if (Native.editMacroIndex > 91)
+                            clearAppMacro(Native.editMacroIndex);
+                    }
                     macroOK = false;
                 }
-            }
-            if (this.listViewMacrosItemsCount <= 0)
-            {
-                if (Native.StructMacro[Native.editMacroIndex].HaveMacro == 1)
-                {
-                    this.CleanMacro(Native.editMacroIndex);
-                    this.WriteIconIndex(Native.editMacroIndex, WM_INPUT, WM_INPUT);
-                    Native.StructMacro[Native.editMacroIndex].HaveMacro = WM_INPUT;
-                    Native.StructMacro[Native.editMacroIndex].MacroListString = "";
-                    for (int ii = 0; ii < 25; ii++)
-                    {
-                        // btnMacroIndex holds 1-based macro numbers, so a button bound to this
-                        // macro holds editMacroIndex + 1.
-                        if (Native.btnMacroIndex[ii] == (Native.editMacroIndex + 1))
-                            CleanButtonMacro(ii);
-                    }
-                    if (Native.editMacroIndex > 91)
-                        clearAppMacro(Native.editMacroIndex);
-                }
-                macroOK = false;
-            }
 
-            int count = 0;
-            foreach (HotkeyMacro hmacro in _MacrosOsmium)
-            {
-                // The Osmium list item at the same position as the edited macro gets the new
-                // title; an emptied macro gets the default MacroListStr[0].
-                if (count == Native.editMacroIndex)
+                int count = 0;
+                foreach (HotkeyMacro hmacro in _MacrosOsmium)
                 {
-                    if (this.listViewMacrosItemsCount <= 0)
+                    // The Osmium list item at the same position as the edited macro gets the new
+                    // title; an emptied macro gets the default MacroListStr[0].
+                    if (count == Native.editMacroIndex)
                     {
-                        hmacro.Title = Native.MacroListStr[0];
-                        macroNameText = Native.MacroListStr[0];
+                        if (this.listViewMacrosItemsCount <= 0)
+                        {
+                            hmacro.Title = Native.MacroListStr[0];
+                            macroNameText = Native.MacroListStr[0];
+                        }
+                        else
+                            hmacro.Title = _Window1.macroNameText;
+                        hmacro.Id = "1";
+                        break;
                     }
-                    else
-                        hmacro.Title = _Window1.macroNameText;
-                    hmacro.Id = "1";
-                    break;
+                    count++;
                 }
-                count++;
             }
-            savingDlg.Kill();
+            finally
+            {
+                savingDlg.Kill();
+                savingDlg.Dispose();
+            }
             _Window1.setBlock(false);
             if (bLeaveEditMacro)
                 leaveEditMacro_Cypress();
