@@ -131,7 +131,7 @@ namespace ObvoTra
             try
             {
                 ListBox lb = sender as ListBox;
-                if (previousIndexMacro >= 0)
+                if (previousIndexMacro >= 0 && listBoxMacros.ItemContainerGenerator.ContainerFromIndex(previousIndexMacro) != null)
                 {
                     // ContainerFromIndex returns null for items whose container has not been
                     // generated.
@@ -170,6 +170,11 @@ namespace ObvoTra
             }
             previousIndexKeyMapping = listBoxKeyMapping.SelectedIndex;
             ListBoxItem itCurrent = (ListBoxItem)listBoxKeyMapping.ItemContainerGenerator.ContainerFromIndex(previousIndexKeyMapping);
+            // A cleared selection (-1) or an item out of view has no container to highlight.
+            if (itCurrent == null)
+            {
+                return;
+            }
             ContentPresenter cpCurrentKeyMapping = FindVisualChild<ContentPresenter>(itCurrent);
             DataTemplate dtCurrentKeyMapping = cpCurrentKeyMapping.ContentTemplate;
             Border bdCurrentKeyMapping = (Border)dtCurrentKeyMapping.FindName("itemBdMacro", cpCurrentKeyMapping);
@@ -190,6 +195,11 @@ namespace ObvoTra
             }
             previousIndex = listBoxBasic.SelectedIndex;
             ListBoxItem itCurrent = (ListBoxItem)listBoxBasic.ItemContainerGenerator.ContainerFromIndex(previousIndex);
+            // A cleared selection (-1) or an item out of view has no container to highlight.
+            if (itCurrent == null)
+            {
+                return;
+            }
             ContentPresenter cpCurrent = FindVisualChild<ContentPresenter>(itCurrent);
             DataTemplate dtCurrent = cpCurrent.ContentTemplate;
             Border bdCurrent = (Border)dtCurrent.FindName("itemBd", cpCurrent);
