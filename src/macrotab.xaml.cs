@@ -69,6 +69,11 @@ namespace ObvoTra
 
             // Apply background to the currently selected item
             var selectedContainer = listBoxMacros.ItemContainerGenerator.ContainerFromIndex(previousIndexMacro) as ListBoxItem;
+            // A cleared selection (-1) or an item out of view has no container to highlight.
+            if (selectedContainer == null)
+            {
+                return;
+            }
             var bgBrush = new ImageBrush();
             bgBrush.ImageSource = ImgBackground;
             var SelectContentPresenter = FindVisualChild<ContentPresenter>(selectedContainer);
