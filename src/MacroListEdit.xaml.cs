@@ -92,8 +92,13 @@ namespace ObvoTra
             listBoxMacros.SelectedIndex = Native.editMacroIndex;
             var item = listBoxMacros.SelectedItem;
             // ContainerFromItem returns null until the item's container exists, which is why this
-            // runs behind the timer delay.
+            // runs behind the timer delay. An item out of view or an index past the end has none,
+            // and then nothing is highlighted.
             var ListBoxItem = listBoxMacros.ItemContainerGenerator.ContainerFromItem(item) as System.Windows.Controls.ListBoxItem;
+            if (ListBoxItem == null)
+            {
+                return;
+            }
             var ContentPresenter = FindVisualChild<ContentPresenter>(ListBoxItem);
             var DataTemplate = ContentPresenter.ContentTemplate;
             var MacroPhoto = (Image)DataTemplate.FindName("MacroPhoto", ContentPresenter);
