@@ -68,7 +68,7 @@ namespace ObvoTra
                 return;
             }
             this.isUpdating = true;
-            string text = "http://driverupdate.example/key/";
+            string text = "https://driverupdate.example/key/";
             string text2 = "newversion_P.txt";
             string address = null;
             this.myWebClient = new WebClient();
@@ -108,7 +108,7 @@ namespace ObvoTra
                     address = text + text2;
                     this.myWebClient.DownloadFileCompleted += this.Completed;
                     this.myWebClient.DownloadProgressChanged += this.ProgressChanged;
-                    this.myWebClient.DownloadFileAsync(new Uri("http://driverupdate.example/key/" + "MacroHubSetup_P.exe"), "C:\\Users\\Public\\Documents\\MacroHubSetup_P.exe");
+                    this.myWebClient.DownloadFileAsync(new Uri("https://driverupdate.example/key/" + "MacroHubSetup_P.exe"), Path.Combine(Path.GetTempPath(), "MacroHubSetup_P.exe"));
                     MainWindow._Window1.setBlock(true);
                     MainWindow._Window1.setProgressBarVisible(true);
                     System.Windows.Input.Keyboard.Focus(this.btnNull);
@@ -134,7 +134,13 @@ namespace ObvoTra
         {
             MainWindow._Window1.setProgressBarVisible(false);
             MainWindow._Window1.setBlock(false);
-            System.Diagnostics.Process.Start("C:\\Users\\Public\\Documents\\MacroHubSetup_P.exe");
+            if (e.Error != null || e.Cancelled)
+            {
+                MessageBox.Show(Native.Error);
+                this.isUpdating = false;
+                return;
+            }
+            System.Diagnostics.Process.Start(Path.Combine(Path.GetTempPath(), "MacroHubSetup_P.exe"));
             this.isUpdating = false;
         }
 
@@ -142,7 +148,13 @@ namespace ObvoTra
         {
             MainWindow._Window1.setProgressBarVisible(false);
             MainWindow._Window1.setBlock(false);
-            System.Diagnostics.Process.Start("C:\\Users\\Public\\Documents\\MacrokeyFW.exe");
+            if (e.Error != null || e.Cancelled)
+            {
+                MessageBox.Show(Native.Error);
+                this.isUpdating = false;
+                return;
+            }
+            System.Diagnostics.Process.Start(Path.Combine(Path.GetTempPath(), "MacrokeyFW.exe"));
             this.isUpdating = false;
             MainWindow._Window1.autoShutDown();
         }
@@ -158,7 +170,7 @@ namespace ObvoTra
             {
                 File.Delete("newFWversion.txt");
             }
-            string text = "http://driverupdate.example/key/";
+            string text = "https://driverupdate.example/key/";
             string text2 = "newFWversion.txt";
             string address = null;
             this.myWebClient = new WebClient();
@@ -198,7 +210,7 @@ namespace ObvoTra
                         address = text + text2;
                         this.myWebClient.DownloadFileCompleted += this.CompletedFW;
                         this.myWebClient.DownloadProgressChanged += this.ProgressChanged;
-                        this.myWebClient.DownloadFileAsync(new Uri("http://driverupdate.example/key/" + "MacrokeyFW.exe"), "C:\\Users\\Public\\Documents\\MacrokeyFW.exe");
+                        this.myWebClient.DownloadFileAsync(new Uri("https://driverupdate.example/key/" + "MacrokeyFW.exe"), Path.Combine(Path.GetTempPath(), "MacrokeyFW.exe"));
                         MainWindow._Window1.setBlock(true);
                         MainWindow._Window1.setProgressBarVisible(true);
                         System.Windows.Input.Keyboard.Focus(this.btnNull);
