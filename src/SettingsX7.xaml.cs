@@ -71,6 +71,7 @@ namespace ObvoTra
             string text = "https://driverupdate.example/key/";
             string text2 = "newversion_P.txt";
             string address = null;
+            this.myWebClient?.Dispose();
             this.myWebClient = new WebClient();
             address = text + text2;
             try
@@ -173,6 +174,7 @@ namespace ObvoTra
             string text = "https://driverupdate.example/key/";
             string text2 = "newFWversion.txt";
             string address = null;
+            this.myWebClient?.Dispose();
             this.myWebClient = new WebClient();
             address = text + text2;
             try
