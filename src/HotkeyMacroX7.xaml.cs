@@ -918,6 +918,9 @@ namespace ObvoTra
                 }
             }
             img.Save(filname, System.Drawing.Imaging.ImageFormat.Png);
+            img.Dispose();
+            imgs.Dispose();
+            ico.Dispose();
 
             WriteHotkeyXml(filename, appNo);
 
