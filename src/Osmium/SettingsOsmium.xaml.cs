@@ -50,7 +50,7 @@ namespace ObvoTra.Osmium
             if (isUpdating)
                 return;
             isUpdating = true;
-            string host = "http://updates.example/key/";
+            string host = "https://updates.example/key/";
             string destination = "newversion.txt";
             string url = null;
             myWebClient = new WebClient();
@@ -96,7 +96,7 @@ namespace ObvoTra.Osmium
 
                     myWebClient.DownloadFileCompleted += new AsyncCompletedEventHandler(Completed);
                     myWebClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(ProgressChanged);
-                    myWebClient.DownloadFileAsync(new Uri("http://updates.example/key/MacroHubSetup.exe"), @"C:\Users\Public\Documents\MacroHubSetup.exe");
+                    myWebClient.DownloadFileAsync(new Uri("https://updates.example/key/MacroHubSetup.exe"), Path.Combine(Path.GetTempPath(), "MacroHubSetup.exe"));
                     MainWindow._Window1.setBlock(true);
                     MainWindow._Window1.setProgressBarVisible(true);
                     Keyboard.Focus(btnNull);
@@ -126,14 +126,26 @@ namespace ObvoTra.Osmium
         {
             MainWindow._Window1.setProgressBarVisible(false);
             MainWindow._Window1.setBlock(false);
-            System.Diagnostics.Process.Start(@"C:\Users\Public\Documents\MacroHubSetup.exe");
+            if (e.Error != null || e.Cancelled)
+            {
+                System.Windows.MessageBox.Show(Native.Error);
+                isUpdating = false;
+                return;
+            }
+            System.Diagnostics.Process.Start(Path.Combine(Path.GetTempPath(), "MacroHubSetup.exe"));
             isUpdating = false;
         }
         void CompletedFW(object sender, AsyncCompletedEventArgs e)
         {
             MainWindow._Window1.setProgressBarVisible(false);
             MainWindow._Window1.setBlock(false);
-            System.Diagnostics.Process.Start(@"C:\Users\Public\Documents\MacrokeyFW.exe");
+            if (e.Error != null || e.Cancelled)
+            {
+                System.Windows.MessageBox.Show(Native.Error);
+                isUpdating = false;
+                return;
+            }
+            System.Diagnostics.Process.Start(Path.Combine(Path.GetTempPath(), "MacrokeyFW.exe"));
             isUpdating = false;
             MainWindow._Window1.autoShutDown();
         }
@@ -146,7 +158,7 @@ namespace ObvoTra.Osmium
             {
                 File.Delete("newFWversion.txt");
             }
-            string host = "http://updates.example/key/";
+            string host = "https://updates.example/key/";
             string destination = "newFWversion.txt";
             string url = null;
             myWebClient = new WebClient();
@@ -193,7 +205,7 @@ namespace ObvoTra.Osmium
 
                         myWebClient.DownloadFileCompleted += new AsyncCompletedEventHandler(CompletedFW);
                         myWebClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(ProgressChanged);
-                        myWebClient.DownloadFileAsync(new Uri("http://updates.example/key/MacrokeyFW.exe"), @"C:\Users\Public\Documents\MacrokeyFW.exe");
+                        myWebClient.DownloadFileAsync(new Uri("https://updates.example/key/MacrokeyFW.exe"), Path.Combine(Path.GetTempPath(), "MacrokeyFW.exe"));
                         MainWindow._Window1.setBlock(true);
                         MainWindow._Window1.setProgressBarVisible(true);
                         Keyboard.Focus(btnNull);
