@@ -54,6 +54,8 @@ namespace ObvoTra.Osmium
             // the item, so SelectedIndex points at it.
             if (e.ChangedButton != MouseButton.Left) return;
             if (e.ClickCount != 2) return;
+            // A double-click on empty space with nothing selected leaves SelectedIndex at -1.
+            if (listBoxBasics.SelectedIndex < 0) return;
 
             int keyIndex = Native.selectby;
             // true marks a basic function, while the macro list passes false.
@@ -67,6 +69,7 @@ namespace ObvoTra.Osmium
         {
             if (e.ChangedButton != MouseButton.Left) return;
             if (e.ClickCount != 2) return;
+            if (listBoxMacros.SelectedIndex < 0) return;
 
             // Relies on listBoxMacros items matching Native.StructMacro index for index. A macro
             // is only assigned when its parsed name is non-empty, but the view switches either
