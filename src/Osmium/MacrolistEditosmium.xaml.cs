@@ -72,6 +72,9 @@ namespace ObvoTra.Osmium
 
             // 透過ItemContainerGenerator取得 ListBoxItem
             ListBoxItem lbi = this.listBoxMacros.ItemContainerGenerator.ContainerFromItem(selectedItem) as ListBoxItem;
+            // An item scrolled out of view has no container, and then nothing is highlighted.
+            if (lbi == null)
+                return;
 
             // 由ListBoxItem中找ContentPresenter
             ContentPresenter presenter = this.FindVisualChild<ContentPresenter>(lbi);
