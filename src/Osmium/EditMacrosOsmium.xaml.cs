@@ -354,8 +354,9 @@ namespace ObvoTra.Osmium
         }
 
         /// <summary>
-        /// Ends recording from outside this control. It shows the inner delete buttons, while
-        /// Record_click hides the outer grids, which must also be visible for the buttons to show.
+        /// Ends recording from outside this control (the Pause key). It hides the red dot and shows
+        /// the delete grids that Record_click hid; the caller turns the main window's switch and
+        /// back button on again.
         /// </summary>
         public void setStopRecord()
         {
