@@ -78,7 +78,7 @@ namespace ObvoTra
             {
                 string[] extensions = { ".jpg", ".jpeg", ".jpe", ".jfif", ".png", ".bmp" };
                 var dirs = new List<string>(Directory.EnumerateDirectories(newPath));
-                var files = new List<string>(Directory.EnumerateFiles(newPath, "*.*").Where(s => extensions.Any(ext => ext == Path.GetExtension(s))));
+                var files = new List<string>(Directory.EnumerateFiles(newPath, "*.*").Where(s => extensions.Any(ext => ext == Path.GetExtension(s).ToLowerInvariant())));
 
                 BitmapImage bitmapImage = new BitmapImage(new Uri(@"..\\Pics\\folder.png", UriKind.Relative));
                 var bitmap = BitmapImage2Bitmap(bitmapImage);
@@ -151,7 +151,7 @@ namespace ObvoTra
             {
                 string[] extensions = { ".jpg", ".jpeg", ".jpe", ".jfif", ".png", ".bmp" };
                 var dirs = new List<string>(Directory.EnumerateDirectories(picPath));
-                var files = new List<string>(Directory.EnumerateFiles(picPath, "*.*").Where(s => extensions.Any(ext => ext == Path.GetExtension(s))));
+                var files = new List<string>(Directory.EnumerateFiles(picPath, "*.*").Where(s => extensions.Any(ext => ext == Path.GetExtension(s).ToLowerInvariant())));
                 BitmapImage bitmapImage = new BitmapImage(new Uri(@"..\\Pics\\folder.png", UriKind.Relative));
                 var bitmap = BitmapImage2Bitmap(bitmapImage);
                 var Icon = BitmapToIcon(bitmap);
