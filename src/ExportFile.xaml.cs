@@ -169,7 +169,8 @@ namespace ObvoTra
         /// <summary>
         /// The chosen path is returned through Native.exportFileName, and an empty string means no
         /// name was entered. For backups, ".meb" is added unless the name already contains it, in
-        /// any case, so "save" becomes "save.meb" and "Save.MEB" is kept as is.
+        /// any case, so "save" becomes "save.meb" and "Save.MEB" is kept as is. Otherwise ".ini" is
+        /// added unless the name already ends with it, in any case.
         /// </summary>
         private void ok_Click(object sender, RoutedEventArgs e)
         {
@@ -182,6 +183,8 @@ namespace ObvoTra
                     else
                         Native.exportFileName = txtDir.Text + @"\" + txtFileName.Text + ".meb";
                 }
+                else if (txtFileName.Text.EndsWith(".ini", StringComparison.OrdinalIgnoreCase))
+                    Native.exportFileName = txtDir.Text + @"\" + txtFileName.Text;
                 else
                     Native.exportFileName = txtDir.Text + @"\" + txtFileName.Text + ".ini";
             }
