@@ -16,13 +16,15 @@ namespace ObvoTra
     public partial class ExportFile : Window
     {
         /// <summary>
-        /// These user32 imports are used only to read and rewrite the window style once the window
-        /// has a handle.
+        /// These user32 imports read and rewrite the window style once the window has a handle, and
+        /// free the icon handle that BitmapToIcon makes.
         /// </summary>
         [DllImport("user32.dll", SetLastError = true)]
         private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
         [DllImport("user32.dll")]
         private static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
         private const int GWL_STYLE = -16;
         private const int WS_SYSMENU = 0x80000;
         private String OutputPath;
@@ -69,6 +71,7 @@ namespace ObvoTra
                 BitmapImage bm = new BitmapImage(new Uri(@"..\Pics\folder.png", UriKind.Relative));
                 System.Drawing.Bitmap bitmap = BitmapImage2Bitmap(bm);
                 System.Drawing.Icon ic = BitmapToIcon(bitmap);
+                bitmap.Dispose();
                 bool bFirst = false;
                 bool bFirst1 = false;
 
@@ -222,6 +225,7 @@ namespace ObvoTra
                 BitmapImage bm = new BitmapImage(new Uri(@"..\Pics\diskdrive.png", UriKind.Relative));
                 System.Drawing.Bitmap bitmap = BitmapImage2Bitmap1(bm);
                 System.Drawing.Icon ic = BitmapToIcon(bitmap);
+                bitmap.Dispose();
                 bool bFirst = false;
 
                 if (!bFirst)
@@ -299,9 +303,10 @@ namespace ObvoTra
                 BitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bm));
                 enc.Save(outStream);
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream);
-
-                return new System.Drawing.Bitmap(bitmap);
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream))
+                {
+                    return new System.Drawing.Bitmap(bitmap);
+                }
             }
         }
         private System.Drawing.Bitmap BitmapImage2Bitmap1(BitmapImage bitmapImage)
@@ -313,16 +318,20 @@ namespace ObvoTra
                 BitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bm));
                 enc.Save(outStream);
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream);
-
-                return new System.Drawing.Bitmap(bitmap);
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream))
+                {
+                    return new System.Drawing.Bitmap(bitmap);
+                }
             }
         }
         public System.Drawing.Icon BitmapToIcon(System.Drawing.Bitmap zz)
         {
             System.Drawing.Bitmap bmp = zz;
             IntPtr hicon = bmp.GetHicon();
-            return System.Drawing.Icon.FromHandle(hicon);
+            // FromHandle does not own the handle: the copy owns its own, so this one is freed here.
+            System.Drawing.Icon icon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(hicon).Clone();
+            DestroyIcon(hicon);
+            return icon;
         }
 
         /// <summary>

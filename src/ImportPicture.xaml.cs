@@ -25,6 +25,9 @@ namespace ObvoTra
         [DllImport("user32.dll")]
         static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
 
+        [DllImport("user32.dll")]
+        static extern bool DestroyIcon(IntPtr hIcon);
+
 
         const int GWL_STYLE = -16;
         const int WS_SYSMENU = 0x80000;
@@ -83,6 +86,7 @@ namespace ObvoTra
                 BitmapImage bitmapImage = new BitmapImage(new Uri(@"..\\Pics\\folder.png", UriKind.Relative));
                 var bitmap = BitmapImage2Bitmap(bitmapImage);
                 var Icon = BitmapToIcon(bitmap);
+                bitmap.Dispose();
                 bool ff = false;
                 foreach (var dir in dirs)
                 {
@@ -155,6 +159,7 @@ namespace ObvoTra
                 BitmapImage bitmapImage = new BitmapImage(new Uri(@"..\\Pics\\folder.png", UriKind.Relative));
                 var bitmap = BitmapImage2Bitmap(bitmapImage);
                 var Icon = BitmapToIcon(bitmap);
+                bitmap.Dispose();
                 bool ff = false;
                 foreach (var dir in dirs)
                 {
@@ -246,6 +251,7 @@ namespace ObvoTra
                 BitmapImage bitmapImage = new BitmapImage(new Uri(@"..\\Pics\\diskdrive.png", UriKind.Relative));
                 var bitmap = BitmapImage2Bitmap1(bitmapImage);
                 var Icon = BitmapToIcon(bitmap);
+                bitmap.Dispose();
                 bool ff = false;
 
                 if (ff == false)
@@ -361,9 +367,10 @@ namespace ObvoTra
                 BitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bitmap1));
                 enc.Save(outStream);
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream);
-
-                return new System.Drawing.Bitmap(bitmap);
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream))
+                {
+                    return new System.Drawing.Bitmap(bitmap);
+                }
             }
         }
 
@@ -375,9 +382,10 @@ namespace ObvoTra
                 BitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bitmap1));
                 enc.Save(outStream);
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream);
-
-                return new System.Drawing.Bitmap(bitmap);
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream))
+                {
+                    return new System.Drawing.Bitmap(bitmap);
+                }
             }
         }
         
@@ -386,7 +394,8 @@ namespace ObvoTra
             System.Drawing.Bitmap colorchange;
             colorchange = zz;
             IntPtr iconResult = colorchange.GetHicon();
-            System.Drawing.Icon myIcon = System.Drawing.Icon.FromHandle(iconResult);
+            System.Drawing.Icon myIcon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(iconResult).Clone();
+            DestroyIcon(iconResult);
 
             return myIcon;
         }
