@@ -28,14 +28,20 @@ namespace ObvoTra
         private const int GWL_STYLE = -16;
         private const int WS_SYSMENU = 0x80000;
         private String OutputPath;
+        private string username = "";
 
         protected ObservableCollection<myFile> _myFilesEx = new ObservableCollection<myFile>();
 
 
+        /// <summary>
+        /// The owner name is read once, here.
+        /// </summary>
         public ExportFile()
         {
             InitializeComponent();
             this.Loaded += this_Loaded;
+
+            GetUserName();
         }
 
         /// <summary>
@@ -46,6 +52,24 @@ namespace ObvoTra
         {
             IntPtr hwnd = new System.Windows.Interop.WindowInteropHelper(this).Handle;
             SetWindowLong(hwnd, GWL_STYLE, GetWindowLong(hwnd, GWL_STYLE) & ~WS_SYSMENU);
+        }
+
+        /// <summary>
+        /// If WMI returns several Win32_ComputerSystem instances, the last one wins. If it returns
+        /// none, username stays "".
+        /// </summary>
+        private void GetUserName()
+        {
+            System.Management.ManagementScope MyScope = new System.Management.ManagementScope("\\\\.\\Root\\cimv2");
+            System.Management.ObjectQuery query = new System.Management.ObjectQuery("SELECT * FROM Win32_ComputerSystem");
+            System.Management.ManagementObjectSearcher query1 = new System.Management.ManagementObjectSearcher(MyScope, query);
+            System.Management.ManagementObjectCollection queryCollection1 = query1.Get();
+            foreach (System.Management.ManagementObject mo in queryCollection1)
+            {
+                username = (string)mo["PrimaryOwnerName"];
+            }
+            queryCollection1.Dispose();
+            query1.Dispose();
         }
 
         /// <summary>

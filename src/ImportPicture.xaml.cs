@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using System.IO;
 using System.Windows.Forms;
 using System.Collections.ObjectModel;
+using System.Management;
 
 
 using System.Windows.Interop;
@@ -74,6 +75,21 @@ namespace ObvoTra
             ImageSource resource = null;
             string newPath = "";
 
+            ManagementScope oMs = new ManagementScope("\\\\.\\Root\\cimv2");   //指定搜尋哪一個窗體
+            ObjectQuery oQuery = new ObjectQuery("SELECT * FROM Win32_ComputerSystem");  //設定查詢語法
+
+            //執行Query
+            ManagementObjectSearcher oSearcher = new ManagementObjectSearcher(oMs, oQuery);   //使用System.Management.ManagementObjectSearcher 物件執行ManagementScope的查詢.
+
+            //搜尋結果會存到ManagementObjectCollection中,列舉結果
+            ManagementObjectCollection oReturnCollection = oSearcher.Get();    //取得ManagementObjectCollection,而搜尋到的每一項都是ManagementObject型態.
+            string userName = "";
+            foreach (ManagementObject oReturn in oReturnCollection)
+            {
+                userName = (string)oReturn["PrimaryOwnerName"];
+            }
+            oReturnCollection.Dispose();
+            oSearcher.Dispose();
             newPath = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
             txtDir.Text = newPath;
 
