@@ -16,13 +16,15 @@ namespace ObvoTra
     public partial class ExportFile : Window
     {
         /// <summary>
-        /// These user32 imports are used only to read and rewrite the window style once the window
-        /// has a handle.
+        /// These user32 imports read and rewrite the window style once the window has a handle, and
+        /// free the icon handle that BitmapToIcon makes.
         /// </summary>
         [DllImport("user32.dll", SetLastError = true)]
         private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
         [DllImport("user32.dll")]
         private static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
         private const int GWL_STYLE = -16;
         private const int WS_SYSMENU = 0x80000;
         private String OutputPath;
@@ -32,8 +34,7 @@ namespace ObvoTra
 
 
         /// <summary>
-        /// The owner name is read once, here; each call to changePos builds the starting folder
-        /// from it.
+        /// The owner name is read once, here.
         /// </summary>
         public ExportFile()
         {
@@ -67,6 +68,8 @@ namespace ObvoTra
             {
                 username = (string)mo["PrimaryOwnerName"];
             }
+            queryCollection1.Dispose();
+            query1.Dispose();
         }
 
         /// <summary>
@@ -92,6 +95,7 @@ namespace ObvoTra
                 BitmapImage bm = new BitmapImage(new Uri(@"..\Pics\folder.png", UriKind.Relative));
                 System.Drawing.Bitmap bitmap = BitmapImage2Bitmap(bm);
                 System.Drawing.Icon ic = BitmapToIcon(bitmap);
+                bitmap.Dispose();
                 bool bFirst = false;
                 bool bFirst1 = false;
 
@@ -165,7 +169,7 @@ namespace ObvoTra
 
         /// <summary>
         /// Places the dialog at an offset from the main window that depends on isP64. It then
-        /// resets the listing to the Documents folder under the WMI owner name.
+        /// resets the listing to the user's Documents folder.
         /// </summary>
         public void changePos()
         {
@@ -182,7 +186,7 @@ namespace ObvoTra
                 Left = Native.XPos + 90;
             }
 
-            OutputPath = @"C:\Users\" + username + @"\Documents";
+            OutputPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
             // Cleared here because GetFiles only appends.
             _myFilesEx.Clear();
             GetFiles();
@@ -192,7 +196,8 @@ namespace ObvoTra
         /// <summary>
         /// The chosen path is returned through Native.exportFileName, and an empty string means no
         /// name was entered. For backups, ".meb" is added unless the name already contains it, in
-        /// any case, so "save" becomes "save.meb" and "Save.MEB" is kept as is.
+        /// any case, so "save" becomes "save.meb" and "Save.MEB" is kept as is. Otherwise ".ini" is
+        /// added unless the name already ends with it, in any case.
         /// </summary>
         private void ok_Click(object sender, RoutedEventArgs e)
         {
@@ -205,6 +210,8 @@ namespace ObvoTra
                     else
                         Native.exportFileName = txtDir.Text + @"\" + txtFileName.Text + ".meb";
                 }
+                else if (txtFileName.Text.EndsWith(".ini", StringComparison.OrdinalIgnoreCase))
+                    Native.exportFileName = txtDir.Text + @"\" + txtFileName.Text;
                 else
                     Native.exportFileName = txtDir.Text + @"\" + txtFileName.Text + ".ini";
             }
@@ -242,6 +249,7 @@ namespace ObvoTra
                 BitmapImage bm = new BitmapImage(new Uri(@"..\Pics\diskdrive.png", UriKind.Relative));
                 System.Drawing.Bitmap bitmap = BitmapImage2Bitmap1(bm);
                 System.Drawing.Icon ic = BitmapToIcon(bitmap);
+                bitmap.Dispose();
                 bool bFirst = false;
 
                 if (!bFirst)
@@ -319,9 +327,10 @@ namespace ObvoTra
                 BitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bm));
                 enc.Save(outStream);
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream);
-
-                return new System.Drawing.Bitmap(bitmap);
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream))
+                {
+                    return new System.Drawing.Bitmap(bitmap);
+                }
             }
         }
         private System.Drawing.Bitmap BitmapImage2Bitmap1(BitmapImage bitmapImage)
@@ -333,16 +342,20 @@ namespace ObvoTra
                 BitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bm));
                 enc.Save(outStream);
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream);
-
-                return new System.Drawing.Bitmap(bitmap);
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream))
+                {
+                    return new System.Drawing.Bitmap(bitmap);
+                }
             }
         }
         public System.Drawing.Icon BitmapToIcon(System.Drawing.Bitmap zz)
         {
             System.Drawing.Bitmap bmp = zz;
             IntPtr hicon = bmp.GetHicon();
-            return System.Drawing.Icon.FromHandle(hicon);
+            // FromHandle does not own the handle: the copy owns its own, so this one is freed here.
+            System.Drawing.Icon icon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(hicon).Clone();
+            DestroyIcon(hicon);
+            return icon;
         }
 
         /// <summary>

@@ -26,6 +26,9 @@ namespace ObvoTra
         [DllImport("user32.dll")]
         static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
 
+        [DllImport("user32.dll")]
+        static extern bool DestroyIcon(IntPtr hIcon);
+
 
         const int GWL_STYLE = -16;
         const int WS_SYSMENU = 0x80000;
@@ -85,18 +88,21 @@ namespace ObvoTra
             {
                 userName = (string)oReturn["PrimaryOwnerName"];
             }
-            newPath = @"C:\Users\" + userName + @"\Pictures\";
-            txtDir.Text = @"C:\Users\" + userName + @"\Pictures";
+            oReturnCollection.Dispose();
+            oSearcher.Dispose();
+            newPath = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
+            txtDir.Text = newPath;
 
             try
             {
                 string[] extensions = { ".jpg", ".jpeg", ".jpe", ".jfif", ".png", ".bmp" };
                 var dirs = new List<string>(Directory.EnumerateDirectories(newPath));
-                var files = new List<string>(Directory.EnumerateFiles(newPath, "*.*").Where(s => extensions.Any(ext => ext == Path.GetExtension(s))));
+                var files = new List<string>(Directory.EnumerateFiles(newPath, "*.*").Where(s => extensions.Any(ext => ext == Path.GetExtension(s).ToLowerInvariant())));
 
                 BitmapImage bitmapImage = new BitmapImage(new Uri(@"..\\Pics\\folder.png", UriKind.Relative));
                 var bitmap = BitmapImage2Bitmap(bitmapImage);
                 var Icon = BitmapToIcon(bitmap);
+                bitmap.Dispose();
                 bool ff = false;
                 foreach (var dir in dirs)
                 {
@@ -165,10 +171,11 @@ namespace ObvoTra
             {
                 string[] extensions = { ".jpg", ".jpeg", ".jpe", ".jfif", ".png", ".bmp" };
                 var dirs = new List<string>(Directory.EnumerateDirectories(picPath));
-                var files = new List<string>(Directory.EnumerateFiles(picPath, "*.*").Where(s => extensions.Any(ext => ext == Path.GetExtension(s))));
+                var files = new List<string>(Directory.EnumerateFiles(picPath, "*.*").Where(s => extensions.Any(ext => ext == Path.GetExtension(s).ToLowerInvariant())));
                 BitmapImage bitmapImage = new BitmapImage(new Uri(@"..\\Pics\\folder.png", UriKind.Relative));
                 var bitmap = BitmapImage2Bitmap(bitmapImage);
                 var Icon = BitmapToIcon(bitmap);
+                bitmap.Dispose();
                 bool ff = false;
                 foreach (var dir in dirs)
                 {
@@ -260,6 +267,7 @@ namespace ObvoTra
                 BitmapImage bitmapImage = new BitmapImage(new Uri(@"..\\Pics\\diskdrive.png", UriKind.Relative));
                 var bitmap = BitmapImage2Bitmap1(bitmapImage);
                 var Icon = BitmapToIcon(bitmap);
+                bitmap.Dispose();
                 bool ff = false;
 
                 if (ff == false)
@@ -375,9 +383,10 @@ namespace ObvoTra
                 BitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bitmap1));
                 enc.Save(outStream);
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream);
-
-                return new System.Drawing.Bitmap(bitmap);
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream))
+                {
+                    return new System.Drawing.Bitmap(bitmap);
+                }
             }
         }
 
@@ -389,9 +398,10 @@ namespace ObvoTra
                 BitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bitmap1));
                 enc.Save(outStream);
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream);
-
-                return new System.Drawing.Bitmap(bitmap);
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream))
+                {
+                    return new System.Drawing.Bitmap(bitmap);
+                }
             }
         }
         
@@ -400,7 +410,8 @@ namespace ObvoTra
             System.Drawing.Bitmap colorchange;
             colorchange = zz;
             IntPtr iconResult = colorchange.GetHicon();
-            System.Drawing.Icon myIcon = System.Drawing.Icon.FromHandle(iconResult);
+            System.Drawing.Icon myIcon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(iconResult).Clone();
+            DestroyIcon(iconResult);
 
             return myIcon;
         }
