@@ -886,7 +886,7 @@ namespace ObvoTra
 						lParam |= 4521984;
 					}
 					Win32.GetKeyNameText(lParam, stringBuilder, 100);
-					MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " " + stringBuilder.ToString(), this.imgMouseDown, "", ((int)this.m_str_char[i]).ToString()));
+					MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " " + stringBuilder.ToString(), this.imgKeyDown, "", ((int)this.m_str_char[i]).ToString()));
 				}
 				else if (this.m_str_char[i] == 40)
 				{
@@ -906,7 +906,7 @@ namespace ObvoTra
 						lParam2 |= 4521984;
 					}
 					Win32.GetKeyNameText(lParam2, stringBuilder, 100);
-					MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " " + stringBuilder.ToString(), this.imgMouseUp, "", ((int)this.m_str_char[i]).ToString()));
+					MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " " + stringBuilder.ToString(), this.imgKeyUp, "", ((int)this.m_str_char[i]).ToString()));
 				}
 				else if (this.m_str_char[i] == 50 || this.m_str_char[i] == 82)
 				{
@@ -1350,7 +1350,7 @@ namespace ObvoTra
 
 		private void optionTime_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
 		{
-			MainWindow._Window1.setBlock(false);
+			MainWindow._Window1.setBlock(true);
 			// Cycles 0 -> 1 -> 2 -> 0. Labels: 0 shows TimeIntervalStr[1], 1 shows [2], 2 shows
 			// [0]. isRecordPeriodTime is false only for mode 2.
 			int num = this.optionTimePeriod;
