@@ -2781,7 +2781,7 @@ namespace ObvoTra
                 MainWindow._Window1._MacroDetails1.Add(new HotkeyMacro("", KeyboardStr[2] + "4", null, "", "33"));
                 MainWindow._Window1._MacroDetails1.Add(new HotkeyMacro("", Native.TimeStr[0] + "30" + Native.TimeStr[1], null, "", " "));
             }
-            // Presets 88-98 follow the same pattern: press Ctrl and Shift, tap one key, release
+            // Presets 88-99 follow the same pattern: press Ctrl and Shift, tap one key, release
             // all three, with a delay of 65 between steps.
             if (macro == 88)
             {
@@ -2950,6 +2950,7 @@ namespace ObvoTra
             }
             if (macro == 99)
             {
+                MainWindow._Window1._MacroDetails1.Add(new HotkeyMacro("", KeyboardStr[1] + "Ctrl", null, "", "224"));
                 MainWindow._Window1._MacroDetails1.Add(new HotkeyMacro("", Native.TimeStr[0] + "65" + Native.TimeStr[1], null, "", " "));
                 MainWindow._Window1._MacroDetails1.Add(new HotkeyMacro("", KeyboardStr[1] + "Shift", null, "", "225"));
                 MainWindow._Window1._MacroDetails1.Add(new HotkeyMacro("", Native.TimeStr[0] + "65" + Native.TimeStr[1], null, "", " "));
