@@ -30,6 +30,10 @@ namespace ObvoTra
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                m_MouseHookManager.Enabled = false;
+            }
             base.Dispose(disposing);
         }
         /// <summary>
