@@ -1078,7 +1078,7 @@ namespace ObvoTra
                                     // The last argument keeps the raw stored byte as text. The
                                     // title is KeyboardString[1] plus the key name from
                                     // GetKeyNameText.
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " " + sb.ToString(), imgMouseDown, "", m_str_char[i].ToString()));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " " + sb.ToString(), imgKeyDown, "", m_str_char[i].ToString()));
                             }
                             else if (m_str_char[i] == 0x28)
                             {
@@ -1094,7 +1094,7 @@ namespace ObvoTra
 
                                     Win32.GetKeyNameText(lParam, sb, 100);
 
-                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " " + sb.ToString(), imgMouseUp, "", m_str_char[i].ToString()));
+                                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " " + sb.ToString(), imgKeyUp, "", m_str_char[i].ToString()));
                             }
                             else if ((m_str_char[i] == 0x32) || (m_str_char[i] == 0x52))
                             {

@@ -1287,7 +1287,7 @@ namespace ObvoTra.Krypton
                     Win32.GetKeyNameText(lParam, str, 100);
 
                     // The last field holds the raw key byte as decimal text, not the mapped code.
-                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " " + str.ToString(), imgMouseDown, "", m_str_char[i].ToString()));
+                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " " + str.ToString(), imgKeyDown, "", m_str_char[i].ToString()));
                 }
                 else if (m_str_char[i] == 0x28)
                 {
@@ -1309,7 +1309,7 @@ namespace ObvoTra.Krypton
                         lParam |= 0x450000;
                     }
                     Win32.GetKeyNameText(lParam, str, 100);
-                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " " + str.ToString(), imgMouseUp, "", m_str_char[i].ToString()));
+                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " " + str.ToString(), imgKeyUp, "", m_str_char[i].ToString()));
                 }
                 else if (m_str_char[i] == 0x32 || m_str_char[i] == 0x52)
                 {

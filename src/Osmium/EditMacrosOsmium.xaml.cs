@@ -1151,7 +1151,7 @@ namespace ObvoTra.Osmium
                     Win32.GetKeyNameText(param, sb, 100);
 
                     MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " " + sb.ToString(),
-                        this.imgMouseDown, "", m_str_char[i].ToString()));
+                        this.imgKeyDown, "", m_str_char[i].ToString()));
                 }
                 else if (m_str_char[i] == 0x28)
                 {
@@ -1167,7 +1167,7 @@ namespace ObvoTra.Osmium
 
                     Win32.GetKeyNameText(param, sb, 100);
                     MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " " + sb.ToString(),
-                        this.imgMouseUp, "", m_str_char[i].ToString()));
+                        this.imgKeyUp, "", m_str_char[i].ToString()));
                 }
                 else if (m_str_char[i] == 0x32 || m_str_char[i] == 0x52)
                 {
