@@ -16,15 +16,13 @@ namespace ObvoTra
     public partial class ExportFile : Window
     {
         /// <summary>
-        /// These user32 imports read and rewrite the window style once the window has a handle, and
-        /// free the icon handle that BitmapToIcon makes.
+        /// These user32 imports are used only to read and rewrite the window style once the window
+        /// has a handle.
         /// </summary>
         [DllImport("user32.dll", SetLastError = true)]
         private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
         [DllImport("user32.dll")]
         private static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
-        [DllImport("user32.dll")]
-        private static extern bool DestroyIcon(IntPtr hIcon);
         private const int GWL_STYLE = -16;
         private const int WS_SYSMENU = 0x80000;
         private String OutputPath;
@@ -354,7 +352,7 @@ namespace ObvoTra
             IntPtr hicon = bmp.GetHicon();
             // FromHandle does not own the handle: the copy owns its own, so this one is freed here.
             System.Drawing.Icon icon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(hicon).Clone();
-            DestroyIcon(hicon);
+            Win32.DestroyIcon(hicon);
             return icon;
         }
 

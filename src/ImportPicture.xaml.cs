@@ -26,9 +26,6 @@ namespace ObvoTra
         [DllImport("user32.dll")]
         static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
 
-        [DllImport("user32.dll")]
-        static extern bool DestroyIcon(IntPtr hIcon);
-
 
         const int GWL_STYLE = -16;
         const int WS_SYSMENU = 0x80000;
@@ -411,7 +408,7 @@ namespace ObvoTra
             colorchange = zz;
             IntPtr iconResult = colorchange.GetHicon();
             System.Drawing.Icon myIcon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(iconResult).Clone();
-            DestroyIcon(iconResult);
+            Win32.DestroyIcon(iconResult);
 
             return myIcon;
         }
