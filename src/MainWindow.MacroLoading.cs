@@ -37,7 +37,7 @@ namespace ObvoTra
             IntPtr itPointer = Win32.GetProcAddress(this.NorranoDeviceDLL, "ReadWriteBulkRW");
             ReadWriteBulkRW ReadWriteBulkRWprocAddr = (ReadWriteBulkRW)Marshal.GetDelegateForFunctionPointer(itPointer, typeof(ReadWriteBulkRW));
             byte[] WriteData = new byte[64];
-            byte[] array1 = new byte[9];
+            byte[] command = new byte[9];
             // Parallel.For excludes its upper bound, so this resets WriteData indices 0 to size -
             // 2.
             Parallel.For(0, this.size - 1, delegate (int index)
@@ -49,7 +49,7 @@ namespace ObvoTra
             {
                 this.Macrotemp[index] = this.initialValue;
             });
-            int num2 = 0;
+            int copyIndex = 0;
             for (int i = 0; i < 64; i++)
             {
                 // Each button owns a 4096-byte block on the device, read as 64 chunks of 64 bytes.
@@ -57,14 +57,14 @@ namespace ObvoTra
                 // device. Example: btnindex 2, chunk 3 gives 8192 + 192 = 8384 = 0x0020C0, sent as
                 // 0x00, 0x20, 0xC0.
                 uint offset = (uint)(btnindex * 4096 + i * 64);
-                array1[0] = 0x03;
-                array1[1] = 0x92;
-                array1[2] = (byte)(offset >> 16);
-                array1[3] = (byte)(offset >> 8);
-                array1[4] = (byte)offset;
-                array1[5] = 0x40;
+                command[0] = 0x03;
+                command[1] = 0x92;
+                command[2] = (byte)(offset >> 16);
+                command[3] = (byte)(offset >> 8);
+                command[4] = (byte)offset;
+                command[5] = 0x40;
 
-                ReadWriteBulkRWprocAddr(array1, WriteData, false, Native.currentId);
+                ReadWriteBulkRWprocAddr(command, WriteData, false, Native.currentId);
                 // If the first six bytes of a chunk all equal WM_INPUT, setting i to 64 ends the
                 // read loop. That chunk is still copied and the 10 ms pause still runs; everything
                 // after it keeps the fill value.
@@ -75,8 +75,8 @@ namespace ObvoTra
                 }
                 for (int j = 0; j < 64; j++)
                 {
-                    Macrotemp[num2] = WriteData[j];
-                    num2++;
+                    Macrotemp[copyIndex] = WriteData[j];
+                    copyIndex++;
                 }
                 Thread.Sleep(10);
             }
@@ -221,33 +221,33 @@ namespace ObvoTra
 
                     case 65:
                         {
-                            byte[] array4 = new byte[2];
+                            byte[] delayBytes = new byte[2];
                             num++;
-                            array4[0] = Macrotemp[num];
+                            delayBytes[0] = Macrotemp[num];
                             // Only the first operand byte is shown as the delay, so this form
                             // covers 0 to 255. The second byte is consumed, which makes the record
                             // three bytes long.
-                            int num9 = Macrotemp[num];
+                            int delay = Macrotemp[num];
                             num++;
-                            array4[1] = Macrotemp[num];
-                            this._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + num9.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
+                            delayBytes[1] = Macrotemp[num];
+                            this._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + delay.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
                             num3++;
                             break;
                         }
 
                     case 67:
                         {
-                            byte[] array5 = new byte[2];
+                            byte[] delayBytes = new byte[2];
                             num++;
-                            array5[0] = Macrotemp[num];
+                            delayBytes[0] = Macrotemp[num];
                             num++;
-                            array5[1] = Macrotemp[num];
+                            delayBytes[1] = Macrotemp[num];
                             // This delay is big-endian, unlike the two-byte operands of opcodes 82
                             // and 50. Example: bytes 0x01, 0x2C give 256 + 44 = 300.
-                            int num10 = (int)array5[1];
-                            int num11 = (int)array5[0] * 256;
-                            int num12 = num10 + num11;
-                            this._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + num12.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
+                            int low = delayBytes[1];
+                            int high = delayBytes[0] * 256;
+                            int delay = low + high;
+                            this._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + delay.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
                             num3++;
                             break;
                         }
@@ -298,26 +298,26 @@ namespace ObvoTra
 
                     case 82:
                         {
-                            byte[] array2 = new byte[2];
+                            byte[] codeBytes = new byte[2];
                             num++;
-                            array2[0] = Macrotemp[num];
+                            codeBytes[0] = Macrotemp[num];
                             num++;
-                            array2[1] = Macrotemp[num];
+                            codeBytes[1] = Macrotemp[num];
                             // This operand is little-endian: the first byte is low. Example: 0x2C,
                             // 0x01 gives 300. A zero low byte is listed as a release whatever the
                             // high byte holds.
-                            int num4 = (int)array2[0];
-                            int num5 = (int)array2[1] * 256;
-                            int num6 = num4 + num5;
-                            if (num4 == 0)
+                            int low = codeBytes[0];
+                            int high = codeBytes[1] * 256;
+                            int consumerCode = low + high;
+                            if (low == 0)
                             {
                                 this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", imgMouseUp, "", ""));
                                 num3++;
                             }
                             else
                             {
-                                sc_convert_consumer_key(num6);
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", num6.ToString()));
+                                sc_convert_consumer_key(consumerCode);
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", consumerCode.ToString()));
                                 num3++;
                             }
                             break;
@@ -335,25 +335,25 @@ namespace ObvoTra
 
                     case 50:
                         {
-                            byte[] array3 = new byte[2];
+                            byte[] codeBytes = new byte[2];
                             num++;
-                            array3[0] = Macrotemp[num];
+                            codeBytes[0] = Macrotemp[num];
                             num++;
-                            array3[1] = Macrotemp[num];
+                            codeBytes[1] = Macrotemp[num];
                             // Same layout as opcode 82: the operand is little-endian, and a zero
                             // low byte is listed as a release.
-                            int num7 = (int)array3[0];
-                            int num8 = (int)array3[1] * 256;
-                            int num13 = num7 + num8;
-                            if (num7 == 0)
+                            int low = codeBytes[0];
+                            int high = codeBytes[1] * 256;
+                            int consumerCode = low + high;
+                            if (low == 0)
                             {
                                 this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", imgMouseUp, "", ""));
                                 num3++;
                             }
                             else
                             {
-                                sc_convert_consumer_key(num13);
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", num13.ToString()));
+                                sc_convert_consumer_key(consumerCode);
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", consumerCode.ToString()));
                                 num3++;
                             }
                             break;
@@ -399,23 +399,23 @@ namespace ObvoTra
 
                     case 26:
                         {
-                            byte[] array = new byte[5];
+                            byte[] point = new byte[5];
                             num++;
-                            array[0] = Macrotemp[num];
+                            point[0] = Macrotemp[num];
                             num++;
-                            array[1] = Macrotemp[num];
+                            point[1] = Macrotemp[num];
                             num++;
-                            array[2] = Macrotemp[num];
+                            point[2] = Macrotemp[num];
                             num++;
-                            array[3] = Macrotemp[num];
+                            point[3] = Macrotemp[num];
                             num++;
-                            array[4] = Macrotemp[num];
+                            point[4] = Macrotemp[num];
                             // This is a six-byte record: the opcode and five operand bytes. When
                             // all five operand bytes equal WM_INPUT, it is listed as
                             // MouseString[1] instead of a coordinate. Otherwise the fifth byte is
                             // read but not shown.
-                            if (array[0] == WM_INPUT && array[1] == WM_INPUT && array[2] == WM_INPUT &&
-                                array[3] == WM_INPUT && array[4] == WM_INPUT)
+                            if (point[0] == WM_INPUT && point[1] == WM_INPUT && point[2] == WM_INPUT &&
+                                point[3] == WM_INPUT && point[4] == WM_INPUT)
                             {
                                 this._MacroDetails.Add(new HotkeyMacro("", Native.MouseString[1].ToString(), imgMouseUp, "", ""));
                                 num3++;
@@ -424,30 +424,30 @@ namespace ObvoTra
                             {
                                 int realX = Native.realX;
                                 int realY = Native.realY;
-                                byte b = array[0];
-                                byte b2 = array[1];
+                                byte xLow = point[0];
+                                byte xHigh = point[1];
                                 // X and Y are little-endian 16-bit values on a 0 to 32767 scale
                                 // and are scaled to Native.realX/realY with integer division. Any
                                 // nonzero raw value then gets +1. Example: raw X 16384 with realX
                                 // 1920 gives 31457280 / 32767 = 960, shown as 961. A raw value of
                                 // 0 stays 0.
-                                int num14 = (int)b2 * 256 + (int)b;
-                                int num15 = num14 * realX / 32767;
-                                byte b3 = array[2];
-                                byte b4 = array[3];
-                                int num16 = (int)b4 * 256 + (int)b3;
-                                int num17 = num16 * realY / 32767;
-                                if (b != 0 || b2 != 0)
+                                int rawX = xHigh * 256 + xLow;
+                                int x = rawX * realX / 32767;
+                                byte yLow = point[2];
+                                byte yHigh = point[3];
+                                int rawY = yHigh * 256 + yLow;
+                                int y = rawY * realY / 32767;
+                                if (xLow != 0 || xHigh != 0)
                                 {
-                                    num15++;
+                                    x++;
                                 }
 
-                                if (b3 != 0 || b4 != 0)
+                                if (yLow != 0 || yHigh != 0)
                                 {
-                                    num17++;
+                                    y++;
                                 }
 
-                                this._MacroDetails.Add(new HotkeyMacro("", "X:" + num15.ToString() + ",Y:" + num17.ToString(), imgXYPoint, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", "X:" + x.ToString() + ",Y:" + y.ToString(), imgXYPoint, "", ""));
                                 num3++;
                             }
 
@@ -484,23 +484,23 @@ namespace ObvoTra
             IntPtr itPointer = Win32.GetProcAddress(this.NorranoDeviceDLL, "ReadWriteBulkRW");
             ReadWriteBulkRW ReadWriteBulkRWprocAddr = (ReadWriteBulkRW)Marshal.GetDelegateForFunctionPointer(itPointer, typeof(ReadWriteBulkRW));
             byte[] WriteData = new byte[64];
-            byte[] array1 = new byte[9];
+            byte[] command = new byte[9];
             Parallel.For(0, size - 1, index => WriteData[index] = this.initialValue);
             Parallel.For(0, 4095, index => Macrotemp[index] = this.initialValue);
-            int num2 = 0;
+            int copyIndex = 0;
             for (int i = 0; i < 64; i++)
             {
                 // Each button occupies a 4096-byte block, read as 64 chunks of 64 bytes. The
                 // offset goes big-endian into bytes 2 to 4.
                 uint offset = (uint)(btnindex * 4096 + i * 64);
-                array1[0] = 0x03;
-                array1[1] = 0x92;
-                array1[2] = (byte)(offset >> 16);
-                array1[3] = (byte)(offset >> 8);
-                array1[4] = (byte)offset;
-                array1[5] = 0x40;
+                command[0] = 0x03;
+                command[1] = 0x92;
+                command[2] = (byte)(offset >> 16);
+                command[3] = (byte)(offset >> 8);
+                command[4] = (byte)offset;
+                command[5] = 0x40;
 
-                ReadWriteBulkRWprocAddr(array1, WriteData, false, deviceIndex);
+                ReadWriteBulkRWprocAddr(command, WriteData, false, deviceIndex);
                 // A chunk whose first six bytes all equal WM_INPUT ends the read after it has been
                 // copied.
                 if (WriteData[0] == WM_INPUT && WriteData[1] == WM_INPUT && WriteData[2] == WM_INPUT && WriteData[3] == WM_INPUT &&
@@ -510,8 +510,8 @@ namespace ObvoTra
                 }
                 for (int j = 0; j < 64; j++)
                 {
-                    Macrotemp[num2] = WriteData[j];
-                    num2++;
+                    Macrotemp[copyIndex] = WriteData[j];
+                    copyIndex++;
                 }
                 Thread.Sleep(10);
             }
@@ -648,29 +648,29 @@ namespace ObvoTra
 
                     case 65:
                         {
-                            byte[] array4 = new byte[2];
+                            byte[] delayBytes = new byte[2];
                             num++;
-                            array4[0] = Macrotemp[num];
-                            int num9 = Macrotemp[num];
+                            delayBytes[0] = Macrotemp[num];
+                            int delay = Macrotemp[num];
                             num++;
-                            array4[1] = Macrotemp[num];
-                            this._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + num9.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
+                            delayBytes[1] = Macrotemp[num];
+                            this._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + delay.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
                             num3++;
                             break;
                         }
 
                     case 67:
                         {
-                            byte[] array5 = new byte[2];
+                            byte[] delayBytes = new byte[2];
                             num++;
-                            array5[0] = Macrotemp[num];
+                            delayBytes[0] = Macrotemp[num];
                             num++;
-                            array5[1] = Macrotemp[num];
+                            delayBytes[1] = Macrotemp[num];
                             // Big-endian delay: the first byte is high.
-                            int num10 = (int)array5[1];
-                            int num11 = (int)array5[0] * 256;
-                            int num12 = num10 + num11;
-                            this._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + num12.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
+                            int low = delayBytes[1];
+                            int high = delayBytes[0] * 256;
+                            int delay = low + high;
+                            this._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + delay.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
                             num3++;
                             break;
                         }
@@ -713,24 +713,24 @@ namespace ObvoTra
 
                     case 82:
                         {
-                            byte[] array2 = new byte[2];
+                            byte[] codeBytes = new byte[2];
                             num++;
-                            array2[0] = Macrotemp[num];
+                            codeBytes[0] = Macrotemp[num];
                             num++;
-                            array2[1] = Macrotemp[num];
+                            codeBytes[1] = Macrotemp[num];
                             // Little-endian operand. A zero low byte is listed as a release.
-                            int num4 = (int)array2[0];
-                            int num5 = (int)array2[1] * 256;
-                            int num6 = num4 + num5;
-                            if (num4 == 0)
+                            int low = codeBytes[0];
+                            int high = codeBytes[1] * 256;
+                            int consumerCode = low + high;
+                            if (low == 0)
                             {
                                 this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", imgMouseUp, "", ""));
                                 num3++;
                             }
                             else
                             {
-                                sc_convert_consumer_key(num6);
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", num6.ToString()));
+                                sc_convert_consumer_key(consumerCode);
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", consumerCode.ToString()));
                                 num3++;
                             }
                             break;
@@ -747,23 +747,23 @@ namespace ObvoTra
 
                     case 50:
                         {
-                            byte[] array3 = new byte[2];
+                            byte[] codeBytes = new byte[2];
                             num++;
-                            array3[0] = Macrotemp[num];
+                            codeBytes[0] = Macrotemp[num];
                             num++;
-                            array3[1] = Macrotemp[num];
-                            int num7 = (int)array3[0];
-                            int num8 = (int)array3[1] * 256;
-                            int num13 = num7 + num8;
-                            if (num7 == 0)
+                            codeBytes[1] = Macrotemp[num];
+                            int low = codeBytes[0];
+                            int high = codeBytes[1] * 256;
+                            int consumerCode = low + high;
+                            if (low == 0)
                             {
                                 this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", imgMouseUp, "", ""));
                                 num3++;
                             }
                             else
                             {
-                                sc_convert_consumer_key(num13);
-                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", num13.ToString()));
+                                sc_convert_consumer_key(consumerCode);
+                                this._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[1].ToString() + " Multi-Media", imgMouseDown, "", consumerCode.ToString()));
                                 num3++;
                             }
                             break;
@@ -805,19 +805,19 @@ namespace ObvoTra
 
                     case 26:
                         {
-                            byte[] array = new byte[5];
+                            byte[] point = new byte[5];
                             num++;
-                            array[0] = Macrotemp[num];
+                            point[0] = Macrotemp[num];
                             num++;
-                            array[1] = Macrotemp[num];
+                            point[1] = Macrotemp[num];
                             num++;
-                            array[2] = Macrotemp[num];
+                            point[2] = Macrotemp[num];
                             num++;
-                            array[3] = Macrotemp[num];
+                            point[3] = Macrotemp[num];
                             num++;
-                            array[4] = Macrotemp[num];
-                            if (array[0] == WM_INPUT && array[1] == WM_INPUT && array[2] == WM_INPUT &&
-                                array[3] == WM_INPUT && array[4] == WM_INPUT)
+                            point[4] = Macrotemp[num];
+                            if (point[0] == WM_INPUT && point[1] == WM_INPUT && point[2] == WM_INPUT &&
+                                point[3] == WM_INPUT && point[4] == WM_INPUT)
                             {
                                 this._MacroDetails.Add(new HotkeyMacro("", Native.MouseString[1].ToString(), imgMouseUp, "", ""));
                                 num3++;
@@ -826,27 +826,27 @@ namespace ObvoTra
                             {
                                 int realX = Native.realX;
                                 int realY = Native.realY;
-                                byte b = array[0];
-                                byte b2 = array[1];
+                                byte xLow = point[0];
+                                byte xHigh = point[1];
                                 // Little-endian X/Y scaled from 0 to 32767 to the screen size. Any
                                 // nonzero raw value gets +1.
-                                int num14 = (int)b2 * 256 + (int)b;
-                                int num15 = num14 * realX / 32767;
-                                byte b3 = array[2];
-                                byte b4 = array[3];
-                                int num16 = (int)b4 * 256 + (int)b3;
-                                int num17 = num16 * realY / 32767;
-                                if (b != 0 || b2 != 0)
+                                int rawX = xHigh * 256 + xLow;
+                                int x = rawX * realX / 32767;
+                                byte yLow = point[2];
+                                byte yHigh = point[3];
+                                int rawY = yHigh * 256 + yLow;
+                                int y = rawY * realY / 32767;
+                                if (xLow != 0 || xHigh != 0)
                                 {
-                                    num15++;
+                                    x++;
                                 }
 
-                                if (b3 != 0 || b4 != 0)
+                                if (yLow != 0 || yHigh != 0)
                                 {
-                                    num17++;
+                                    y++;
                                 }
 
-                                this._MacroDetails.Add(new HotkeyMacro("", "X:" + num15.ToString() + ",Y:" + num17.ToString(), imgXYPoint, "", ""));
+                                this._MacroDetails.Add(new HotkeyMacro("", "X:" + x.ToString() + ",Y:" + y.ToString(), imgXYPoint, "", ""));
                                 num3++;
                             }
 
