@@ -18,7 +18,7 @@ namespace ObvoTra
 
         /// <summary>
         /// Button n keeps its slot in the 4 KB block n (the macros start at block 0x19): the 0x4D
-        /// erase names the block, the 0x4C write goes to its first byte, so b3 and b4 are the two
+        /// erase names the block, the 0x4C write goes to its first byte, so slotHigh and slotMiddle are the two
         /// high bytes of n * 0x1000. select_Index is the basic entry or the macro index.
         /// </summary>
         public static void SetHotkeyMacro2Button_Cypress(int select_Index, int select_Button, bool isBasic)

@@ -142,8 +142,8 @@ namespace ObvoTra
             if ((Native.deviceId[Native.currentId]).Contains("7A04"))
             {
                 IntPtr intPtr = Win32.GetProcAddress(NorranoDeviceDLL, "SetCurrentProfile");
-                SetCurrentProfile ReadModeAndStartPos = (SetCurrentProfile)Marshal.GetDelegateForFunctionPointer(intPtr, typeof(SetCurrentProfile));
-                ReadModeAndStartPos(index, Native.currentId);
+                SetCurrentProfile setProfile = (SetCurrentProfile)Marshal.GetDelegateForFunctionPointer(intPtr, typeof(SetCurrentProfile));
+                setProfile(index, Native.currentId);
             }
             else if ((Native.deviceId[Native.currentId]).Contains("7A05"))
             {
@@ -159,8 +159,8 @@ namespace ObvoTra
                 CmdBuf2[6] = 0x00;
 
                 IntPtr intPtr = Win32.GetProcAddress(NorranoDeviceDLL, "ReadWriteFIFORW");
-                ReadWriteFIFORW ReadModeAndStartPos = (ReadWriteFIFORW)Marshal.GetDelegateForFunctionPointer(intPtr, typeof(ReadWriteFIFORW));
-                ReadModeAndStartPos(CmdBuf2, true, Native.currentId);
+                ReadWriteFIFORW readWriteFIFORW = (ReadWriteFIFORW)Marshal.GetDelegateForFunctionPointer(intPtr, typeof(ReadWriteFIFORW));
+                readWriteFIFORW(CmdBuf2, true, Native.currentId);
             }
             else if ((Native.deviceId[Native.currentId]).ToUpper().Contains("7A06"))
             {
@@ -319,9 +319,9 @@ namespace ObvoTra
 
         /// <summary>
         /// Two writes in fixed order. First 0x4D names the button. Then, after a 200 ms pause, 0x4C
-        /// carries b3, b4 and a big-endian 24-bit address in bytes 9–11.
+        /// carries slotHigh, slotMiddle and a big-endian 24-bit address in bytes 9–11.
         /// </summary>
-        public void SetButtonBasicFunction(byte button, byte b3, byte b4)
+        public void SetButtonBasicFunction(byte button, byte slotHigh, byte slotMiddle)
         {
             byte[] WriteData = new byte[((64))];
 
@@ -342,8 +342,8 @@ namespace ObvoTra
             WriteData[0] = (byte)WM_INPUT;
             WriteData[1] = 0x4C;
             WriteData[2] = 0x00;
-            WriteData[3] = b3;
-            WriteData[4] = b4;
+            WriteData[3] = slotHigh;
+            WriteData[4] = slotMiddle;
             WriteData[5] = 0x00;
             WriteData[6] = 0x05;
             WriteData[7] = 0x00;
@@ -671,7 +671,7 @@ namespace ObvoTra
         /// Same two-step 0x4D then 0x4C sequence as SetButtonBasicFunction, but the address comes
         /// from btnindex.
         /// </summary>
-        public void SetButtonMacro(byte button, byte b3, byte b4, int btnindex)
+        public void SetButtonMacro(byte button, byte slotHigh, byte slotMiddle, int btnindex)
         {
             byte[] WriteData = new byte[((64))];
 
@@ -695,8 +695,8 @@ namespace ObvoTra
             WriteData[0] = (byte)WM_INPUT;
             WriteData[1] = 0x4C;
             WriteData[2] = 0x00;
-            WriteData[3] = b3;
-            WriteData[4] = b4;
+            WriteData[3] = slotHigh;
+            WriteData[4] = slotMiddle;
             WriteData[5] = 0x00;
             WriteData[6] = 0x05;
             WriteData[7] = 0x00;
