@@ -242,7 +242,7 @@ namespace ObvoTra
             WriteData[1] = 0x4B;
             WriteData[2] = 0x00;
             // A block without an end chunk is read whole, so all 64 chunks are written back.
-            temp = 63;
+            lastChunk = 63;
             for (int j = 0; j < 64; j++)
             {
                 // Reads the macro's 4 KB block as 64 chunks of 64 bytes; each read must follow a
@@ -257,16 +257,16 @@ namespace ObvoTra
 
                 Thread.Sleep(100);
 
-                int process = 0;
+                int echoed = 0;
                 for (int ii = 0; ii < 6; ii++)
                 {
                     if (ReadData[ii] == WriteData[ii])
-                        process++;
+                        echoed++;
                 }
                 // More than 3 of the first 6 bytes matching the request means the reply echoes the
                 // command rather than block data; j is stepped back so the loop increment reads
                 // the same chunk again, chunk 0 included.
-                if (process > 3)
+                if (echoed > 3)
                 {
                     j--;
                     continue;
@@ -275,12 +275,12 @@ namespace ObvoTra
                 for (int jj = 0; jj < 64; jj++)
                     Macrotemp[jj + j * 64] = ReadData[jj];
 
-                // A chunk whose last 6 bytes are all 0xFF marks the end of used data; temp keeps
+                // A chunk whose last 6 bytes are all 0xFF marks the end of used data; lastChunk keeps
                 // its index and j = 64 ends the loop. Chunk 0 never ends it.
                 if (ReadData[63] == 0xFF && ReadData[62] == 0xFF && ReadData[61] == 0xFF && ReadData[60] == 0xFF && ReadData[59] == 0xFF && ReadData[58] == 0xFF)
                     if (j != 0)
                     {
-                        temp = j;
+                        lastChunk = j;
                         j = 64;
                     }
             }
@@ -297,7 +297,7 @@ namespace ObvoTra
             for (int i = 0; i < 12; i++)
                 buf[i] = (byte)0;
             byte[] byteStr = Encoding.GetEncoding("Big5").GetBytes(str);
-            int aa = Enumerable.Count(byteStr);
+            int byteCount = Enumerable.Count(byteStr);
             // Only the first 12 Big5 bytes are copied; they are all that is stored.
             for (int j = 0; j < Math.Min(byteStr.Length, 12); j++)
             {
@@ -320,10 +320,10 @@ namespace ObvoTra
             }
                 );
             UInt32 SetAddress;
-            int msg = 0;
+            int sourceIndex = 0;
             // Each 64-byte chunk read goes back as two 32-byte writes, up to and including chunk
-            // temp; temp = 3 gives 8 writes covering Macrotemp[0..255].
-            for (int j = 0; j < (temp + 1) * 2; j++)
+            // lastChunk; lastChunk = 3 gives 8 writes covering Macrotemp[0..255].
+            for (int j = 0; j < (lastChunk + 1) * 2; j++)
             {
                 // make WriteData
                 WriteData[0] = 0xFF;
@@ -336,8 +336,8 @@ namespace ObvoTra
                 WriteData[6] = 32;
                 for (int jj = 7; jj < 7 + 32; jj++)
                 {
-                    WriteData[jj] = Macrotemp[msg];
-                    msg++;
+                    WriteData[jj] = Macrotemp[sourceIndex];
+                    sourceIndex++;
                 }
                 WriteToEPROM64_Cypress(ref WriteData);
                 Thread.Sleep(100);
@@ -726,11 +726,11 @@ namespace ObvoTra
                     header = this.KeyboardStr[2] + " " + key;
             }
                 
-            else if (Message == 0x100 || Message == 0x104)
+            else if (Message == Native.WM_KEYDOWN || Message == Native.WM_SYSKEYDOWN)
             {
                 header = this.KeyboardStr[1] + " " + key;
             }   
-            else if (Message == 0x101 || Message == 0x105)
+            else if (Message == Native.WM_KEYUP || Message == Native.WM_SYSKEYUP)
             {
                 header = this.KeyboardStr[2] + " " + key;
             }
@@ -744,17 +744,17 @@ namespace ObvoTra
                 {
                     if (VKey == 0x2e)
                     {
-                        int flag2 = MapCodeMKandHW(false, MakeCode);
+                        int keyCode = MapCodeMKandHW(false, MakeCode);
                         if (header.IndexOf(this.KeyboardStr[1]) > -1)
-                            _MacroDetails.Add(new HotkeyMacro("", header, imgKeyDown, "", flag2.ToString()));
-                        else _MacroDetails.Add(new HotkeyMacro("", header, imgKeyUp, "", flag2.ToString()));
+                            _MacroDetails.Add(new HotkeyMacro("", header, imgKeyDown, "", keyCode.ToString()));
+                        else _MacroDetails.Add(new HotkeyMacro("", header, imgKeyUp, "", keyCode.ToString()));
                     }
                     else if (VKey == 0x6e)
                     {
-                        int flag3 = MapCodeMKandHW(false, MakeCode);
+                        int keyCode = MapCodeMKandHW(false, MakeCode);
                         if (header.IndexOf(this.KeyboardStr[1]) > -1)
-                            _MacroDetails.Add(new HotkeyMacro("", header, imgKeyDown, "", flag3.ToString()));
-                        else _MacroDetails.Add(new HotkeyMacro("", header, imgKeyUp, "", flag3.ToString()));
+                            _MacroDetails.Add(new HotkeyMacro("", header, imgKeyDown, "", keyCode.ToString()));
+                        else _MacroDetails.Add(new HotkeyMacro("", header, imgKeyUp, "", keyCode.ToString()));
                     }
 
                 }
@@ -762,23 +762,23 @@ namespace ObvoTra
                 {
                     if (Flags == 0x2 || Flags == 0x3)
                     {
-                        int dd = MapCodeMKandHW(false, MakeCode);
+                        int keyCode = MapCodeMKandHW(false, MakeCode);
                         if (header.IndexOf(this.KeyboardStr[1]) > -1)
-                            _MacroDetails.Add(new HotkeyMacro("", header, imgKeyDown, "", dd.ToString()));
+                            _MacroDetails.Add(new HotkeyMacro("", header, imgKeyDown, "", keyCode.ToString()));
                         else
                         {
-                            _MacroDetails.Add(new HotkeyMacro("", header, imgKeyUp, "", dd.ToString()));
+                            _MacroDetails.Add(new HotkeyMacro("", header, imgKeyUp, "", keyCode.ToString()));
                             this.enterTimer.Enabled = true;
                         }
                     }
                     else if (Flags != 0x4 && Flags != 0x5 && Native.optionKeyboardMouse != 3)
                     {
-                        int aa = MapCodeMKandHW(false, MakeCode);
+                        int keyCode = MapCodeMKandHW(false, MakeCode);
                         if (header.IndexOf(this.KeyboardStr[1]) > -1)
-                            _MacroDetails.Add(new HotkeyMacro("", header, imgKeyDown, "", aa.ToString()));
+                            _MacroDetails.Add(new HotkeyMacro("", header, imgKeyDown, "", keyCode.ToString()));
                         else
                         {
-                            _MacroDetails.Add(new HotkeyMacro("", header, imgKeyUp, "", aa.ToString()));
+                            _MacroDetails.Add(new HotkeyMacro("", header, imgKeyUp, "", keyCode.ToString()));
                             this.enterTimer.Enabled = true;
                         }
 

@@ -64,7 +64,7 @@ namespace ObvoTra
         int nowMessage;
         int vktemp;
         int tempmessage;
-        int temp;
+        int lastChunk;
         bool isnumenter => Native.isnumenter;
         bool isExistRecordingDlg
         {
