@@ -118,22 +118,22 @@ namespace ObvoTra
         }        
 
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Assign_click(object sender, RoutedEventArgs e)
         {
             MainWindow._Window1.viewList.SelectedIndex = 1;
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void Settings_click(object sender, RoutedEventArgs e)
         {
             MainWindow._Window1.viewList.SelectedIndex = 4;
-            object obj = MainWindow._Window1.FindName("frame");
+            object frame = MainWindow._Window1.FindName("frame");
             // Any failure in finding the frame, casting it or calling into it is swallowed, so the
             // switch to page 4 stays in place either way. A missing name gives null, which fails
             // only at the call.
             try
             {
-                Settings t = (Settings)obj;
-                t.fortest();
+                Settings settings = (Settings)frame;
+                settings.fortest();
             }
             catch
             { 
@@ -236,27 +236,27 @@ namespace ObvoTra
         /// </summary>
         private BitmapImage getImageFromDeviceId(string id)
         {
-            BitmapImage tmp = null;
+            BitmapImage image = null;
             if (id.ToUpper().Contains("7A03"))
             {
-                tmp = new BitmapImage(new Uri(@"pics\osimum.bmp", UriKind.Relative));
+                image = new BitmapImage(new Uri(@"pics\osimum.bmp", UriKind.Relative));
             }
             else if (id.ToUpper().Contains("7A06"))
             {
-                tmp = new BitmapImage(new Uri(@"pics\P37.png", UriKind.Relative));
+                image = new BitmapImage(new Uri(@"pics\P37.png", UriKind.Relative));
             }
             else if (id.ToLower().Contains("krypton"))
             {
-                tmp = new BitmapImage(new Uri(@"pics\krypton.jpg", UriKind.Relative));
+                image = new BitmapImage(new Uri(@"pics\krypton.jpg", UriKind.Relative));
             }
             else
             {
                 // Any other id is a mouse of the vendor DLL (7A04, 7A05), which has no photo of
                 // its own.
-                tmp = new BitmapImage(new Uri(@"pics\P37.png", UriKind.Relative));
+                image = new BitmapImage(new Uri(@"pics\P37.png", UriKind.Relative));
             }
 
-            return tmp;
+            return image;
         }
 
         /// <summary>
@@ -393,7 +393,7 @@ namespace ObvoTra
         /// Routes by NotebookDevices membership instead of the id text. Tabs are shown before
         /// deviceCount is checked, so they appear even when no device is present.
         /// </summary>
-        private void Button_Click_0(object sender, EventArgs e)
+        private void FirstDevice_click(object sender, EventArgs e)
         {
             Native.enablemainTab = false;
             MainWindow._Window1.showTabs();

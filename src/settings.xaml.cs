@@ -13,7 +13,7 @@ namespace ObvoTra
             this.txtClearMemory.Text = Native.CleanA;
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Home_click(object sender, RoutedEventArgs e)
         {
             MainWindow._Window1.viewList.SelectedIndex = 0;
         }
