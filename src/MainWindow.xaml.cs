@@ -142,7 +142,7 @@ namespace ObvoTra
                 if (buffer == IntPtr.Zero)
                     return IntPtr.Zero;
 
-                uint gg = Win32.GetRawInputData(lParam, Constants.RID_INPUT, buffer, ref dwSize, size);
+                Win32.GetRawInputData(lParam, Constants.RID_INPUT, buffer, ref dwSize, size);
                 RAWINPUT rawInput = (RAWINPUT)Marshal.PtrToStructure(buffer, typeof(RAWINPUT));
                 Marshal.FreeHGlobal(buffer);
 
@@ -159,9 +159,9 @@ namespace ObvoTra
                         {
                             var page = f.Content as ObvoTra.Krypton.AssignKrypton;
 
-                            int n = (int)rawInput.HID.bRawData5;
+                            int profile = rawInput.HID.bRawData5;
 
-                            page.setProfile(n);
+                            page.setProfile(profile);
 
 
                             return IntPtr.Zero;
@@ -175,8 +175,7 @@ namespace ObvoTra
                         // 0xBB. The profile is stored even when the Osmium page is not showing.
                         if (rawInput.HID.bRawData4 != 0xBB)
                         {
-                            int temp = (int)rawInput.HID.bRawData8;
-                            Native.CurrentProfile = temp;
+                            Native.CurrentProfile = rawInput.HID.bRawData8;
                             if (f.CurrentSource.ToString().ToLower().Contains("assignosmium"))
                             {
                                 var page = f.Content as ObvoTra.Osmium.AssignOsmium;
@@ -191,7 +190,7 @@ namespace ObvoTra
                     {
                         // 6-byte reports with byte 1 equal to 0x03 and byte 3 equal to 0xB0 carry
                         // the current profile in byte 4.
-                        Native.CurrentProfile = (int)rawInput.HID.bRawData4;
+                        Native.CurrentProfile = rawInput.HID.bRawData4;
 
                         if (f.CurrentSource.ToString().ToLower().Contains("assignx7"))
                         {
@@ -271,7 +270,7 @@ namespace ObvoTra
             }
             return IntPtr.Zero;
         }
-        void adddata45(ushort MakeCode, ushort Flags, uint Message, int VKey, int no)
+        void adddata45(ushort MakeCode, ushort Flags, uint Message, int VKey, int option)
         {
             BitmapImage bm = null;
             String macrosdetailtype = "";
@@ -351,7 +350,7 @@ namespace ObvoTra
             // key messages, the text stays empty.
             if (Message == Native.WM_KEYDOWN || Message == Native.WM_SYSKEYDOWN)
             {
-                if (no == 4)
+                if (option == 4)
                 {
                     macrosdetailtype = KeyboardStr[1] + " " + onestr;
                 }
@@ -362,7 +361,7 @@ namespace ObvoTra
             }
             else if (Message == Native.WM_KEYUP || Message == Native.WM_SYSKEYUP)
             {
-                if (no == 4)
+                if (option == 4)
                 {
                     macrosdetailtype = KeyboardStr[1] + " " + onestr;
                 }
@@ -432,7 +431,7 @@ namespace ObvoTra
         /// Works like adddata45, but replaces the selected macro entry instead of appending. Option
         /// 14 uses the KeyboardStr[1] prefix and option 15 uses KeyboardStr[2].
         /// </summary>
-        void adddata45_OneItemModify(ushort MakeCode, ushort Flags, uint Message, int VKey, int no)
+        void adddata45_OneItemModify(ushort MakeCode, ushort Flags, uint Message, int VKey, int option)
         {
 
             BitmapImage bm = null;
@@ -506,7 +505,7 @@ namespace ObvoTra
 
             if (Message == Native.WM_KEYDOWN || Message == Native.WM_SYSKEYDOWN)
             {
-                if (no == 14)
+                if (option == 14)
                 {
                     macrosdetailtype = KeyboardStr[1] + " " + onestr;
                 }
@@ -517,7 +516,7 @@ namespace ObvoTra
             }
             else if (Message == Native.WM_KEYUP || Message == Native.WM_SYSKEYUP)
             {
-                if (no == 14)
+                if (option == 14)
                 {
                     macrosdetailtype = KeyboardStr[1] + " " + onestr;
                 }
