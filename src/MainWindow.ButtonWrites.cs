@@ -40,7 +40,7 @@ namespace ObvoTra
 
             Parallel.For(0, 8, (index) =>
             {
-                CmdBuf[index] = (byte)0x00;
+                CmdBuf[index] = 0x00;
             });
 
             // Command layout: byte 0 = 2, byte 1 = 209 for a read (208 is the matching write used
@@ -85,7 +85,7 @@ namespace ObvoTra
 
             Parallel.For(0, 8, (index) =>
             {
-                CmdBuf[index] = (byte)0x00;
+                CmdBuf[index] = 0x00;
             });
 
             CmdBuf[0] = 2;
@@ -396,7 +396,7 @@ namespace ObvoTra
                 key = 12;
             else if (key == 4)
                 key = 16;
-            basic = (byte)0x00;
+            basic = 0x00;
 
             int arr_index = groupId * 8;
             Native.keyaddress[key].DataBuf[arr_index] = 0xFF;
@@ -518,7 +518,7 @@ namespace ObvoTra
                 key = 12;
             else if (key == 4)
                 key = 16;
-            basic = (byte)0x00;
+            basic = 0x00;
 
             int arr_index = groupId * 8;
             Native.keyaddress[key].DataBuf[arr_index] = 0xFF;

@@ -295,7 +295,7 @@ namespace ObvoTra
             ASCIIEncoding ascii = new ASCIIEncoding();
 
             for (int i = 0; i < 12; i++)
-                buf[i] = (byte)0;
+                buf[i] = 0;
             byte[] byteStr = Encoding.GetEncoding("Big5").GetBytes(str);
             int byteCount = Enumerable.Count(byteStr);
             // Only the first 12 Big5 bytes are copied; they are all that is stored.
@@ -492,13 +492,13 @@ namespace ObvoTra
                 byte[] SendData;
                 SendData = new byte[7];
                 for (int ii = 0; ii < 7; ii++)
-                    SendData[ii] = (byte)0;
+                    SendData[ii] = 0;
 
                 // Only the first 6 bytes are written at the data and info addresses. The state bit
                 // is cleared only after the button functions are reloaded.
                 this.Write_To_Eeprom2(0, MacroAddress[Native.editMacroIndex], SendData, 6);
                 for (int ii = 0; ii < 7; ii++)
-                    SendData[ii] = (byte)0;
+                    SendData[ii] = 0;
                 this.Write_To_Eeprom2(0, MacroInfoAddress[Native.editMacroIndex], SendData, 6);
 
                 this.LoadMouseButtonFunctionAll(Native.CurrentProfile);
@@ -618,7 +618,7 @@ namespace ObvoTra
             // The mask keeps the address 4 KB aligned and below 0x80000; macro 3 gives 0x3000, and
             // macro 128 wraps to 0.
             UInt32 SetAddress = (UInt32)(macro * 0x1000);   //MACRO00
-            SetAddress &= (UInt32)0x7F000;
+            SetAddress &= 0x7F000;
             CmdBuf[0] = 0x03;   //Report
             CmdBuf[1] = 0x90;   //Erase command
             CmdBuf[2] = (byte)(SetAddress >> 16);   //Address

@@ -455,7 +455,7 @@ namespace ObvoTra
                 // HidD_SetFeature expects the report ID in byte 0 and the 64-byte payload after
                 // it, so the 65-byte copy starts with ID 0.
                 Byte[] WriteData1 = new Byte[65];
-                WriteData1[0] = (byte)0;
+                WriteData1[0] = 0;
                 for (int k = 0; k < 64; k++)
                 {
                     WriteData1[k + 1] = WriteData[k];
@@ -810,7 +810,7 @@ namespace ObvoTra
                     CmdBuf[2] = (byte)(add >> 16);
                     CmdBuf[3] = (byte)(add >> 8);
                     CmdBuf[4] = (byte)add;
-                    CmdBuf[5] = (byte)64;
+                    CmdBuf[5] = 64;
 
                     ReadWriteBulkHJ(ref CmdBuf, ref WriteData,true);
 
@@ -1082,7 +1082,7 @@ namespace ObvoTra
                 CmdBuf[2] = (byte)(add >> 16);
                 CmdBuf[3] = (byte)(add >> 8);
                 CmdBuf[4] = (byte)add;
-                CmdBuf[5] = (byte)64;
+                CmdBuf[5] = 64;
                 ReadWriteBulkHJ(ref CmdBuf, ref DataBuf,false);
 
                 checkflag=MacroService.CheckBasicHotkeyInFlashrom_2(i, DataBuf[0], DataBuf[1], DataBuf[2], DataBuf[3]);
@@ -1146,7 +1146,7 @@ namespace ObvoTra
                 CmdBuf[2] = (byte)(add >> 16);
                 CmdBuf[3] = (byte)(add >> 8);
                 CmdBuf[4] = (byte)add;
-                CmdBuf[5] = (byte)64;
+                CmdBuf[5] = 64;
                 ReadWriteBulkHJ(ref CmdBuf, ref DataBuf,false);
 
                 checkflag = MacroService.CheckBasicHotkeyInFlashrom_2(i, DataBuf[0], DataBuf[1], DataBuf[2], DataBuf[3]);
@@ -1208,7 +1208,7 @@ namespace ObvoTra
             CmdBuf[2] = (byte)(add >> 16);
             CmdBuf[3] = (byte)(add >> 8);
             CmdBuf[4] = (byte)add;
-            CmdBuf[5] = (byte)64;
+            CmdBuf[5] = 64;
 
             ReadWriteBulkHJ(ref CmdBuf, ref DataBuf,false);
 

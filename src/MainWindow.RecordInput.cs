@@ -57,7 +57,7 @@ namespace ObvoTra
                             // DateTime ticks are 100 ns, so dividing by 10000 gives milliseconds.
                             // For example, 1,500,000 ticks gives 150. Integer division truncates,
                             // so 9,999 ticks gives 0.
-                            NowPressTime = ((int)((this.endTime - this.startTime) / (long)10000)).ToString();
+                            NowPressTime = ((int)((this.endTime - this.startTime) / 10000)).ToString();
                         }else if (this.optionTimePeriod == 1)
                         {
                             // Option 1 writes the fixed NewPeriodTime text instead of a measured
@@ -66,8 +66,8 @@ namespace ObvoTra
                         }
 
                         this._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0] + NowPressTime + Native.TimeStr[1], this.imgTime, "", ""));
-                        this.startTime = (long)0;
-                        this.endTime = (long)0;
+                        this.startTime = 0;
+                        this.endTime = 0;
                     }
 
                     if (this.bRecordMousePoint)
@@ -145,15 +145,15 @@ namespace ObvoTra
                         string NowPressTime = "";
                         if (this.optionTimePeriod == 0)
                         {
-                            NowPressTime = ((int)((this.endTime - this.startTime) / (long)10000)).ToString();
+                            NowPressTime = ((int)((this.endTime - this.startTime) / 10000)).ToString();
                         }
                         else if (this.optionTimePeriod == 1)
                         {
                             NowPressTime = this.NewPeriodTime;
                         }
                         this._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0] + NowPressTime + Native.TimeStr[1], this.imgTime, "", ""));
-                        this.startTime = (long)0;
-                        this.endTime = (long)0;
+                        this.startTime = 0;
+                        this.endTime = 0;
                     }
 
                     if (this.bRecordMousePoint)
@@ -216,15 +216,15 @@ namespace ObvoTra
                         string NowPressTime = "";
                         if (this.optionTimePeriod == 0)
                         {
-                            NowPressTime = ((int)((this.endTime - this.startTime) / (long)10000)).ToString();
+                            NowPressTime = ((int)((this.endTime - this.startTime) / 10000)).ToString();
                         }
                         else if (this.optionTimePeriod == 1)
                         {
                             NowPressTime = this.NewPeriodTime;
                         }
                         this._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0] + NowPressTime + Native.TimeStr[1], this.imgTime, "", ""));
-                        this.startTime = (long)0;
-                        this.endTime = (long)0;
+                        this.startTime = 0;
+                        this.endTime = 0;
                     }
 
                     if (this.bRecordMousePoint)
@@ -283,15 +283,15 @@ namespace ObvoTra
                         string NowPressTime = "";
                         if (this.optionTimePeriod == 0)
                         {
-                            NowPressTime = ((int)((this.endTime - this.startTime) / (long)10000)).ToString();
+                            NowPressTime = ((int)((this.endTime - this.startTime) / 10000)).ToString();
                         }
                         else if (this.optionTimePeriod == 1)
                         {
                             NowPressTime = this.NewPeriodTime;
                         }
                         this._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0] + NowPressTime + Native.TimeStr[1], this.imgTime, "", ""));
-                        this.startTime = (long)0;
-                        this.endTime = (long)0;
+                        this.startTime = 0;
+                        this.endTime = 0;
                     }
 
                     if (this.bRecordMousePoint)
@@ -342,15 +342,15 @@ namespace ObvoTra
                         string NowPressTime = "";
                         if (this.optionTimePeriod == 0)
                         {
-                            NowPressTime = ((int)((this.endTime - this.startTime) / (long)10000)).ToString();
+                            NowPressTime = ((int)((this.endTime - this.startTime) / 10000)).ToString();
                         }
                         else if (this.optionTimePeriod == 1)
                         {
                             NowPressTime = this.NewPeriodTime;
                         }
                         this._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0] + NowPressTime + Native.TimeStr[1], this.imgTime, "", ""));
-                        this.startTime = (long)0;
-                        this.endTime = (long)0;
+                        this.startTime = 0;
+                        this.endTime = 0;
                     }
 
                     if (this.bRecordMousePoint)
@@ -402,15 +402,15 @@ namespace ObvoTra
                         string NowPressTime = "";
                         if (this.optionTimePeriod == 0)
                         {
-                            NowPressTime = ((int)((this.endTime - this.startTime) / (long)10000)).ToString();
+                            NowPressTime = ((int)((this.endTime - this.startTime) / 10000)).ToString();
                         }
                         else if (this.optionTimePeriod == 1)
                         {
                             NowPressTime = this.NewPeriodTime;
                         }
                         this._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0] + NowPressTime + Native.TimeStr[1], this.imgTime, "", ""));
-                        this.startTime = (long)0;
-                        this.endTime = (long)0;
+                        this.startTime = 0;
+                        this.endTime = 0;
                     }
                     if (this.bRecordMousePoint)
                     {
