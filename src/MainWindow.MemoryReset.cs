@@ -759,7 +759,7 @@ namespace ObvoTra
         /// </summary>
         public void FormatBasicMemHoltek()
         {
-            int ptr;
+            int total;
             int i, j, k;
 
             byte[] WriteData = new byte[64];
@@ -794,14 +794,14 @@ namespace ObvoTra
                     String FileTotal = parser.GetSetting(TitleName, "total");
                     // Values go to WriteData[0 .. total-1], so a "total" above 64 throws
                     // IndexOutOfRangeException.
-                    ptr = Convert.ToInt32(FileTotal);
+                    total = Convert.ToInt32(FileTotal);
 
-                    if (ptr != 0)
+                    if (total != 0)
                     {
-                        for (int m = 0; m < ptr; m++)
+                        for (int m = 0; m < total; m++)
                         {
-                                String gett = parser.GetSetting(TitleName, m.ToString());
-                                WriteData[m] = (byte)Convert.ToInt32(gett);
+                                String value = parser.GetSetting(TitleName, m.ToString());
+                                WriteData[m] = (byte)Convert.ToInt32(value);
                         }
                     }
 
@@ -891,10 +891,10 @@ namespace ObvoTra
                 {
                     // saving.exe runs only while WriteBasicFunction runs and is killed as soon as
                     // it returns.
-                    Process p1 = Process.Start("saving.exe");
+                    Process saving = Process.Start("saving.exe");
                     WriteBasicFunction();
 
-                    p1.Kill();
+                    saving.Kill();
 
                 }
               
@@ -944,17 +944,17 @@ namespace ObvoTra
             byte[] WriteData = new byte[64];
 
 
-            int ub = System.Convert.ToInt32(Native.Totallist);
+            int total = System.Convert.ToInt32(Native.Totallist);
 
             
             int basicCount = 0;
             parser = new IniParser("ICON1028.ini");
 
             // Shown as "0|total". The text is set once and not updated inside the loop.
-            topTitle.Text = basicCount.ToString() + "|" + ub.ToString();
-            if (basicCount < ub)
+            topTitle.Text = basicCount.ToString() + "|" + total.ToString();
+            if (basicCount < total)
             {
-                for (int i = basicCount; i < ub; i++)
+                for (int i = basicCount; i < total; i++)
                 {
                     Parallel.For(0, size - 1, index =>
                     {
@@ -986,14 +986,14 @@ namespace ObvoTra
 
                     if (WriteData[6] != 0)
                     {
-                        int ptr;
+                        int n;
 
-                        for (ptr = 0; ptr < WriteData[6]; ptr++)
+                        for (n = 0; n < WriteData[6]; n++)
                         {
 
-                            String temp = (String)parser.GetSetting(TitleName, ptr.ToString());
+                            String value = parser.GetSetting(TitleName, n.ToString());
 
-                            WriteData[ptr + 7] = (byte)Convert.ToInt32(temp);
+                            WriteData[n + 7] = (byte)Convert.ToInt32(value);
                         }
                     }
 
