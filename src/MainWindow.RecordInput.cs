@@ -463,7 +463,7 @@ namespace ObvoTra
             // Pause arrives as two raw events: first make code 29 with VKey 19, then make code
             // 0x45 with VKey 0xff. Either one stops recording when Pause2Stop is set. When
             // Pause2Stop is off, the first event falls through to the generic branch and the
-            // second to the nowMessage branch. Left Ctrl shares make code 29 but has VKey 0x11, so
+            // second to the lastMessage branch. Left Ctrl shares make code 29 but has VKey 0x11, so
             // it never matches here.
             if ((raw.Keyboard.MakeCode == 29) && (raw.Keyboard.VKey == 19) && Native.Pause2Stop)
             {
@@ -902,24 +902,24 @@ namespace ObvoTra
                     // This key is logged only when its window message differs from the last one
                     // logged here. A held key therefore yields one down and one up entry, and
                     // repeats with the same message are dropped.
-                    if (nowMessage != (int)raw.Keyboard.Message)
+                    if (lastMessage != (int)raw.Keyboard.Message)
                     {
-                        nowMessage = (int)raw.Keyboard.Message;
+                        lastMessage = (int)raw.Keyboard.Message;
                         adddata(raw.Keyboard.MakeCode, raw.Keyboard.Flags, raw.Keyboard.Message, raw.Keyboard.VKey);
                     }
                 }
-                else if ((raw.Keyboard.MakeCode != this.vktemp) || (this.tempmessage != raw.Keyboard.Flags))
+                else if ((raw.Keyboard.MakeCode != this.lastMakeCode) || (this.lastFlags != raw.Keyboard.Flags))
                 {
-                    // Events with VKey 0xff are skipped without touching vktemp or tempmessage, so
+                    // Events with VKey 0xff are skipped without touching lastMakeCode or lastFlags, so
                     // they do not break the repeat check for the next real key.
                     if (raw.Keyboard.VKey != 0xff)
                     {
-                        this.vktemp = raw.Keyboard.MakeCode;
-                        this.tempmessage = raw.Keyboard.Flags;
+                        this.lastMakeCode = raw.Keyboard.MakeCode;
+                        this.lastFlags = raw.Keyboard.Flags;
 
                         // Make code 0x39 sets isHitEnter as the Enter keys do. It happens here
                         // only when the event passes the repeat check.
-                        if (vktemp == 0x39)
+                        if (lastMakeCode == 0x39)
                         {
                             this.isHitEnter = true;
                         }

@@ -61,9 +61,9 @@ namespace ObvoTra
         public BitmapImage imgMouseUp;
         public BitmapImage imgXYPoint;
         public BitmapImage imgTime;
-        int nowMessage;
-        int vktemp;
-        int tempmessage;
+        int lastMessage;
+        int lastMakeCode;
+        int lastFlags;
         int lastChunk;
         bool isnumenter => Native.isnumenter;
         bool isExistRecordingDlg
