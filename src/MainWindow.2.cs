@@ -14,7 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using LoopStyle = ObvoTra.LoopStyle;
 using DragEventArgs = System.Windows.DragEventArgs;
 
 

@@ -14,7 +14,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Ini;
-using MacroEngine;
 
 namespace ObvoTra
 {

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 
 using WinForms = System.Windows.Forms;
-using ObvoTra.CsCode;
 
 namespace ObvoTra.Krypton
 {

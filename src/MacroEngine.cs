@@ -1,5 +1,0 @@
-// MainWindow.4.xaml.cs imports this namespace but uses nothing from it; the declaration makes the
-// using resolve.
-namespace MacroEngine
-{
-}
