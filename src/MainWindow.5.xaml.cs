@@ -17,7 +17,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Interop;
 using System.Xml;
 using System.Threading;
-using ObvoTra.Helpers;
 namespace ObvoTra
 {
     /// <summary>
@@ -793,7 +792,7 @@ namespace ObvoTra
             // lists are reloaded.
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                Helpers.Helper.clearAppData();
+                Helper.clearAppData();
 
                 // Each default name is stored in Native.StructMacro and written to the device with
                 // the same string. Change both places together when changing a default.
