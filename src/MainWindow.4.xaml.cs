@@ -13,7 +13,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Ini;
 
 namespace ObvoTra
 {
@@ -1027,7 +1026,7 @@ namespace ObvoTra
         private void Reposition()
         {
             int y = 0;
-            ModelNameFromWmi = Ini.Helper.GetModelName("SELECT * FROM Win32_ComputerSystem", "Model");
+            ModelNameFromWmi = Helper.GetModelName("SELECT * FROM Win32_ComputerSystem", "Model");
             if (!ModelNameFromWmi.ToUpper().Contains("37"))
             {
                 Height = 673;
