@@ -76,7 +76,7 @@ namespace ObvoTra
                         // A press reads the live cursor and keeps it in lastPoint. The matching
                         // release reuses that point instead of reading again, so a drag records
                         // both ends at the press position.
-                        var pt = new POINTt();
+                        var pt = new POINT();
                         Win32.GetCursorPos(out pt);
                         this.lastPoint = new Point(pt.X, pt.Y);
 
@@ -229,7 +229,7 @@ namespace ObvoTra
 
                     if (this.bRecordMousePoint)
                     {
-                        var pt = new POINTt();
+                        var pt = new POINT();
                         Win32.GetCursorPos(out pt);
                         this.lastPoint = new Point(pt.X, pt.Y);
 
@@ -355,7 +355,7 @@ namespace ObvoTra
 
                     if (this.bRecordMousePoint)
                     {
-                        var pt = new POINTt();
+                        var pt = new POINT();
                         Win32.GetCursorPos(out pt);
                         this.lastPoint = new Point(pt.X, pt.Y);
 

@@ -9,7 +9,7 @@ namespace ObvoTra
     public class XyForm : Form
     {
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
-        public static extern bool GetCursorPos(out POINTt pt);
+        public static extern bool GetCursorPos(out POINT pt);
         private System.ComponentModel.IContainer components;
         private Label label1;
 
@@ -131,7 +131,7 @@ namespace ObvoTra
         }
         private void HookManager_MouseMove(object sender, MouseEventArgs e)
         {
-            POINTt p = new POINTt();
+            POINT p = new POINT();
             // Screen coordinates come from GetCursorPos, not from e, and are published to Native
             // for the overlay's timer.
             GetCursorPos(out p);
@@ -144,7 +144,7 @@ namespace ObvoTra
         }
         public void changePos()
         {
-            POINTt p = new POINTt();
+            POINT p = new POINT();
             GetCursorPos(out p);
             var xpos = p.X;
             var ypos = p.Y;

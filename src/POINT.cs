@@ -4,12 +4,12 @@ namespace ObvoTra
     /// Mirrors the Win32 POINT layout for GetCursorPos: two 32-bit ints, X then Y; do not
     /// reorder or add fields.
     /// </summary>
-    public struct POINTt
+    public struct POINT
     {
         public int X;
         public int Y;
 
-        public POINTt(int x, int y)
+        public POINT(int x, int y)
         {
             X = x;
             Y = y;
