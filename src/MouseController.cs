@@ -74,14 +74,10 @@ namespace ObvoTra
 		{
 			Native.keyaddress[key].Macroindex[profilevalue] = 255;
 			int offset = profilevalue * 8;
-			byte first = 0;
-			byte second = 0;
-			byte third = 0;
-			byte fourth = 0;
-			first = Native.keyaddress[key].DataBuf[offset];
-			second = Native.keyaddress[key].DataBuf[offset + 1];
-			third = Native.keyaddress[key].DataBuf[offset + 2];
-			fourth = Native.keyaddress[key].DataBuf[offset + 3];
+			byte first = Native.keyaddress[key].DataBuf[offset];
+			byte second = Native.keyaddress[key].DataBuf[offset + 1];
+			byte third = Native.keyaddress[key].DataBuf[offset + 2];
+			byte fourth = Native.keyaddress[key].DataBuf[offset + 3];
 			if (first == 255)
 			{
 				Native.keyaddress[key].ismacro[profilevalue] = 0;
@@ -101,9 +97,8 @@ namespace ObvoTra
 				}
 				Native.keyaddress[key].ismacro[profilevalue] = 2;
 				// E.g. third = 1 and fourth = 0x20 give 0x12000 = 73728, and 73728 / 4096 = 18.
-				uint address = (uint)((int)third << 16) + (uint)((uint)fourth << 8);
-				byte macroIndex = (byte)(address / 4096U);
-				Native.keyaddress[key].Macroindex[profilevalue] = macroIndex;
+				uint address = (uint)(third << 16) + ((uint)fourth << 8);
+				Native.keyaddress[key].Macroindex[profilevalue] = (byte)(address / 4096U);
 				return;
 			}
 			else
