@@ -250,10 +250,10 @@ namespace ObvoTra
         public static string CleanA = "Clear Memory";
         public static string HintClean = "Erase every macro and setting stored in the mouse.";
         public static string clean = "Erase every macro and setting stored in the mouse?";
-        public static string take1 = "Backup";
-        public static string take = "Save the mouse memory to a file.";
+        public static string backup = "Backup";
+        public static string HintBackup = "Save the mouse memory to a file.";
         public static string restore = "Restore";
-        public static string take2 = "Load the mouse memory from a file.";
+        public static string HintRestore = "Load the mouse memory from a file.";
         public static string update = "Software Update";
         public static string txtFirmwareUpdate = "Firmware Update";
         public static string updateFirmwareString = "Update the mouse firmware now?";

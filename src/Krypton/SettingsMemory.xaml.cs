@@ -16,11 +16,11 @@ namespace ObvoTra.Krypton
         public SettingsMemory()
         {
             InitializeComponent();
-            txtBackup.Text = Native.take;
-            txtRestore.Text = Native.take2;
+            txtBackup.Text = Native.HintBackup;
+            txtRestore.Text = Native.HintRestore;
             txtErase.Text = Native.HintClean;
             gridErase.Text = Native.CleanA;
-            gridBackup.Text = Native.take1;
+            gridBackup.Text = Native.backup;
             gridRestore.Text = Native.restore;
         }
 
