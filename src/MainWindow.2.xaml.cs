@@ -811,23 +811,23 @@ namespace ObvoTra
                 else if ((((raw.Keyboard.MakeCode == 15) && (
                     raw.Keyboard.VKey == 9)) && (
                     (raw.Keyboard.Flags == 0) || (raw.Keyboard.Flags == 1))) && (
-                    (raw.Keyboard.Flags == 1) && Native.istap))
+                    (raw.Keyboard.Flags == 1) && Native.istab))
                 {
-                    Native.istap = false;
+                    Native.istab = false;
                     adddata(raw.Keyboard.MakeCode, raw.Keyboard.Flags, raw.Keyboard.Message, raw.Keyboard.VKey);
                 }
                 else if ((((raw.Keyboard.MakeCode == 15) && (
                     raw.Keyboard.VKey == 9)) && (
                     (raw.Keyboard.Flags == 0) || (raw.Keyboard.Flags == 1))) && (
-                    (raw.Keyboard.Flags != 0) || Native.istap))
+                    (raw.Keyboard.Flags != 0) || Native.istab))
                 {
                 }
                 else if ((((raw.Keyboard.MakeCode == 15) && (
                     raw.Keyboard.VKey == 9)) && (
                     (raw.Keyboard.Flags == 0) || (raw.Keyboard.Flags == 1))) && (
-                    (raw.Keyboard.Flags == 0) && !Native.istap))
+                    (raw.Keyboard.Flags == 0) && !Native.istab))
                 {
-                    Native.istap = true;
+                    Native.istab = true;
                     adddata(raw.Keyboard.MakeCode, raw.Keyboard.Flags, raw.Keyboard.Message, raw.Keyboard.VKey);
                 }
                 else if ((((raw.Keyboard.MakeCode == 1) && (

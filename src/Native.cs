@@ -184,7 +184,7 @@ namespace ObvoTra
         // Keys seen pressed by the raw-input repeat filter.
         public static bool isleftshift, isrightshift, isleftctrl, isrightctrl, isleftalt, isrightalt;
         public static bool islwin, isrwin, isenter, isnumenter, isup, isdown, isleft, isright;
-        public static bool istap, isesc, isback, isslash;
+        public static bool istab, isesc, isback, isslash;
 
         // Step titles. [1] starts a key press title and [2] a key release title.
         public static string[] KeyboardString = { "Keyboard", "Key Press", "Key Release" };
