@@ -229,7 +229,7 @@ namespace ObvoTra
         public static string DeleteStr = "Delete";
         public static string ExportStr = "Export";
         public static string ImportStr = "Import";
-        public static string[] SDStr = { "Save" };
+        public static string[] SaveStr = { "Save" };
         public static string iconDefault = "Default Icons";
         public static string iconCustom = "Custom Icon";
         public static string edit = "Edit";

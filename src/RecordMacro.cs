@@ -112,7 +112,7 @@ namespace ObvoTra
 			this.txtDeleteOne.Text = Native.DeleteStr;
 			this.txtExport.Text = Native.ExportStr;
 			this.txtImport.Text = Native.ImportStr;
-			this.txtEditSave.Text = Native.SDStr[0];
+			this.txtEditSave.Text = Native.SaveStr[0];
 			this.txtNo_1.Text = Native.KeyboardMouseXYStr[0];
 			this.txtNo_1a.Text = Native.TimeIntervalStr[(this.optionTimePeriod + 1) % 3];
 			this.txtNo_1b.Text = Native.RunModeStr[this.optionRun];

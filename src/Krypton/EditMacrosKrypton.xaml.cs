@@ -209,7 +209,7 @@ namespace ObvoTra.Krypton
             btnDelete.Text = Native.DeleteStr;
             btnExport.Text = Native.ExportStr;
             btnImport.Text = Native.ImportStr;
-            btnEditSave.Text = Native.SDStr[0];
+            btnEditSave.Text = Native.SaveStr[0];
             TxtDefaultIcon.Text = Native.iconDefault;
             TxtUserIcon.Text = Native.iconCustom;
 

@@ -169,7 +169,7 @@ namespace ObvoTra.Osmium
             btnExport.Text = Native.ExportStr;
             btnImport.Text = Native.ImportStr;
 
-            btnEditSave.Text = Native.SDStr[0];
+            btnEditSave.Text = Native.SaveStr[0];
             TxtDefaultIcon.Text = Native.iconDefault;
             TxtUserIcon.Text = Native.iconCustom;
 
