@@ -76,7 +76,7 @@ namespace ObvoTra
                         // A press reads the live cursor and keeps it in lastPoint. The matching
                         // release reuses that point instead of reading again, so a drag records
                         // both ends at the press position.
-                        var pt = new POINTt();
+                        var pt = new POINT();
                         Win32.GetCursorPos(out pt);
                         this.lastPoint = new Point(pt.X, pt.Y);
 
@@ -229,7 +229,7 @@ namespace ObvoTra
 
                     if (this.bRecordMousePoint)
                     {
-                        var pt = new POINTt();
+                        var pt = new POINT();
                         Win32.GetCursorPos(out pt);
                         this.lastPoint = new Point(pt.X, pt.Y);
 
@@ -355,7 +355,7 @@ namespace ObvoTra
 
                     if (this.bRecordMousePoint)
                     {
-                        var pt = new POINTt();
+                        var pt = new POINT();
                         Win32.GetCursorPos(out pt);
                         this.lastPoint = new Point(pt.X, pt.Y);
 
@@ -811,23 +811,23 @@ namespace ObvoTra
                 else if ((((raw.Keyboard.MakeCode == 15) && (
                     raw.Keyboard.VKey == 9)) && (
                     (raw.Keyboard.Flags == 0) || (raw.Keyboard.Flags == 1))) && (
-                    (raw.Keyboard.Flags == 1) && Native.istap))
+                    (raw.Keyboard.Flags == 1) && Native.istab))
                 {
-                    Native.istap = false;
+                    Native.istab = false;
                     adddata(raw.Keyboard.MakeCode, raw.Keyboard.Flags, raw.Keyboard.Message, raw.Keyboard.VKey);
                 }
                 else if ((((raw.Keyboard.MakeCode == 15) && (
                     raw.Keyboard.VKey == 9)) && (
                     (raw.Keyboard.Flags == 0) || (raw.Keyboard.Flags == 1))) && (
-                    (raw.Keyboard.Flags != 0) || Native.istap))
+                    (raw.Keyboard.Flags != 0) || Native.istab))
                 {
                 }
                 else if ((((raw.Keyboard.MakeCode == 15) && (
                     raw.Keyboard.VKey == 9)) && (
                     (raw.Keyboard.Flags == 0) || (raw.Keyboard.Flags == 1))) && (
-                    (raw.Keyboard.Flags == 0) && !Native.istap))
+                    (raw.Keyboard.Flags == 0) && !Native.istab))
                 {
-                    Native.istap = true;
+                    Native.istab = true;
                     adddata(raw.Keyboard.MakeCode, raw.Keyboard.Flags, raw.Keyboard.Message, raw.Keyboard.VKey);
                 }
                 else if ((((raw.Keyboard.MakeCode == 1) && (

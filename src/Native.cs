@@ -184,7 +184,7 @@ namespace ObvoTra
         // Keys seen pressed by the raw-input repeat filter.
         public static bool isleftshift, isrightshift, isleftctrl, isrightctrl, isleftalt, isrightalt;
         public static bool islwin, isrwin, isenter, isnumenter, isup, isdown, isleft, isright;
-        public static bool istap, isesc, isback, isslash;
+        public static bool istab, isesc, isback, isslash;
 
         // Step titles. [1] starts a key press title and [2] a key release title.
         public static string[] KeyboardString = { "Keyboard", "Key Press", "Key Release" };
@@ -229,7 +229,7 @@ namespace ObvoTra
         public static string DeleteStr = "Delete";
         public static string ExportStr = "Export";
         public static string ImportStr = "Import";
-        public static string[] SDStr = { "Save" };
+        public static string[] SaveStr = { "Save" };
         public static string iconDefault = "Default Icons";
         public static string iconCustom = "Custom Icon";
         public static string edit = "Edit";
@@ -250,10 +250,10 @@ namespace ObvoTra
         public static string CleanA = "Clear Memory";
         public static string HintClean = "Erase every macro and setting stored in the mouse.";
         public static string clean = "Erase every macro and setting stored in the mouse?";
-        public static string take1 = "Backup";
-        public static string take = "Save the mouse memory to a file.";
+        public static string backup = "Backup";
+        public static string HintBackup = "Save the mouse memory to a file.";
         public static string restore = "Restore";
-        public static string take2 = "Load the mouse memory from a file.";
+        public static string HintRestore = "Load the mouse memory from a file.";
         public static string update = "Software Update";
         public static string txtFirmwareUpdate = "Firmware Update";
         public static string updateFirmwareString = "Update the mouse firmware now?";
