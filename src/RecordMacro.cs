@@ -229,25 +229,25 @@ namespace ObvoTra
 					this.XyDlgWpf.InitForm();
 					this.XyDlgWpf.ShowDialog();
 					Native.dropOption = -1;
-					string Str = "X:" + Native.newXPos + ",Y:" + Native.newYPos;
-					MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Str, this.imgXYPoint, "", ""));
+					string pointTitle = "X:" + Native.newXPos + ",Y:" + Native.newYPos;
+					MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", pointTitle, this.imgXYPoint, "", ""));
 					this.XyDlgWpf = null;
 				}
 			}
 			else
 			{
-				HotkeyMacro item2 = e.Data.GetData(typeof(HotkeyMacro)) as HotkeyMacro;
+				HotkeyMacro draggedItem = e.Data.GetData(typeof(HotkeyMacro)) as HotkeyMacro;
 				HotkeyMacro hotkeyMacro = RecordMacro.GetObjectDataFromPoint(listBox, e.GetPosition(listBox)) as HotkeyMacro;
-				if (item2 != null && hotkeyMacro != null)
+				if (draggedItem != null && hotkeyMacro != null)
 				{
 					// The target's index is taken before removal. Example: in A,B,C, dropping A on
 					// C gives B,C,A, and dropping C on A gives C,A,B.
 					int selectedIndex = MainWindow._Window1._MacroDetails.IndexOf(hotkeyMacro);
 
-					MainWindow._Window1._MacroDetails.Remove(item2);
-					MainWindow._Window1._MacroDetails.Insert(selectedIndex, item2);
+					MainWindow._Window1._MacroDetails.Remove(draggedItem);
+					MainWindow._Window1._MacroDetails.Insert(selectedIndex, draggedItem);
 
-					this.listViewMacros.SelectedItem = item2;
+					this.listViewMacros.SelectedItem = draggedItem;
 				}
 			}
 			Native.hasChangeMacroDetails = true;
@@ -493,9 +493,9 @@ namespace ObvoTra
 					// wins. A title that matches no branch writes nothing.
 					if (current.Title.IndexOf(Native.KeyboardString[1]) > -1)
 					{
-						int num2 = 0;
-						num2 = Convert.ToInt32(current.Id);
-						bool isConsumerKey = num2 == 176 || num2 == 205 || num2 == 548 || num2 == 549 || num2 == 226 || num2 == 394 || num2 == 183 || num2 == 547 || num2 == 554 || num2 == 545 || num2 == 387 || num2 == 233 || num2 == 234 || num2 == 181 || num2 == 182 || num2 == 402;
+						int keyId = 0;
+						keyId = Convert.ToInt32(current.Id);
+						bool isConsumerKey = keyId == 176 || keyId == 205 || keyId == 548 || keyId == 549 || keyId == 226 || keyId == 394 || keyId == 183 || keyId == 547 || keyId == 554 || keyId == 545 || keyId == 387 || keyId == 233 || keyId == 234 || keyId == 181 || keyId == 182 || keyId == 402;
 						// A title containing "Alt" or "ALT" always takes the plain key encoding,
 						// even when its Id is in the consumer list.
 						if (isConsumerKey && current.Title.IndexOf("Alt") < 0 && current.Title.IndexOf("ALT") < 0)
@@ -505,19 +505,19 @@ namespace ObvoTra
 							// 36 + 2*256.
 							array[num] = 50;
 							num++;
-							byte[] array2 = new byte[2];
-							array2[0] = (byte)(num2 & 255);
-							array2[1] = (byte)(num2 >> 8 & 255);
-							array[num] = array2[0];
+							byte[] idBytes = new byte[2];
+							idBytes[0] = (byte)(keyId & 255);
+							idBytes[1] = (byte)(keyId >> 8 & 255);
+							array[num] = idBytes[0];
 							num++;
-							array[num] = array2[1];
+							array[num] = idBytes[1];
 							num++;
 						}
 						else
 						{
 							array[num] = 34;
 							num++;
-							array[num] = (byte)(num2 & 255);
+							array[num] = (byte)(keyId & 255);
 							num++;
 							array[num] = 255;
 							num++;
@@ -536,9 +536,9 @@ namespace ObvoTra
 						}
 						else
 						{
-							int num3 = 0;
-							num3 = Convert.ToInt32(current.Id);
-							bool isConsumerKey = num3 == 176 || num3 == 205 || num3 == 548 || num3 == 549 || num3 == 226 || num3 == 394 || num3 == 183 || num3 == 547 || num3 == 554 || num3 == 545 || num3 == 387 || num3 == 233 || num3 == 234 || num3 == 181 || num3 == 182 || num3 == 402;
+							int keyId = 0;
+							keyId = Convert.ToInt32(current.Id);
+							bool isConsumerKey = keyId == 176 || keyId == 205 || keyId == 548 || keyId == 549 || keyId == 226 || keyId == 394 || keyId == 183 || keyId == 547 || keyId == 554 || keyId == 545 || keyId == 387 || keyId == 233 || keyId == 234 || keyId == 181 || keyId == 182 || keyId == 402;
 							if (isConsumerKey && current.Title.IndexOf("Alt") < 0 && current.Title.IndexOf("ALT") < 0)
 							{
 								array[num] = 82;
@@ -552,7 +552,7 @@ namespace ObvoTra
 							{
 								array[num] = 40;
 								num++;
-								array[num] = (byte)(num3 & 255);
+								array[num] = (byte)(keyId & 255);
 								num++;
 								array[num] = 255;
 								num++;
@@ -656,32 +656,32 @@ namespace ObvoTra
 						// realX and realY must be nonzero, or the scaling divisions throw.
 						int monitorWidth = Native.realX;
 						int monitorHeight = Native.realY;
-						int num4 = current.Title.IndexOf(",");
-						string s = current.Title.Substring(2, num4 - 2);
+						int commaIndex = current.Title.IndexOf(",");
+						string xText = current.Title.Substring(2, commaIndex - 2);
 						array[num] = 26;
 						num++;
-						int num5 = Convert.ToInt32(s);
+						int x = Convert.ToInt32(xText);
 						// Screen pixels are scaled to a 0..32767 range and stored low byte first.
 						// Example: X 960 on realX 1920 gives 960*32767/1920 = 16383, written as
 						// 255 then 63.
-						int num6 = num5 * 32767 / monitorWidth;
-						int num7 = num6 % 256;
-						int num8 = num6 / 256;
-						array[num] = (byte)num7;
+						int scaledX = x * 32767 / monitorWidth;
+						int xLow = scaledX % 256;
+						int xHigh = scaledX / 256;
+						array[num] = (byte)xLow;
 						num++;
-						array[num] = (byte)num8;
+						array[num] = (byte)xHigh;
 						num++;
-						int num9 = current.Title.IndexOf("Y:");
+						int yIndex = current.Title.IndexOf("Y:");
 						// Takes everything after "Y:" to the end of the title, so "X:960,Y:540"
 						// yields "540".
-						string s2 = current.Title.Substring(num9 + 2, current.Title.Length - (num9 + 1) - 1);
-						int num10 = Convert.ToInt32(s2);
-						int num11 = num10 * 32767 / monitorHeight;
-						int num12 = num11 % 256;
-						int num13 = num11 / 256;
-						array[num] = (byte)num12;
+						string yText = current.Title.Substring(yIndex + 2, current.Title.Length - (yIndex + 1) - 1);
+						int y = Convert.ToInt32(yText);
+						int scaledY = y * 32767 / monitorHeight;
+						int yLow = scaledY % 256;
+						int yHigh = scaledY / 256;
+						array[num] = (byte)yLow;
 						num++;
-						array[num] = (byte)num13;
+						array[num] = (byte)yHigh;
 						num++;
 						array[num] = 255;
 						num++;
@@ -690,28 +690,27 @@ namespace ObvoTra
 					{
 						// The delay is what remains after stripping the TimeStr[0] prefix and the
 						// TimeStr[1] suffix. It must be an integer, or Convert.ToInt32 throws.
-						string text = current.Title.Substring(Native.TimeStr[0].Length, current.Title.Length - Native.TimeStr[0].Length - Native.TimeStr[1].Length);
-						string s3 = text;
+						string delayText = current.Title.Substring(Native.TimeStr[0].Length, current.Title.Length - Native.TimeStr[0].Length - Native.TimeStr[1].Length);
 						// Delays above 255 use tag 67 with the high byte first. Example: 1000 is
 						// written as 67, 3, 232. Shorter delays use tag 65, the value, and a 0.
-						if (Convert.ToInt32(s3) > 255)
+						if (Convert.ToInt32(delayText) > 255)
 						{
 							array[num] = 67;
 							num++;
-							int num14 = Convert.ToInt32(s3);
-							byte[] array3 = new byte[2];
-							array3[0] = (byte)(num14 & 255);
-							array3[1] = (byte)(num14 >> 8 & 255);
-							array[num] = array3[1];
+							int delay = Convert.ToInt32(delayText);
+							byte[] delayBytes = new byte[2];
+							delayBytes[0] = (byte)(delay & 255);
+							delayBytes[1] = (byte)(delay >> 8 & 255);
+							array[num] = delayBytes[1];
 							num++;
-							array[num] = array3[0];
+							array[num] = delayBytes[0];
 							num++;
 						}
 						else
 						{
 							array[num] = 65;
 							num++;
-							array[num] = (byte)(Convert.ToInt32(s3) & 255);
+							array[num] = (byte)(Convert.ToInt32(delayText) & 255);
 							num++;
 							array[num] = 0;
 							num++;
@@ -754,8 +753,8 @@ namespace ObvoTra
 			}
 			Native.XPos = System.Windows.Application.Current.MainWindow.Left;
 			Native.YPos = System.Windows.Application.Current.MainWindow.Top;
-			string text = "";
-			int num = 0;
+			string fileName = "";
+			int byteCount = 0;
 			Native.importFileName = "";
 			if (this.OpenFileForm == null)
 			{
@@ -767,40 +766,40 @@ namespace ObvoTra
 			{
 				return;
 			}
-			text = Native.importFileName;
-			using (StreamReader streamReader = new StreamReader(text))
+			fileName = Native.importFileName;
+			using (StreamReader streamReader = new StreamReader(fileName))
 			{
-				string text2 = "";
+				string line = "";
 				// The first line must be exactly "[MacroK]" and the second must hold the count
 				// after '='. Otherwise nothing is imported.
 				if (streamReader.ReadLine() != "[MacroK]")
 				{
 					return;
 				}
-				text2 = streamReader.ReadLine();
-				int num2 = text2.IndexOf("=");
-				num = Convert.ToInt32(text2.Substring(num2 + 1, text2.Length - num2 - 1));
+				line = streamReader.ReadLine();
+				int countSeparator = line.IndexOf("=");
+				byteCount = Convert.ToInt32(line.Substring(countSeparator + 1, line.Length - countSeparator - 1));
 				// A count of 0 stops the import before the list is cleared.
-				if (num == 0)
+				if (byteCount == 0)
 				{
 					return;
 				}
-				this.m_str_char = new byte[num];
-				int num3 = 0;
-				int num4 = 0;
-				int num5 = 0;
-				while ((text2 = streamReader.ReadLine()) != null)
+				this.m_str_char = new byte[byteCount];
+				int separator = 0;
+				int byteValue = 0;
+				int byteIndex = 0;
+				while ((line = streamReader.ReadLine()) != null)
 				{
-					num3 = text2.IndexOf("=");
-					num4 = Convert.ToInt32(text2.Substring(num3 + 1, text2.Length - num3 - 1));
+					separator = line.IndexOf("=");
+					byteValue = Convert.ToInt32(line.Substring(separator + 1, line.Length - separator - 1));
 					// Values are stored in line order; the index before '=' is not read. Each
 					// value is cast to byte, so only its low 8 bits survive. More value lines than
 					// count run past the array.
-					this.m_str_char[num5] = (byte)num4;
-					num5++;
+					this.m_str_char[byteIndex] = (byte)byteValue;
+					byteIndex++;
 				}
 			}
-			this.SetMacroList(num);
+			this.SetMacroList(byteCount);
 			this.hasChangeMacroDetails = true;
 		}
 		
@@ -869,11 +868,11 @@ namespace ObvoTra
 					// after it is reached by the loop's own increment and matches no tag, so it is
 					// skipped. Never use 255 as a tag.
 					i++;
-					int num = MainWindow._Window1.MapCodeMKandHW(true, (int)this.m_str_char[i]);
+					int keyCode = MainWindow._Window1.MapCodeMKandHW(true, this.m_str_char[i]);
 					// GetKeyNameText takes the scan code in bits 16-23. 16777216 is bit 24, set
 					// here when the mapped code has any bit of 0xE000 set.
-					int lParam = (int)((byte)num) << 16;
-					if ((num & 57344) > 0)
+					int lParam = (byte)keyCode << 16;
+					if ((keyCode & 57344) > 0)
 					{
 						lParam |= 16777216;
 					}
@@ -891,37 +890,37 @@ namespace ObvoTra
 				else if (this.m_str_char[i] == 40)
 				{
 					i++;
-					int num2 = MainWindow._Window1.MapCodeMKandHW(true, (int)this.m_str_char[i]);
-					int lParam2 = (int)((byte)num2) << 16;
-					if ((num2 & 57344) > 0)
+					int keyCode = MainWindow._Window1.MapCodeMKandHW(true, this.m_str_char[i]);
+					int lParam = (byte)keyCode << 16;
+					if ((keyCode & 57344) > 0)
 					{
-						lParam2 |= 16777216;
+						lParam |= 16777216;
 					}
-					if (lParam2 == 4521984)
+					if (lParam == 4521984)
 					{
-						lParam2 |= 16777216;
+						lParam |= 16777216;
 					}
-					if (lParam2 == 12910592)
+					if (lParam == 12910592)
 					{
-						lParam2 |= 4521984;
+						lParam |= 4521984;
 					}
-					Win32.GetKeyNameText(lParam2, stringBuilder, 100);
+					Win32.GetKeyNameText(lParam, stringBuilder, 100);
 					MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " " + stringBuilder.ToString(), this.imgKeyUp, "", ((int)this.m_str_char[i]).ToString()));
 				}
 				else if (this.m_str_char[i] == 50 || this.m_str_char[i] == 82)
 				{
-					byte[] array = new byte[2];
+					byte[] codeBytes = new byte[2];
 					i++;
-					array[0] = this.m_str_char[i];
+					codeBytes[0] = this.m_str_char[i];
 					i++;
-					array[1] = this.m_str_char[i];
-					int num3 = (int)array[0];
-					int num4 = (int)array[1] * 256;
-					int key = num3 + num4;
+					codeBytes[1] = this.m_str_char[i];
+					int low = codeBytes[0];
+					int high = codeBytes[1] * 256;
+					int key = low + high;
 					// The release encodings (tag 82, or 50/82 with a zero low byte) become a
 					// Multi-Media release entry. Otherwise the two bytes form the consumer key,
 					// kept as the entry's Id.
-					if (num3 == 0)
+					if (low == 0)
 					{
 						MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " Multi-Media", this.imgMouseDown, "", ""));
 					}
@@ -937,22 +936,22 @@ namespace ObvoTra
 				}
 				else if (this.m_str_char[i] == 26)
 				{
-					byte[] array2 = new byte[5];
+					byte[] pointBytes = new byte[5];
 					i++;
-					array2[0] = this.m_str_char[i];
+					pointBytes[0] = this.m_str_char[i];
 					i++;
-					array2[1] = this.m_str_char[i];
+					pointBytes[1] = this.m_str_char[i];
 					i++;
-					array2[2] = this.m_str_char[i];
+					pointBytes[2] = this.m_str_char[i];
 					i++;
-					array2[3] = this.m_str_char[i];
+					pointBytes[3] = this.m_str_char[i];
 					i++;
-					array2[4] = this.m_str_char[i];
+					pointBytes[4] = this.m_str_char[i];
 					// Tag 26 covers two step types, each with five bytes after the tag. Five 255
 					// bytes is the left-release step. Anything else is an X/Y point. A scaled axis
 					// never exceeds 32767 while the point lies on screen, so its high byte stays
 					// at or below 127 and cannot read as 255.
-					if (array2[0] == 255 && array2[1] == 255 && array2[2] == 255 && array2[3] == 255 && array2[4] == 255)
+					if (pointBytes[0] == 255 && pointBytes[1] == 255 && pointBytes[2] == 255 && pointBytes[3] == 255 && pointBytes[4] == 255)
 					{
 						MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.MouseString[1].ToString(), this.imgMouseUp, "", ""));
 					}
@@ -960,26 +959,26 @@ namespace ObvoTra
 					{
 						int monitorWidth = Native.realX;
 						int monitorHeight = Native.realY;
-						byte b = array2[0];
-						byte b2 = array2[1];
-						int num5 = (int)b2 * 256 + (int)b;
-						int num6 = num5 * monitorWidth / 32767;
-						byte b3 = array2[2];
-						byte b4 = array2[3];
-						int num7 = (int)b4 * 256 + (int)b3;
-						int num8 = num7 * monitorHeight / 32767;
+						byte xLow = pointBytes[0];
+						byte xHigh = pointBytes[1];
+						int scaledX = xHigh * 256 + xLow;
+						int x = scaledX * monitorWidth / 32767;
+						byte yLow = pointBytes[2];
+						byte yHigh = pointBytes[3];
+						int scaledY = yHigh * 256 + yLow;
+						int y = scaledY * monitorHeight / 32767;
 						// Both divisions truncate, so one pixel is added back to any nonzero axis.
 						// Example: bytes 255,63 give 16383, and 16383*1920/32767 = 959, which
 						// becomes 960 again. A stored 0 stays 0, so the add is skipped for it.
-						if (b != 0 || b2 != 0)
+						if (xLow != 0 || xHigh != 0)
 						{
-							num6++;
+							x++;
 						}
-						if (b3 != 0 || b4 != 0)
+						if (yLow != 0 || yHigh != 0)
 						{
-							num8++;
+							y++;
 						}
-						MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", "X:" + num6.ToString() + ",Y:" + num8.ToString(), this.imgXYPoint, "", ""));
+						MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", "X:" + x.ToString() + ",Y:" + y.ToString(), this.imgXYPoint, "", ""));
 					}
 				}
 				else if (this.m_str_char[i] == 18)
@@ -1025,23 +1024,23 @@ namespace ObvoTra
 				}
 				else if (this.m_str_char[i] == 67)
 				{
-					byte[] array3 = new byte[2];
+					byte[] delayBytes = new byte[2];
 					i++;
-					array3[0] = this.m_str_char[i];
+					delayBytes[0] = this.m_str_char[i];
 					i++;
-					array3[1] = this.m_str_char[i];
-					int num9 = (int)array3[1];
-					int num10 = (int)array3[0] * 256;
-					int num11 = num9 + num10;
+					delayBytes[1] = this.m_str_char[i];
+					int low = delayBytes[1];
+					int high = delayBytes[0] * 256;
+					int delay = low + high;
 					// m_timecount keeps the last long delay read.
-					MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + num11.ToString() + Native.TimeStr[1].ToString(), this.imgTime, "", ""));
-					this.m_timecount = num11;
+					MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + delay.ToString() + Native.TimeStr[1].ToString(), this.imgTime, "", ""));
+					this.m_timecount = delay;
 				}
 				else if (this.m_str_char[i] == 65)
 				{
 					i++;
-					int num12 = (int)this.m_str_char[i];
-					MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + num12.ToString() + Native.TimeStr[1].ToString(), this.imgTime, "", ""));
+					int delay = this.m_str_char[i];
+					MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + delay.ToString() + Native.TimeStr[1].ToString(), this.imgTime, "", ""));
 				}
 			}
 			this.listViewMacros.ItemsSource = MainWindow._Window1._MacroDetails;
@@ -1161,8 +1160,8 @@ namespace ObvoTra
 				this.DlgTimeForm.changePos();
 				this.DlgTimeForm.ShowDialog();
 				MainWindow._Window1._MacroDetails.Remove(item);
-				HotkeyMacro item2 = new HotkeyMacro("", Native.TimeStr[0] + Native.newTimeInterval.ToString() + Native.TimeStr[1], this.imgTime, "", "");
-				MainWindow._Window1._MacroDetails.Insert(selectedIndex, item2);
+				HotkeyMacro replacement = new HotkeyMacro("", Native.TimeStr[0] + Native.newTimeInterval.ToString() + Native.TimeStr[1], this.imgTime, "", "");
+				MainWindow._Window1._MacroDetails.Insert(selectedIndex, replacement);
 				return;
 			}
 			if (item.Title.IndexOf(Native.MouseString[0]) > -1)
@@ -1180,13 +1179,13 @@ namespace ObvoTra
 				MainWindow._Window1._MacroDetails.Remove(item);
 				if (Native.isMouseLeft)
 				{
-					HotkeyMacro item3 = new HotkeyMacro("", Native.MouseString[0], this.imgMouseDown, "", "");
-					MainWindow._Window1._MacroDetails.Insert(selectedIndex, item3);
+					HotkeyMacro replacement = new HotkeyMacro("", Native.MouseString[0], this.imgMouseDown, "", "");
+					MainWindow._Window1._MacroDetails.Insert(selectedIndex, replacement);
 				}
 				else
 				{
-					HotkeyMacro item4 = new HotkeyMacro("", Native.MouseString[2], this.imgMouseDown, "", "");
-					MainWindow._Window1._MacroDetails.Insert(selectedIndex, item4);
+					HotkeyMacro replacement = new HotkeyMacro("", Native.MouseString[2], this.imgMouseDown, "", "");
+					MainWindow._Window1._MacroDetails.Insert(selectedIndex, replacement);
 				}
 				this.MouseFormWpf = null;
 				return;
@@ -1206,13 +1205,13 @@ namespace ObvoTra
 				MainWindow._Window1._MacroDetails.Remove(item);
 				if (Native.isMouseLeft)
 				{
-					HotkeyMacro item5 = new HotkeyMacro("", Native.MouseString[1], this.imgMouseUp, "", "");
-					MainWindow._Window1._MacroDetails.Insert(selectedIndex, item5);
+					HotkeyMacro replacement = new HotkeyMacro("", Native.MouseString[1], this.imgMouseUp, "", "");
+					MainWindow._Window1._MacroDetails.Insert(selectedIndex, replacement);
 				}
 				else
 				{
-					HotkeyMacro item6 = new HotkeyMacro("", Native.MouseString[3], this.imgMouseUp, "", "");
-					MainWindow._Window1._MacroDetails.Insert(selectedIndex, item6);
+					HotkeyMacro replacement = new HotkeyMacro("", Native.MouseString[3], this.imgMouseUp, "", "");
+					MainWindow._Window1._MacroDetails.Insert(selectedIndex, replacement);
 				}
 				this.MouseFormWpf = null;
 				return;
@@ -1234,13 +1233,13 @@ namespace ObvoTra
 				MainWindow._Window1._MacroDetails.Remove(item);
 				if (Native.isMouseLeft)
 				{
-					HotkeyMacro item7 = new HotkeyMacro("", Native.MouseString[0], this.imgMouseDown, "", "");
-					MainWindow._Window1._MacroDetails.Insert(selectedIndex, item7);
+					HotkeyMacro replacement = new HotkeyMacro("", Native.MouseString[0], this.imgMouseDown, "", "");
+					MainWindow._Window1._MacroDetails.Insert(selectedIndex, replacement);
 				}
 				else
 				{
-					HotkeyMacro item8 = new HotkeyMacro("", Native.MouseString[2], this.imgMouseDown, "", "");
-					MainWindow._Window1._MacroDetails.Insert(selectedIndex, item8);
+					HotkeyMacro replacement = new HotkeyMacro("", Native.MouseString[2], this.imgMouseDown, "", "");
+					MainWindow._Window1._MacroDetails.Insert(selectedIndex, replacement);
 				}
 				this.MouseFormWpf = null;
 				return;
@@ -1260,13 +1259,13 @@ namespace ObvoTra
 				MainWindow._Window1._MacroDetails.Remove(item);
 				if (Native.isMouseLeft)
 				{
-					HotkeyMacro item9 = new HotkeyMacro("", Native.MouseString[1], this.imgMouseUp, "", "");
-					MainWindow._Window1._MacroDetails.Insert(selectedIndex, item9);
+					HotkeyMacro replacement = new HotkeyMacro("", Native.MouseString[1], this.imgMouseUp, "", "");
+					MainWindow._Window1._MacroDetails.Insert(selectedIndex, replacement);
 				}
 				else
 				{
-					HotkeyMacro item10 = new HotkeyMacro("", Native.MouseString[3], this.imgMouseUp, "", "");
-					MainWindow._Window1._MacroDetails.Insert(selectedIndex, item10);
+					HotkeyMacro replacement = new HotkeyMacro("", Native.MouseString[3], this.imgMouseUp, "", "");
+					MainWindow._Window1._MacroDetails.Insert(selectedIndex, replacement);
 				}
 				this.MouseFormWpf = null;
 				return;
@@ -1407,10 +1406,9 @@ namespace ObvoTra
 		private void optionInput_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
 		{
 			MainWindow._Window1.setBlock(true);
-			int num = this.optionKeyboardMouse;
 			// Cycles 0..4. The second switch sets bRecordMousePoint (false for modes 1 and 4) and
 			// keyboardonly (0 for modes 0 and 1, else the mode number).
-			switch (num)
+			switch (this.optionKeyboardMouse)
 			{
 				case 0:
 					this.optionKeyboardMouse = 1;
