@@ -113,9 +113,9 @@ namespace ObvoTra
 			this.txtExport.Text = Native.ExportStr;
 			this.txtImport.Text = Native.ImportStr;
 			this.txtEditSave.Text = Native.SDStr[0];
-			this.txtNo_1.Text = Native.KeyboardMouseXYStr[0];
-			this.txtNo_1a.Text = Native.TimeIntervalStr[(this.optionTimePeriod + 1) % 3];
-			this.txtNo_1b.Text = Native.RunModeStr[this.optionRun];
+			this.txtInputOption.Text = Native.KeyboardMouseXYStr[0];
+			this.txtTimeOption.Text = Native.TimeIntervalStr[(this.optionTimePeriod + 1) % 3];
+			this.txtRunOption.Text = Native.RunModeStr[this.optionRun];
 		}
 
 		private void LoadMacroDataTimer_Tick(object sender, System.EventArgs e)
@@ -373,9 +373,9 @@ namespace ObvoTra
 				Native.isExistRecordingDlg = false;
 				return;
 			}
-			// Moves keyboard focus to the zero-size btnNull_1, away from the name box and the
+			// Moves keyboard focus to the zero-size btnFocusTarget, away from the name box and the
 			// lists.
-			Keyboard.Focus(this.btnNull_1);
+			Keyboard.Focus(this.btnFocusTarget);
 			MainWindow._Window1.setBlock(true);
 			MainWindow._Window1.listViewMacrosItemsCount = this.listViewMacros.Items.Count;
 			MainWindow._Window1.macroNameText = this.macroName.Text;
@@ -855,8 +855,8 @@ namespace ObvoTra
 				this.optionTimePeriod = 2;
 			}
 			// The labels and the recorders take the header's options, as at the start.
-			this.txtNo_1a.Text = Native.TimeIntervalStr[(this.optionTimePeriod + 1) % 3];
-			this.txtNo_1b.Text = Native.RunModeStr[this.optionRun];
+			this.txtTimeOption.Text = Native.TimeIntervalStr[(this.optionTimePeriod + 1) % 3];
+			this.txtRunOption.Text = Native.RunModeStr[this.optionRun];
 			Native.isRecordPeriodTime = this.optionTimePeriod != 2;
 			StringBuilder stringBuilder = new StringBuilder(100);
 			System.Windows.Media.Imaging.BitmapImage image = null;
@@ -1057,7 +1057,7 @@ namespace ObvoTra
 				// new palette step (0) from a reorder within the list (1).
 				this.DropSourceType = 0;
 				System.Windows.DragDrop.DoDragDrop(listBox, dataFromListBox, System.Windows.DragDropEffects.Move);
-				Keyboard.Focus(this.btnNull_1);
+				Keyboard.Focus(this.btnFocusTarget);
 			}
 		}
 
@@ -1328,19 +1328,19 @@ namespace ObvoTra
 				{
 					if (num == 2)
 					{
-						this.txtNo_1b.Text = Native.RunModeStr[0];
+						this.txtRunOption.Text = Native.RunModeStr[0];
 						this.optionRun = 0;
 					}
 				}
 				else
 				{
-					this.txtNo_1b.Text = Native.RunModeStr[2];
+					this.txtRunOption.Text = Native.RunModeStr[2];
 					this.optionRun = 2;
 				}
 			}
 			else
 			{
-				this.txtNo_1b.Text = Native.RunModeStr[1];
+				this.txtRunOption.Text = Native.RunModeStr[1];
 				this.optionRun = 1;
 			}
 			MainWindow._Window1.optionRun = this.optionRun;
@@ -1359,21 +1359,21 @@ namespace ObvoTra
 				{
 					if (num == 2)
 					{
-						this.txtNo_1a.Text = Native.TimeIntervalStr[1];
+						this.txtTimeOption.Text = Native.TimeIntervalStr[1];
 						this.optionTimePeriod = 0;
 						Native.isRecordPeriodTime = true;
 					}
 				}
 				else
 				{
-					this.txtNo_1a.Text = Native.TimeIntervalStr[0];
+					this.txtTimeOption.Text = Native.TimeIntervalStr[0];
 					this.optionTimePeriod = 2;
 					Native.isRecordPeriodTime = false;
 				}
 			}
 			else
 			{
-				this.txtNo_1a.Text = Native.TimeIntervalStr[2];
+				this.txtTimeOption.Text = Native.TimeIntervalStr[2];
 				this.optionTimePeriod = 1;
 				Native.isRecordPeriodTime = true;
 			}
@@ -1412,23 +1412,23 @@ namespace ObvoTra
 			{
 				case 0:
 					this.optionKeyboardMouse = 1;
-					this.txtNo_1.Text = Native.KeyboardMouseXYStr[1];
+					this.txtInputOption.Text = Native.KeyboardMouseXYStr[1];
 					break;
 				case 1:
 					this.optionKeyboardMouse = 2;
-					this.txtNo_1.Text = Native.KeyboardMouseXYStr[2];
+					this.txtInputOption.Text = Native.KeyboardMouseXYStr[2];
 					break;
 				case 2:
 					this.optionKeyboardMouse = 3;
-					this.txtNo_1.Text = Native.KeyboardMouseXYStr[3];
+					this.txtInputOption.Text = Native.KeyboardMouseXYStr[3];
 					break;
 				case 3:
 					this.optionKeyboardMouse = 4;
-					this.txtNo_1.Text = Native.KeyboardMouseXYStr[4];
+					this.txtInputOption.Text = Native.KeyboardMouseXYStr[4];
 					break;
 				case 4:
 					this.optionKeyboardMouse = 0;
-					this.txtNo_1.Text = Native.KeyboardMouseXYStr[0];
+					this.txtInputOption.Text = Native.KeyboardMouseXYStr[0];
 					break;
 			}
 
