@@ -1751,7 +1751,7 @@ namespace ObvoTra
         /// DatatoTempbuffer_Holtek_Auto writes. It is followed by a key press (0x22, code, 0xFF) or
         /// a consumer press (0x32, code low byte, code high byte).
         /// </summary>
-        public static bool CheckBasicHotkeyInFlashrom_2(int indexBasic, byte DataBuf0, byte DataBuf1, byte DataBuf2, byte DataBuf3)
+        public static bool CheckBasicHotkeyInFlashrom(int indexBasic, byte DataBuf0, byte DataBuf1, byte DataBuf2, byte DataBuf3)
         {
             switch (indexBasic)
             {

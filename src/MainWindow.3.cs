@@ -1059,7 +1059,7 @@ namespace ObvoTra
             uint add = 520192;
 
             // Checks the 26 blocks i = 1..26 and returns false at the first one whose leading 4
-            // bytes fail CheckBasicHotkeyInFlashrom_2.
+            // bytes fail CheckBasicHotkeyInFlashrom.
             for (int i = 1; i < 27; i++)
             {
                 Parallel.For(0, 79, index =>
@@ -1085,7 +1085,7 @@ namespace ObvoTra
                 CmdBuf[5] = (byte)64;
                 ReadWriteBulkHJ(ref CmdBuf, ref DataBuf,false);
 
-                checkflag=MacroService.CheckBasicHotkeyInFlashrom_2(i, DataBuf[0], DataBuf[1], DataBuf[2], DataBuf[3]);
+                checkflag=MacroService.CheckBasicHotkeyInFlashrom(i, DataBuf[0], DataBuf[1], DataBuf[2], DataBuf[3]);
                 if (!checkflag)
                 {
                     return false;
@@ -1149,7 +1149,7 @@ namespace ObvoTra
                 CmdBuf[5] = (byte)64;
                 ReadWriteBulkHJ(ref CmdBuf, ref DataBuf,false);
 
-                checkflag = MacroService.CheckBasicHotkeyInFlashrom_2(i, DataBuf[0], DataBuf[1], DataBuf[2], DataBuf[3]);
+                checkflag = MacroService.CheckBasicHotkeyInFlashrom(i, DataBuf[0], DataBuf[1], DataBuf[2], DataBuf[3]);
                 if (!checkflag)
                 {
                     checkflag = false;

@@ -128,7 +128,7 @@ namespace ObvoTra
         public static int Totallist = 28;
         /// <summary>
         /// Names of the basic functions, entry i being Basicmem.ini [basic-(i+1)] and ICON1028.ini
-        /// [basic-i]; each names what its record sends (MacroService.CheckBasicHotkeyInFlashrom_2).
+        /// [basic-i]; each names what its record sends (MacroService.CheckBasicHotkeyInFlashrom).
         /// </summary>
         public static string[] BasicStr = {
             "Media Player", "Calculator", "Left Click", "Ctrl Shortcut 1", "Ctrl Shortcut 2",

@@ -8,7 +8,7 @@ namespace ObvoTra.Tests
     public class BasicTableTests
     {
         // FormatBasicMemHoltek writes [basic-n] of Basicmem.ini to the mouse; CheckFlashRom2Data
-        // later tests each block with CheckBasicHotkeyInFlashrom_2 and rewrites it when that fails.
+        // later tests each block with CheckBasicHotkeyInFlashrom and rewrites it when that fails.
         [Fact]
         public void ShippedHoltekTable_PassesTheCheckOfEveryBasicFunction()
         {
@@ -21,7 +21,7 @@ namespace ObvoTra.Tests
                 byte[] block = new byte[4];
                 for (int m = 0; m < 4; m++)
                     block[m] = (byte)Convert.ToInt32(parser.GetSetting(section, m.ToString()));
-                Assert.True(MacroService.CheckBasicHotkeyInFlashrom_2(n, block[0], block[1], block[2], block[3]), section);
+                Assert.True(MacroService.CheckBasicHotkeyInFlashrom(n, block[0], block[1], block[2], block[3]), section);
             }
         }
 
@@ -40,9 +40,9 @@ namespace ObvoTra.Tests
         public void BasicCheck_RefusesAnotherFunctionsRecord()
         {
             // Volume Up's record (consumer 0xE9) is not Mute's (0xE2), nor a Ctrl shortcut.
-            Assert.True(MacroService.CheckBasicHotkeyInFlashrom_2(16, 0x82, 0x32, 0xE9, 0x00));
-            Assert.False(MacroService.CheckBasicHotkeyInFlashrom_2(18, 0x82, 0x32, 0xE9, 0x00));
-            Assert.False(MacroService.CheckBasicHotkeyInFlashrom_2(4, 0x82, 0x32, 0xE9, 0x00));
+            Assert.True(MacroService.CheckBasicHotkeyInFlashrom(16, 0x82, 0x32, 0xE9, 0x00));
+            Assert.False(MacroService.CheckBasicHotkeyInFlashrom(18, 0x82, 0x32, 0xE9, 0x00));
+            Assert.False(MacroService.CheckBasicHotkeyInFlashrom(4, 0x82, 0x32, 0xE9, 0x00));
         }
     }
 }
