@@ -1011,7 +1011,7 @@ namespace ObvoTra
         /// MacroinfoDataBuf, so the cache must already hold the device's row, loaded by
         /// ReadMacroinfo or GetMacroAllMacroName. Otherwise other names in the row are overwritten.
         /// </summary>
-        public static void WriteMacroInfo_Holtek(int macroindex, string str)
+        public static void WriteMacroInfo_Holtek(int macroindex, string macroName)
         {
 
             // Example: macroindex 13 gives row 1 (address 128) and slot 5, so the slot starts at
@@ -1045,11 +1045,11 @@ namespace ObvoTra
             }
 
             // Only the emptiness of this length is used.
-            int strlen = str.Length * 2;
+            int strlen = macroName.Length * 2;
             if (strlen > 0)
             {
                 // Only the first 11 Big5 bytes of the name are copied; they are all that is stored.
-                byte[] ByteArray = Encoding.GetEncoding("Big5").GetBytes(str);
+                byte[] ByteArray = Encoding.GetEncoding("Big5").GetBytes(macroName);
                 for (int i = 0; i < Math.Min(ByteArray.Length, 11); i++)
                 {
                     buf[i] = ByteArray[i];
@@ -1968,7 +1968,7 @@ namespace ObvoTra
         /// 0x20-0x22, and events from 0x23 on. That offset is where LoadMacroData_X7_Cypress starts
         /// decoding.
         /// </summary>
-        public static void DatatoTempbuffer_Cypress(int macro, string str)
+        public static void DatatoTempbuffer_Cypress(int macro, string macroName)
         {
             KeyboardStr[0] = MainWindow._Window1.KeyboardStr[0];
             KeyboardStr[1] = MainWindow._Window1.KeyboardStr[1];
@@ -2034,7 +2034,7 @@ namespace ObvoTra
                 buffer1[len] = 0;
 
             // The name is stored as Big5 in 12 bytes, and shorter names are padded with zeros.
-            byte[] ByteArray = Encoding.GetEncoding("Big5").GetBytes(str);
+            byte[] ByteArray = Encoding.GetEncoding("Big5").GetBytes(macroName);
             // A name longer than 12 Big5 bytes throws when the copy reaches index 12. By then
             // buffer1 already holds the first 12 bytes, and the catch only rewrites bytes 0-2 with
             // the same values, so the stored name is the first 12 bytes.
@@ -2576,7 +2576,7 @@ namespace ObvoTra
         /// DatatoTempbuffer_Holtek. Presets exist for indexes 0-9 and 88-99. Any other index
         /// produces an image holding only the header byte.
         /// </summary>
-        public static void DatatoTempbuffer_Holtek_Auto(int macro, string str)
+        public static void DatatoTempbuffer_Holtek_Auto(int macro, string macroName)
         {
             Parallel.For(0, 4095, index =>
             {
@@ -3414,7 +3414,7 @@ namespace ObvoTra
         /// event records. It erases the 4 KB block and writes it in 64-byte pages at macro*0x1000 +
         /// page*0x40. LoadMacroData_X7 reads the same layout back.
         /// </summary>
-        public static void DatatoTempbuffer_Holtek(int macro, string str)
+        public static void DatatoTempbuffer_Holtek(int macro, string macroName)
         {
             Parallel.For(0, 4095, index =>
             {
