@@ -1061,7 +1061,7 @@ namespace ObvoTra
                 MACRO_ENABLE = 0x00;
             }
 
-            int i1 = 0;
+            int slotOffset = 0;
 
             // Slot s occupies bytes s*16 to s*16+11 of the row: the flag at s*16 and the name at
             // s*16+1 onward.
@@ -1069,66 +1069,66 @@ namespace ObvoTra
             {
                 case 0:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 0] = MACRO_ENABLE;
-                    i1 = 0;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 0;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
                         MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1];
                     }
                     break;
                 case 1:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 16] = MACRO_ENABLE;
-                    i1 = 16;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 16;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
-                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - i1];
+                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - slotOffset];
                     }
                     break;
                 case 2:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 32] = MACRO_ENABLE;
-                    i1 = 32;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 32;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
-                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - i1];
+                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - slotOffset];
                     }
                     break;
                 case 3:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 48] = MACRO_ENABLE;
-                    i1 = 48;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 48;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
-                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - i1];
+                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - slotOffset];
                     }
                     break;
                 case 4:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 64] = MACRO_ENABLE;
-                    i1 = 64;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 64;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
-                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - i1];
+                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - slotOffset];
                     }
                     break;
                 case 5:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 80] = MACRO_ENABLE;
-                    i1 = 80;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 80;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
-                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - i1];
+                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - slotOffset];
                     }
                     break;
                 case 6:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 96] = MACRO_ENABLE;
-                    i1 = 96;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 96;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
-                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - i1];
+                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - slotOffset];
                     }
                     break;
                 case 7:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 112] = MACRO_ENABLE;
-                    i1 = 112;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 112;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
-                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - i1];
+                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - slotOffset];
                     }
                     break;
             }
@@ -2527,24 +2527,24 @@ namespace ObvoTra
 
             }
 
-            int i1 = 0;
+            int packetCount = 0;
 
             // Number of 39-byte packets to send, rounding (buffercount + 1) up to whole packets.
             // Example: buffercount 100 gives 101/39 = 2 with a remainder, so 3 packets.
             if (buffercount > 38)
             {
                 if ((buffercount + 1) % 39 == 0)
-                    i1 = (buffercount + 1) / 39;
+                    packetCount = (buffercount + 1) / 39;
                 else
-                    i1 = (buffercount + 1) / 39 + 1;
+                    packetCount = (buffercount + 1) / 39 + 1;
             }
             else
-                i1 = 1;
+                packetCount = 1;
 
             // The macro is cleared on the device before any packet is written.
             MainWindow._Window1.CleanMacro(macro);
             byte[] WriteData = new byte[64];
-            for (int j = 0; j < i1; j++)
+            for (int j = 0; j < packetCount; j++)
             {
                 Parallel.For(0, size - 1, index =>
                 {
@@ -3362,18 +3362,18 @@ namespace ObvoTra
 
             }
 
-            int i1 = 0;
+            int pageCount = 0;
 
             // Same page rounding as DatatoTempbuffer_Holtek: whole 64-byte pages, at least one.
             if (buffercount >= 0x40 + 1)
             {
                 if (((buffercount) % 64) == 0)
-                    i1 = (buffercount) / 64;
+                    pageCount = (buffercount) / 64;
                 else
-                    i1 = (buffercount) / 64 + 1;
+                    pageCount = (buffercount) / 64 + 1;
             }
             else
-                i1 = 1;
+                pageCount = 1;
             byte[] CmdBuf = new byte[9];
             Parallel.For(0, 8, index =>
             {
@@ -3384,7 +3384,7 @@ namespace ObvoTra
             // cleared block.
             EraseMacro(macro);
             byte[] WriteData = new byte[64];
-            for (int j = 0; j < i1; j++)
+            for (int j = 0; j < pageCount; j++)
             {
                 Parallel.For(0, 63, index =>
                 {
@@ -3887,18 +3887,18 @@ namespace ObvoTra
 
             // Page count: buffercount is rounded up to whole 64-byte pages, with a minimum of one.
             // For example, 130 bytes need 130/64 = 2 full pages plus 1 more, for 3 in total.
-            int i1 = 0;
+            int pageCount = 0;
 
             // Counts up to 64 bytes fall into the else branch and use one page.
             if (buffercount >= 0x40 + 1)
             {
                 if (((buffercount) % 64) == 0)
-                    i1 = (buffercount) / 64;
+                    pageCount = (buffercount) / 64;
                 else
-                    i1 = (buffercount) / 64 + 1;
+                    pageCount = (buffercount) / 64 + 1;
             }
             else
-                i1 = 1;
+                pageCount = 1;
             byte[] CmdBuf = new byte[9];
             Parallel.For(0, 8, index =>
             {
@@ -3909,7 +3909,7 @@ namespace ObvoTra
             // is left for the reader to find as 0xFF.
             EraseMacro(macro);
             byte[] WriteData = new byte[64];
-            for (int j = 0; j < i1; j++)
+            for (int j = 0; j < pageCount; j++)
             {
                 Parallel.For(0, 63, index =>
                 {
