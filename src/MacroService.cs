@@ -71,7 +71,7 @@ namespace ObvoTra
             MainWindow._Window1._MacroDetails.Clear();
             BitmapImage imgNull = null;
 
-            byte[] WriteData = new byte[64], buf1 = new byte[64];
+            byte[] WriteData = new byte[64], readData = new byte[64];
             Parallel.For(0, size - 1, index =>
             {
                 WriteData[index] = initialValue;
@@ -101,9 +101,9 @@ namespace ObvoTra
                 System.Threading.Thread.Sleep(50);
                 Parallel.For(0, size - 1, index =>
                 {
-                    buf1[index] = initialValue;
+                    readData[index] = initialValue;
                 });
-                MainWindow._Window1.ReadFromEPROM64_Cypress(ref buf1);
+                MainWindow._Window1.ReadFromEPROM64_Cypress(ref readData);
                 System.Threading.Thread.Sleep(100);
 
                 // If more than three of the first six reply bytes match the request, the reply is
@@ -112,7 +112,7 @@ namespace ObvoTra
                 int iComResult = 0;
                 for (int k = 0; k < 6; k++)
                 {
-                    if (buf1[k] == WriteData[k])
+                    if (readData[k] == WriteData[k])
                         iComResult++;
                 }
                 if (iComResult > 3)
@@ -124,12 +124,12 @@ namespace ObvoTra
                     // Chunk j is stored at Macrotemp[j*64], so the image keeps device offsets.
                     for (int i = 0; i < 64; i++)
                     {
-                        Macrotemp[i + j * 64] = buf1[i];
+                        Macrotemp[i + j * 64] = readData[i];
                     }
 
                     // A chunk whose last six bytes are all 0xFF ends the read once it has been
                     // copied.
-                    if (buf1[63] == 0xFF && buf1[62] == 0xFF && buf1[61] == 0xFF && buf1[60] == 0xFF && buf1[59] == 0xFF && buf1[58] == 0xFF)
+                    if (readData[63] == 0xFF && readData[62] == 0xFF && readData[61] == 0xFF && readData[60] == 0xFF && readData[59] == 0xFF && readData[58] == 0xFF)
                     {
                         // Setting j to 64 ends the loop after the increment.
                         j = 64;
@@ -239,11 +239,11 @@ namespace ObvoTra
                                 i++;
                                 byte[] ByteBuffer = new byte[2];
                                 ByteBuffer[0] = Macrotemp[i];
-                                int temp1 = Macrotemp[i];
+                                int delay = Macrotemp[i];
                                 i++;
                                 ByteBuffer[1] = Macrotemp[i];
 
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0] + temp1.ToString() + Native.TimeStr[1], MainWindow._Window1.imgTime, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0] + delay.ToString() + Native.TimeStr[1], MainWindow._Window1.imgTime, "", ""));
                                 bufindex += 1;
                                 break;
                             }
@@ -575,7 +575,7 @@ namespace ObvoTra
                 Macrotemp[index] = initialValue;
             });
 
-            int index11 = 0;
+            int blockOffset = 0;
             // Reads up to 64 pages, 4096 bytes, which is the whole Macrotemp buffer.
             for (int j = 0; j < 64; j++)
             {
@@ -596,8 +596,8 @@ namespace ObvoTra
                     j = 64;
                 for (int k = 0; k < 64; k++)
                 {
-                    Macrotemp[index11] = WriteData[k];
-                    index11++;
+                    Macrotemp[blockOffset] = WriteData[k];
+                    blockOffset++;
                 }
 
                 // Waits 10 ms between page reads.
@@ -817,11 +817,11 @@ namespace ObvoTra
                             i++;
                             byte[] ByteBuffer = new byte[2];
                             ByteBuffer[0] = Macrotemp[i];
-                            int temp1 = Macrotemp[i];
+                            int delay = Macrotemp[i];
                             i++;
                             ByteBuffer[1] = Macrotemp[i];
 
-                            MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0] + temp1.ToString() + Native.TimeStr[1], MainWindow._Window1.imgTime, "", ""));
+                            MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0] + delay.ToString() + Native.TimeStr[1], MainWindow._Window1.imgTime, "", ""));
                             bufindex += 1;
                             break;
                         }
@@ -1214,14 +1214,14 @@ namespace ObvoTra
                 CmdBuf[3] = (byte)(u32EEPROMADD >> 0x8);
                 CmdBuf[4] = (byte)u32EEPROMADD;
                 CmdBuf[5] = 0x40;
-                byte[] buftemp1 = new byte[64];
+                byte[] firstHalf = new byte[64];
                 Parallel.For(0, size - 1, index =>
                 {
-                    buftemp1[index] = initialValue;
+                    firstHalf[index] = initialValue;
                 });
 
                 // Only the first read of each row updates the title bar on failure.
-                if (!ReadWriteBulkHJ(ref CmdBuf, ref buftemp1, false))
+                if (!ReadWriteBulkHJ(ref CmdBuf, ref firstHalf, false))
                 {
                     MainWindow._Window1.topTitle1.Visibility = System.Windows.Visibility.Visible;
                     MainWindow._Window1.topTitle1.Text = "error";
@@ -1231,7 +1231,7 @@ namespace ObvoTra
 
                 for (int j = 0; j < 64; j++)
                 {
-                    MainWindow._Window1.MacroinfoDataBuf[i, j] = buftemp1[j];
+                    MainWindow._Window1.MacroinfoDataBuf[i, j] = firstHalf[j];
                 }
 
                 CmdBuf[0] = 0x03;
@@ -1242,17 +1242,17 @@ namespace ObvoTra
                 // into the middle byte.
                 CmdBuf[4] = (byte)(u32EEPROMADD + 0x40);
                 CmdBuf[5] = 0x40;
-                byte[] buftemp2 = new byte[64];
+                byte[] secondHalf = new byte[64];
                 Parallel.For(0, size - 1, index =>
                 {
-                    buftemp2[index] = initialValue;
+                    secondHalf[index] = initialValue;
                 });
-                ReadWriteBulkHJ(ref CmdBuf, ref buftemp2, false);
+                ReadWriteBulkHJ(ref CmdBuf, ref secondHalf, false);
                 Thread.Sleep(10);
 
                 for (int j = 0; j < 64; j++)
                 {
-                    MainWindow._Window1.MacroinfoDataBuf[i, j + 64] = buftemp2[j];
+                    MainWindow._Window1.MacroinfoDataBuf[i, j + 64] = secondHalf[j];
                 }
 
                 // Slot n's name bytes start at n*16 + 1 and are 11 bytes long. The flag byte at
@@ -2029,28 +2029,28 @@ namespace ObvoTra
 
             buffercount = 8;
 
-            byte[] buffer1 = new byte[12];
+            byte[] nameBytes = new byte[12];
             for (int len = 0; len < 12; len++)
-                buffer1[len] = 0;
+                nameBytes[len] = 0;
 
             // The name is stored as Big5 in 12 bytes, and shorter names are padded with zeros.
             byte[] ByteArray = Encoding.GetEncoding("Big5").GetBytes(macroName);
             // A name longer than 12 Big5 bytes throws when the copy reaches index 12. By then
-            // buffer1 already holds the first 12 bytes, and the catch only rewrites bytes 0-2 with
+            // nameBytes already holds the first 12 bytes, and the catch only rewrites bytes 0-2 with
             // the same values, so the stored name is the first 12 bytes.
             try
             {
                 for (int len = 0; len < ByteArray.Length; len++)
-                    buffer1[len] = ByteArray[len];
+                    nameBytes[len] = ByteArray[len];
             }
             catch
             {
                 for (int len = 0; len < 3; len++)
-                    buffer1[len] = ByteArray[len];
+                    nameBytes[len] = ByteArray[len];
             }
 
             for (int i = 1; i < 13; i++)
-                Macrotemp[i + 7] = buffer1[i - 1];
+                Macrotemp[i + 7] = nameBytes[i - 1];
 
             // 0xCC lands at block offset 0x0D, right after the 12 name bytes.
             Macrotemp[0x14] = 0xCC;
