@@ -257,9 +257,9 @@ namespace ObvoTra
                                 ByteBuffer[0] = Macrotemp[i];
                                 i++;
                                 ByteBuffer[1] = Macrotemp[i];
-                                int h = ByteBuffer[1];
-                                int l = ByteBuffer[0]; l *= 256;
-                                int HL = h + l;
+                                int low = ByteBuffer[1];
+                                int high = ByteBuffer[0]; high *= 256;
+                                int HL = low + high;
 
 
 
@@ -281,9 +281,9 @@ namespace ObvoTra
 
                                 int a = ByteBuffer[0];
 
-                                int h = ByteBuffer[0];
-                                int l = ByteBuffer[1]; l *= 256;
-                                int HL = h + l;
+                                int low = ByteBuffer[0];
+                                int high = ByteBuffer[1]; high *= 256;
+                                int HL = low + high;
                                 if (a == 0x00)
                                 {
                                     MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
@@ -520,9 +520,9 @@ namespace ObvoTra
 
                                 int a = ByteBuffer[0];
 
-                                int h = ByteBuffer[0];
-                                int l = ByteBuffer[1]; l *= 256;
-                                int HL = h + l;
+                                int low = ByteBuffer[0];
+                                int high = ByteBuffer[1]; high *= 256;
+                                int HL = low + high;
                                 if (a == 0x00)
                                 {
                                     MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
@@ -835,9 +835,9 @@ namespace ObvoTra
                             ByteBuffer[0] = Macrotemp[i];
                             i++;
                             ByteBuffer[1] = Macrotemp[i];
-                            int h = ByteBuffer[1];
-                            int l = ByteBuffer[0]; l *= 256;
-                            int HL = h + l;
+                            int low = ByteBuffer[1];
+                            int high = ByteBuffer[0]; high *= 256;
+                            int HL = low + high;
 
 
 
@@ -859,9 +859,9 @@ namespace ObvoTra
 
                             int a = ByteBuffer[0];
 
-                            int h = ByteBuffer[0];
-                            int l = ByteBuffer[1]; l *= 256;
-                            int HL = h + l;
+                            int low = ByteBuffer[0];
+                            int high = ByteBuffer[1]; high *= 256;
+                            int HL = low + high;
                             if (a == 0x00)
                             {
                                 MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
@@ -973,9 +973,9 @@ namespace ObvoTra
 
                             int a = ByteBuffer[0];
 
-                            int h = ByteBuffer[0];
-                            int l = ByteBuffer[1]; l *= 256;
-                            int HL = h + l;
+                            int low = ByteBuffer[0];
+                            int high = ByteBuffer[1]; high *= 256;
+                            int HL = low + high;
                             if (a == 0x00)
                             {
                                 MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
