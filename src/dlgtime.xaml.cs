@@ -48,7 +48,7 @@ namespace ObvoTra
 				this.label1.Visibility = Visibility.Visible;
 				this.label1.Content = Native.TimeEdit;
 				this.txtTimeInterval.Visibility = Visibility.Visible;
-				this.button1.Visibility = Visibility.Visible;
+				this.btnOk.Visibility = Visibility.Visible;
 				this.xypoint.Visibility = Visibility.Hidden;
 				return;
 			}
@@ -57,7 +57,7 @@ namespace ObvoTra
 				this.label1.Visibility = Visibility.Visible;
 				this.label1.Content = Native.MouseInputStr;
 				this.txtTimeInterval.Visibility = Visibility.Hidden;
-				this.button1.Visibility = Visibility.Hidden;
+				this.btnOk.Visibility = Visibility.Hidden;
 				this.xypoint.Visibility = Visibility.Hidden;
 				return;
 			}
@@ -66,7 +66,7 @@ namespace ObvoTra
 				this.label1.Visibility = Visibility.Visible;
 				this.label1.Content = Native.MouseInputStr;
 				this.txtTimeInterval.Visibility = Visibility.Hidden;
-				this.button1.Visibility = Visibility.Hidden;
+				this.btnOk.Visibility = Visibility.Hidden;
 				this.xypoint.Visibility = Visibility.Hidden;
 				return;
 			}
@@ -75,7 +75,7 @@ namespace ObvoTra
 				this.label1.Visibility = Visibility.Visible;
 				this.label1.Content = Native.KeyboardInputStr;
 				this.txtTimeInterval.Visibility = Visibility.Hidden;
-				this.button1.Visibility = Visibility.Hidden;
+				this.btnOk.Visibility = Visibility.Hidden;
 				this.xypoint.Visibility = Visibility.Hidden;
 				return;
 			}
@@ -84,7 +84,7 @@ namespace ObvoTra
 				this.label1.Visibility = Visibility.Visible;
 				this.label1.Content = Native.KeyboardInputStr;
 				this.txtTimeInterval.Visibility = Visibility.Hidden;
-				this.button1.Visibility = Visibility.Hidden;
+				this.btnOk.Visibility = Visibility.Hidden;
 				this.xypoint.Visibility = Visibility.Hidden;
 				return;
 			}
@@ -92,7 +92,7 @@ namespace ObvoTra
 			{
 				this.label1.Visibility = Visibility.Hidden;
 				this.txtTimeInterval.Visibility = Visibility.Hidden;
-				this.button1.Visibility = Visibility.Hidden;
+				this.btnOk.Visibility = Visibility.Hidden;
 				this.xypoint.Visibility = Visibility.Visible;
 			}
 		}
