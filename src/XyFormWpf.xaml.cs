@@ -35,7 +35,7 @@ namespace ObvoTra
                 this.Left = Native.XPos + 175;
             }
             System.Windows.Forms.Form form = new XyForm();
-            form.Closed += setHide;
+            form.Closed += HostedForm_Closed;
             // Must be false before assigning wfHost.Child; a top-level form cannot be added to
             // another control.
             form.TopLevel = false;
@@ -59,7 +59,7 @@ namespace ObvoTra
            
             Hide();
         }
-        private void setHide(object sender, EventArgs e)
+        private void HostedForm_Closed(object sender, EventArgs e)
         {
             // Reached when the hosted form closes; the timer stops before the window closes.
             XyPosTimer.Enabled = false;

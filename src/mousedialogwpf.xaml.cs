@@ -45,7 +45,7 @@ namespace ObvoTra
 
             System.Windows.Forms.Form mouseForm = new MouseDialog();
             // Closing the embedded form also closes this window.
-            mouseForm.Closed += new EventHandler(setHide);
+            mouseForm.Closed += new EventHandler(HostedForm_Closed);
             // A form must not be top-level to be hosted as a child control, and removing the
             // border leaves only this window's frame.
             mouseForm.TopLevel = false;
@@ -63,7 +63,7 @@ namespace ObvoTra
             }
         }
 
-        private void setHide(object sender, EventArgs e)
+        private void HostedForm_Closed(object sender, EventArgs e)
         {
             this.Close();
         }
