@@ -71,7 +71,7 @@ namespace ObvoTra
             MainWindow._Window1._MacroDetails.Clear();
             BitmapImage imgNull = null;
 
-            byte[] WriteData = new byte[64], buf1 = new byte[64];
+            byte[] WriteData = new byte[64], readData = new byte[64];
             Parallel.For(0, size - 1, index =>
             {
                 WriteData[index] = initialValue;
@@ -101,9 +101,9 @@ namespace ObvoTra
                 System.Threading.Thread.Sleep(50);
                 Parallel.For(0, size - 1, index =>
                 {
-                    buf1[index] = initialValue;
+                    readData[index] = initialValue;
                 });
-                MainWindow._Window1.ReadFromEPROM64_Cypress(ref buf1);
+                MainWindow._Window1.ReadFromEPROM64_Cypress(ref readData);
                 System.Threading.Thread.Sleep(100);
 
                 // If more than three of the first six reply bytes match the request, the reply is
@@ -112,7 +112,7 @@ namespace ObvoTra
                 int iComResult = 0;
                 for (int k = 0; k < 6; k++)
                 {
-                    if (buf1[k] == WriteData[k])
+                    if (readData[k] == WriteData[k])
                         iComResult++;
                 }
                 if (iComResult > 3)
@@ -124,12 +124,12 @@ namespace ObvoTra
                     // Chunk j is stored at Macrotemp[j*64], so the image keeps device offsets.
                     for (int i = 0; i < 64; i++)
                     {
-                        Macrotemp[i + j * 64] = buf1[i];
+                        Macrotemp[i + j * 64] = readData[i];
                     }
 
                     // A chunk whose last six bytes are all 0xFF ends the read once it has been
                     // copied.
-                    if (buf1[63] == 0xFF && buf1[62] == 0xFF && buf1[61] == 0xFF && buf1[60] == 0xFF && buf1[59] == 0xFF && buf1[58] == 0xFF)
+                    if (readData[63] == 0xFF && readData[62] == 0xFF && readData[61] == 0xFF && readData[60] == 0xFF && readData[59] == 0xFF && readData[58] == 0xFF)
                     {
                         // Setting j to 64 ends the loop after the increment.
                         j = 64;
@@ -239,11 +239,11 @@ namespace ObvoTra
                                 i++;
                                 byte[] ByteBuffer = new byte[2];
                                 ByteBuffer[0] = Macrotemp[i];
-                                int temp1 = Macrotemp[i];
+                                int delay = Macrotemp[i];
                                 i++;
                                 ByteBuffer[1] = Macrotemp[i];
 
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0] + temp1.ToString() + Native.TimeStr[1], MainWindow._Window1.imgTime, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0] + delay.ToString() + Native.TimeStr[1], MainWindow._Window1.imgTime, "", ""));
                                 bufindex += 1;
                                 break;
                             }
@@ -257,9 +257,9 @@ namespace ObvoTra
                                 ByteBuffer[0] = Macrotemp[i];
                                 i++;
                                 ByteBuffer[1] = Macrotemp[i];
-                                int h = ByteBuffer[1];
-                                int l = ByteBuffer[0]; l *= 256;
-                                int HL = h + l;
+                                int low = ByteBuffer[1];
+                                int high = ByteBuffer[0]; high *= 256;
+                                int HL = low + high;
 
 
 
@@ -281,9 +281,9 @@ namespace ObvoTra
 
                                 int a = ByteBuffer[0];
 
-                                int h = ByteBuffer[0];
-                                int l = ByteBuffer[1]; l *= 256;
-                                int HL = h + l;
+                                int low = ByteBuffer[0];
+                                int high = ByteBuffer[1]; high *= 256;
+                                int HL = low + high;
                                 if (a == 0x00)
                                 {
                                     MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
@@ -520,9 +520,9 @@ namespace ObvoTra
 
                                 int a = ByteBuffer[0];
 
-                                int h = ByteBuffer[0];
-                                int l = ByteBuffer[1]; l *= 256;
-                                int HL = h + l;
+                                int low = ByteBuffer[0];
+                                int high = ByteBuffer[1]; high *= 256;
+                                int HL = low + high;
                                 if (a == 0x00)
                                 {
                                     MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
@@ -575,7 +575,7 @@ namespace ObvoTra
                 Macrotemp[index] = initialValue;
             });
 
-            int index11 = 0;
+            int blockOffset = 0;
             // Reads up to 64 pages, 4096 bytes, which is the whole Macrotemp buffer.
             for (int j = 0; j < 64; j++)
             {
@@ -596,8 +596,8 @@ namespace ObvoTra
                     j = 64;
                 for (int k = 0; k < 64; k++)
                 {
-                    Macrotemp[index11] = WriteData[k];
-                    index11++;
+                    Macrotemp[blockOffset] = WriteData[k];
+                    blockOffset++;
                 }
 
                 // Waits 10 ms between page reads.
@@ -817,11 +817,11 @@ namespace ObvoTra
                             i++;
                             byte[] ByteBuffer = new byte[2];
                             ByteBuffer[0] = Macrotemp[i];
-                            int temp1 = Macrotemp[i];
+                            int delay = Macrotemp[i];
                             i++;
                             ByteBuffer[1] = Macrotemp[i];
 
-                            MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0] + temp1.ToString() + Native.TimeStr[1], MainWindow._Window1.imgTime, "", ""));
+                            MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0] + delay.ToString() + Native.TimeStr[1], MainWindow._Window1.imgTime, "", ""));
                             bufindex += 1;
                             break;
                         }
@@ -835,9 +835,9 @@ namespace ObvoTra
                             ByteBuffer[0] = Macrotemp[i];
                             i++;
                             ByteBuffer[1] = Macrotemp[i];
-                            int h = ByteBuffer[1];
-                            int l = ByteBuffer[0]; l *= 256;
-                            int HL = h + l;
+                            int low = ByteBuffer[1];
+                            int high = ByteBuffer[0]; high *= 256;
+                            int HL = low + high;
 
 
 
@@ -859,9 +859,9 @@ namespace ObvoTra
 
                             int a = ByteBuffer[0];
 
-                            int h = ByteBuffer[0];
-                            int l = ByteBuffer[1]; l *= 256;
-                            int HL = h + l;
+                            int low = ByteBuffer[0];
+                            int high = ByteBuffer[1]; high *= 256;
+                            int HL = low + high;
                             if (a == 0x00)
                             {
                                 MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
@@ -973,9 +973,9 @@ namespace ObvoTra
 
                             int a = ByteBuffer[0];
 
-                            int h = ByteBuffer[0];
-                            int l = ByteBuffer[1]; l *= 256;
-                            int HL = h + l;
+                            int low = ByteBuffer[0];
+                            int high = ByteBuffer[1]; high *= 256;
+                            int HL = low + high;
                             if (a == 0x00)
                             {
                                 MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", KeyboardStr[2].ToString() + " Multi-Media", MainWindow._Window1.imgMouseUp, "", ""));
@@ -1011,7 +1011,7 @@ namespace ObvoTra
         /// MacroinfoDataBuf, so the cache must already hold the device's row, loaded by
         /// ReadMacroinfo or GetMacroAllMacroName. Otherwise other names in the row are overwritten.
         /// </summary>
-        public static void WriteMacroInfo_Holtek(int macroindex, string str)
+        public static void WriteMacroInfo_Holtek(int macroindex, string macroName)
         {
 
             // Example: macroindex 13 gives row 1 (address 128) and slot 5, so the slot starts at
@@ -1045,11 +1045,11 @@ namespace ObvoTra
             }
 
             // Only the emptiness of this length is used.
-            int strlen = str.Length * 2;
+            int strlen = macroName.Length * 2;
             if (strlen > 0)
             {
                 // Only the first 11 Big5 bytes of the name are copied; they are all that is stored.
-                byte[] ByteArray = Encoding.GetEncoding("Big5").GetBytes(str);
+                byte[] ByteArray = Encoding.GetEncoding("Big5").GetBytes(macroName);
                 for (int i = 0; i < Math.Min(ByteArray.Length, 11); i++)
                 {
                     buf[i] = ByteArray[i];
@@ -1061,7 +1061,7 @@ namespace ObvoTra
                 MACRO_ENABLE = 0x00;
             }
 
-            int i1 = 0;
+            int slotOffset = 0;
 
             // Slot s occupies bytes s*16 to s*16+11 of the row: the flag at s*16 and the name at
             // s*16+1 onward.
@@ -1069,66 +1069,66 @@ namespace ObvoTra
             {
                 case 0:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 0] = MACRO_ENABLE;
-                    i1 = 0;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 0;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
                         MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1];
                     }
                     break;
                 case 1:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 16] = MACRO_ENABLE;
-                    i1 = 16;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 16;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
-                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - i1];
+                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - slotOffset];
                     }
                     break;
                 case 2:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 32] = MACRO_ENABLE;
-                    i1 = 32;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 32;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
-                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - i1];
+                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - slotOffset];
                     }
                     break;
                 case 3:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 48] = MACRO_ENABLE;
-                    i1 = 48;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 48;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
-                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - i1];
+                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - slotOffset];
                     }
                     break;
                 case 4:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 64] = MACRO_ENABLE;
-                    i1 = 64;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 64;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
-                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - i1];
+                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - slotOffset];
                     }
                     break;
                 case 5:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 80] = MACRO_ENABLE;
-                    i1 = 80;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 80;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
-                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - i1];
+                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - slotOffset];
                     }
                     break;
                 case 6:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 96] = MACRO_ENABLE;
-                    i1 = 96;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 96;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
-                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - i1];
+                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - slotOffset];
                     }
                     break;
                 case 7:
                     MainWindow._Window1.MacroinfoDataBuf[macrorow, 0 + 112] = MACRO_ENABLE;
-                    i1 = 112;
-                    for (int i = 1 + i1; i < 12 + i1; i++)
+                    slotOffset = 112;
+                    for (int i = 1 + slotOffset; i < 12 + slotOffset; i++)
                     {
-                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - i1];
+                        MainWindow._Window1.MacroinfoDataBuf[macrorow, i] = buf[i - 1 - slotOffset];
                     }
                     break;
             }
@@ -1214,14 +1214,14 @@ namespace ObvoTra
                 CmdBuf[3] = (byte)(u32EEPROMADD >> 0x8);
                 CmdBuf[4] = (byte)u32EEPROMADD;
                 CmdBuf[5] = 0x40;
-                byte[] buftemp1 = new byte[64];
+                byte[] firstHalf = new byte[64];
                 Parallel.For(0, size - 1, index =>
                 {
-                    buftemp1[index] = initialValue;
+                    firstHalf[index] = initialValue;
                 });
 
                 // Only the first read of each row updates the title bar on failure.
-                if (!ReadWriteBulkHJ(ref CmdBuf, ref buftemp1, false))
+                if (!ReadWriteBulkHJ(ref CmdBuf, ref firstHalf, false))
                 {
                     MainWindow._Window1.topTitle1.Visibility = System.Windows.Visibility.Visible;
                     MainWindow._Window1.topTitle1.Text = "error";
@@ -1231,7 +1231,7 @@ namespace ObvoTra
 
                 for (int j = 0; j < 64; j++)
                 {
-                    MainWindow._Window1.MacroinfoDataBuf[i, j] = buftemp1[j];
+                    MainWindow._Window1.MacroinfoDataBuf[i, j] = firstHalf[j];
                 }
 
                 CmdBuf[0] = 0x03;
@@ -1242,17 +1242,17 @@ namespace ObvoTra
                 // into the middle byte.
                 CmdBuf[4] = (byte)(u32EEPROMADD + 0x40);
                 CmdBuf[5] = 0x40;
-                byte[] buftemp2 = new byte[64];
+                byte[] secondHalf = new byte[64];
                 Parallel.For(0, size - 1, index =>
                 {
-                    buftemp2[index] = initialValue;
+                    secondHalf[index] = initialValue;
                 });
-                ReadWriteBulkHJ(ref CmdBuf, ref buftemp2, false);
+                ReadWriteBulkHJ(ref CmdBuf, ref secondHalf, false);
                 Thread.Sleep(10);
 
                 for (int j = 0; j < 64; j++)
                 {
-                    MainWindow._Window1.MacroinfoDataBuf[i, j + 64] = buftemp2[j];
+                    MainWindow._Window1.MacroinfoDataBuf[i, j + 64] = secondHalf[j];
                 }
 
                 // Slot n's name bytes start at n*16 + 1 and are 11 bytes long. The flag byte at
@@ -1751,7 +1751,7 @@ namespace ObvoTra
         /// DatatoTempbuffer_Holtek_Auto writes. It is followed by a key press (0x22, code, 0xFF) or
         /// a consumer press (0x32, code low byte, code high byte).
         /// </summary>
-        public static bool CheckBasicHotkeyInFlashrom_2(int indexBasic, byte DataBuf0, byte DataBuf1, byte DataBuf2, byte DataBuf3)
+        public static bool CheckBasicHotkeyInFlashrom(int indexBasic, byte DataBuf0, byte DataBuf1, byte DataBuf2, byte DataBuf3)
         {
             switch (indexBasic)
             {
@@ -1968,7 +1968,7 @@ namespace ObvoTra
         /// 0x20-0x22, and events from 0x23 on. That offset is where LoadMacroData_X7_Cypress starts
         /// decoding.
         /// </summary>
-        public static void DatatoTempbuffer_Cypress(int macro, string str)
+        public static void DatatoTempbuffer_Cypress(int macro, string macroName)
         {
             KeyboardStr[0] = MainWindow._Window1.KeyboardStr[0];
             KeyboardStr[1] = MainWindow._Window1.KeyboardStr[1];
@@ -2029,28 +2029,28 @@ namespace ObvoTra
 
             buffercount = 8;
 
-            byte[] buffer1 = new byte[12];
+            byte[] nameBytes = new byte[12];
             for (int len = 0; len < 12; len++)
-                buffer1[len] = 0;
+                nameBytes[len] = 0;
 
             // The name is stored as Big5 in 12 bytes, and shorter names are padded with zeros.
-            byte[] ByteArray = Encoding.GetEncoding("Big5").GetBytes(str);
+            byte[] ByteArray = Encoding.GetEncoding("Big5").GetBytes(macroName);
             // A name longer than 12 Big5 bytes throws when the copy reaches index 12. By then
-            // buffer1 already holds the first 12 bytes, and the catch only rewrites bytes 0-2 with
+            // nameBytes already holds the first 12 bytes, and the catch only rewrites bytes 0-2 with
             // the same values, so the stored name is the first 12 bytes.
             try
             {
                 for (int len = 0; len < ByteArray.Length; len++)
-                    buffer1[len] = ByteArray[len];
+                    nameBytes[len] = ByteArray[len];
             }
             catch
             {
                 for (int len = 0; len < 3; len++)
-                    buffer1[len] = ByteArray[len];
+                    nameBytes[len] = ByteArray[len];
             }
 
             for (int i = 1; i < 13; i++)
-                Macrotemp[i + 7] = buffer1[i - 1];
+                Macrotemp[i + 7] = nameBytes[i - 1];
 
             // 0xCC lands at block offset 0x0D, right after the 12 name bytes.
             Macrotemp[0x14] = 0xCC;
@@ -2527,24 +2527,24 @@ namespace ObvoTra
 
             }
 
-            int i1 = 0;
+            int packetCount = 0;
 
             // Number of 39-byte packets to send, rounding (buffercount + 1) up to whole packets.
             // Example: buffercount 100 gives 101/39 = 2 with a remainder, so 3 packets.
             if (buffercount > 38)
             {
                 if ((buffercount + 1) % 39 == 0)
-                    i1 = (buffercount + 1) / 39;
+                    packetCount = (buffercount + 1) / 39;
                 else
-                    i1 = (buffercount + 1) / 39 + 1;
+                    packetCount = (buffercount + 1) / 39 + 1;
             }
             else
-                i1 = 1;
+                packetCount = 1;
 
             // The macro is cleared on the device before any packet is written.
             MainWindow._Window1.CleanMacro(macro);
             byte[] WriteData = new byte[64];
-            for (int j = 0; j < i1; j++)
+            for (int j = 0; j < packetCount; j++)
             {
                 Parallel.For(0, size - 1, index =>
                 {
@@ -2576,7 +2576,7 @@ namespace ObvoTra
         /// DatatoTempbuffer_Holtek. Presets exist for indexes 0-9 and 88-99. Any other index
         /// produces an image holding only the header byte.
         /// </summary>
-        public static void DatatoTempbuffer_Holtek_Auto(int macro, string str)
+        public static void DatatoTempbuffer_Holtek_Auto(int macro, string macroName)
         {
             Parallel.For(0, 4095, index =>
             {
@@ -3362,18 +3362,18 @@ namespace ObvoTra
 
             }
 
-            int i1 = 0;
+            int pageCount = 0;
 
             // Same page rounding as DatatoTempbuffer_Holtek: whole 64-byte pages, at least one.
             if (buffercount >= 0x40 + 1)
             {
                 if (((buffercount) % 64) == 0)
-                    i1 = (buffercount) / 64;
+                    pageCount = (buffercount) / 64;
                 else
-                    i1 = (buffercount) / 64 + 1;
+                    pageCount = (buffercount) / 64 + 1;
             }
             else
-                i1 = 1;
+                pageCount = 1;
             byte[] CmdBuf = new byte[9];
             Parallel.For(0, 8, index =>
             {
@@ -3384,7 +3384,7 @@ namespace ObvoTra
             // cleared block.
             EraseMacro(macro);
             byte[] WriteData = new byte[64];
-            for (int j = 0; j < i1; j++)
+            for (int j = 0; j < pageCount; j++)
             {
                 Parallel.For(0, 63, index =>
                 {
@@ -3414,7 +3414,7 @@ namespace ObvoTra
         /// event records. It erases the 4 KB block and writes it in 64-byte pages at macro*0x1000 +
         /// page*0x40. LoadMacroData_X7 reads the same layout back.
         /// </summary>
-        public static void DatatoTempbuffer_Holtek(int macro, string str)
+        public static void DatatoTempbuffer_Holtek(int macro, string macroName)
         {
             Parallel.For(0, 4095, index =>
             {
@@ -3887,18 +3887,18 @@ namespace ObvoTra
 
             // Page count: buffercount is rounded up to whole 64-byte pages, with a minimum of one.
             // For example, 130 bytes need 130/64 = 2 full pages plus 1 more, for 3 in total.
-            int i1 = 0;
+            int pageCount = 0;
 
             // Counts up to 64 bytes fall into the else branch and use one page.
             if (buffercount >= 0x40 + 1)
             {
                 if (((buffercount) % 64) == 0)
-                    i1 = (buffercount) / 64;
+                    pageCount = (buffercount) / 64;
                 else
-                    i1 = (buffercount) / 64 + 1;
+                    pageCount = (buffercount) / 64 + 1;
             }
             else
-                i1 = 1;
+                pageCount = 1;
             byte[] CmdBuf = new byte[9];
             Parallel.For(0, 8, index =>
             {
@@ -3909,7 +3909,7 @@ namespace ObvoTra
             // is left for the reader to find as 0xFF.
             EraseMacro(macro);
             byte[] WriteData = new byte[64];
-            for (int j = 0; j < i1; j++)
+            for (int j = 0; j < pageCount; j++)
             {
                 Parallel.For(0, 63, index =>
                 {
