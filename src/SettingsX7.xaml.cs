@@ -68,15 +68,15 @@ namespace ObvoTra
                 return;
             }
             this.isUpdating = true;
-            string text = "https://driverupdate.example/key/";
-            string text2 = "newversion_P.txt";
+            string baseUrl = "https://driverupdate.example/key/";
+            string fileName = "newversion_P.txt";
             string address = null;
             this.myWebClient?.Dispose();
             this.myWebClient = new WebClient();
-            address = text + text2;
+            address = baseUrl + fileName;
             try
             {
-                this.myWebClient.DownloadFile(address, text2);
+                this.myWebClient.DownloadFile(address, fileName);
             }
             catch
             {
@@ -87,26 +87,26 @@ namespace ObvoTra
             }
             if (File.Exists("version.ini"))
             {
-                int num = 0;
+                int version = 0;
 
                 using (StreamReader streamReader = new StreamReader("version.ini"))
                 {
-                    string text3 = streamReader.ReadLine();
-                    int num2 = text3.IndexOf("-");
-                    num = Convert.ToInt32(text3.Substring(0, num2));
+                    string line = streamReader.ReadLine();
+                    int dashIndex = line.IndexOf("-");
+                    version = Convert.ToInt32(line.Substring(0, dashIndex));
                 }
-                int num3 = 0;
+                int newVersion = 0;
 
-                using (StreamReader streamReader2 = new StreamReader("newversion_P.txt"))
+                using (StreamReader newReader = new StreamReader("newversion_P.txt"))
                 {
-                    string text4 = streamReader2.ReadLine();
-                    int num4 = text4.IndexOf("-");
-                    num3 = Convert.ToInt32(text4.Substring(0, num4));
+                    string newLine = newReader.ReadLine();
+                    int newDashIndex = newLine.IndexOf("-");
+                    newVersion = Convert.ToInt32(newLine.Substring(0, newDashIndex));
                 }
-                if (num3 > num)
+                if (newVersion > version)
                 {
-                    text2 = "MacroHubSetup_P.exe";
-                    address = text + text2;
+                    fileName = "MacroHubSetup_P.exe";
+                    address = baseUrl + fileName;
                     this.myWebClient.DownloadFileCompleted += this.Completed;
                     this.myWebClient.DownloadProgressChanged += this.ProgressChanged;
                     this.myWebClient.DownloadFileAsync(new Uri("https://driverupdate.example/key/" + "MacroHubSetup_P.exe"), Path.Combine(Path.GetTempPath(), "MacroHubSetup_P.exe"));
@@ -171,15 +171,15 @@ namespace ObvoTra
             {
                 File.Delete("newFWversion.txt");
             }
-            string text = "https://driverupdate.example/key/";
-            string text2 = "newFWversion.txt";
+            string baseUrl = "https://driverupdate.example/key/";
+            string fileName = "newFWversion.txt";
             string address = null;
             this.myWebClient?.Dispose();
             this.myWebClient = new WebClient();
-            address = text + text2;
+            address = baseUrl + fileName;
             try
             {
-                this.myWebClient.DownloadFile(address, text2);
+                this.myWebClient.DownloadFile(address, fileName);
             }
             catch
             {
@@ -192,24 +192,24 @@ namespace ObvoTra
 
             if (fwVersion.IndexOf(".") > -1)
             {
-                int num = 0;
+                int fwNumber = 0;
 
-                int num2 = fwVersion.IndexOf(".");
-                num = Convert.ToInt32(fwVersion.Substring(num2 - 1, 1) + fwVersion.Substring(num2 + 1, 1));
-                int num3 = 0;
+                int dotIndex = fwVersion.IndexOf(".");
+                fwNumber = Convert.ToInt32(fwVersion.Substring(dotIndex - 1, 1) + fwVersion.Substring(dotIndex + 1, 1));
+                int newFwNumber = 0;
 
                 using (StreamReader streamReader = new StreamReader("newFWversion.txt"))
                 {
-                    string text3 = streamReader.ReadLine();
-                    int num4 = text3.IndexOf(".");
-                    num3 = Convert.ToInt32(text3.Substring(num4 - 1, 1) + text3.Substring(num4 + 1, 1));
+                    string line = streamReader.ReadLine();
+                    int newDotIndex = line.IndexOf(".");
+                    newFwNumber = Convert.ToInt32(line.Substring(newDotIndex - 1, 1) + line.Substring(newDotIndex + 1, 1));
                 }
-                if (num3 > num)
+                if (newFwNumber > fwNumber)
                 {
                     if (MessageBox.Show(Native.updateFirmwareString, "FIRMWARE UPGRADE", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                     {
-                        text2 = "MacrokeyFW.exe";
-                        address = text + text2;
+                        fileName = "MacrokeyFW.exe";
+                        address = baseUrl + fileName;
                         this.myWebClient.DownloadFileCompleted += this.CompletedFW;
                         this.myWebClient.DownloadProgressChanged += this.ProgressChanged;
                         this.myWebClient.DownloadFileAsync(new Uri("https://driverupdate.example/key/" + "MacrokeyFW.exe"), Path.Combine(Path.GetTempPath(), "MacrokeyFW.exe"));
