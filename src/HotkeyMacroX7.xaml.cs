@@ -29,7 +29,7 @@ namespace ObvoTra
         /// instance.
         /// </summary>
         private OpenFile OpenFileForm;
-        private System.Windows.Forms.Timer focusTimer;
+        private System.Windows.Forms.Timer basicsTimer;
 
         public HotkeyMacroX7()
         {
@@ -39,9 +39,9 @@ namespace ObvoTra
             this.tabPage3.Header = Native.appStr;
             // A Windows Forms timer raises Tick on the thread that created it, here the UI thread,
             // so the handler can set ItemsSource directly. The timer is started in OnLoad.
-            focusTimer = new System.Windows.Forms.Timer();
-            focusTimer.Interval = 700;
-            focusTimer.Tick += new System.EventHandler(this.focusTimer_Tick);
+            basicsTimer = new System.Windows.Forms.Timer();
+            basicsTimer.Interval = 700;
+            basicsTimer.Tick += new System.EventHandler(this.basicsTimer_Tick);
         }
 
         private void OnLoad(object sender, System.Windows.RoutedEventArgs e)
@@ -51,7 +51,7 @@ namespace ObvoTra
             Native.lastSelectedIndex = Native.nowSelectedIndex;
             Native.nowSelectedIndex = 11;
             
-            // The basics list starts out bound to _BasicsFront, and focusTimer rebinds it to
+            // The basics list starts out bound to _BasicsFront, and basicsTimer rebinds it to
             // _Basics 700 ms after load.
             this.listBoxBasics.ItemsSource = MainWindow._Window1._BasicsFront;
             this.listBoxMacros.ItemsSource = MainWindow._Window1._Macros;
@@ -96,12 +96,12 @@ namespace ObvoTra
                 img8.Width = 80;
                 img8.Height = 80;
             }
-            focusTimer.Enabled = true;
+            basicsTimer.Enabled = true;
         }
-        private void focusTimer_Tick(System.Object sender, System.EventArgs e)
+        private void basicsTimer_Tick(System.Object sender, System.EventArgs e)
         {
             // The timer is disabled first, so it fires only once per load.
-            focusTimer.Enabled = false;
+            basicsTimer.Enabled = false;
             this.listBoxBasics.ItemsSource = MainWindow._Window1._Basics;
         }
         private void tab_changed(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
@@ -882,49 +882,49 @@ namespace ObvoTra
             System.Drawing.Bitmap img = new System.Drawing.Bitmap(imgs, 32, 32);
 
             //Creat PNG Pic File
-            string filname = Path.Combine(Environment.CurrentDirectory, "Data\\" + appNo.ToString() + ".png");
+            string iconFile = Path.Combine(Environment.CurrentDirectory, "Data\\" + appNo.ToString() + ".png");
 
             // If the old PNG can't be deleted, the icon is saved under a new name. The name is
             // appNo plus the current short date with '/' removed and the long time with ':'
             // removed. Both formats follow the current culture, so any other separators stay in
             // the name. The new path is the one stored and displayed below.
-            if (System.IO.File.Exists(filname))
+            if (System.IO.File.Exists(iconFile))
             {
                 try
                 {
-                    System.IO.File.Delete(filname);
+                    System.IO.File.Delete(iconFile);
                 }
                 catch
                 {
                     DateTime addDate = System.DateTime.Now;
-                    string str1 = addDate.ToString("d");
-                    int length = str1.Length;
-                    string str2 = "";
-                    for (int i = 0; i < length; i++)
+                    string shortDate = addDate.ToString("d");
+                    int dateLength = shortDate.Length;
+                    string dateDigits = "";
+                    for (int i = 0; i < dateLength; i++)
                     {
-                        if (str1.Substring(i, 1) != "/")
-                            str2 = str2 + str1.Substring(i, 1);
+                        if (shortDate.Substring(i, 1) != "/")
+                            dateDigits = dateDigits + shortDate.Substring(i, 1);
                     }
 
-                    string str3 = System.DateTime.Now.ToString("T");
-                    int length2 = str3.Length;
-                    string str4 = "";
-                    for (int i = 0; i < length2; i++)
+                    string longTime = System.DateTime.Now.ToString("T");
+                    int timeLength = longTime.Length;
+                    string timeDigits = "";
+                    for (int i = 0; i < timeLength; i++)
                     {
-                        if (str3.Substring(i, 1) != ":")
-                            str4 = str4 + str3.Substring(i, 1);
+                        if (longTime.Substring(i, 1) != ":")
+                            timeDigits = timeDigits + longTime.Substring(i, 1);
                     }
-                    filname = Path.Combine(Environment.CurrentDirectory, "Data\\" + appNo.ToString() + str2 + str4 + ".png");
+                    iconFile = Path.Combine(Environment.CurrentDirectory, "Data\\" + appNo.ToString() + dateDigits + timeDigits + ".png");
                 }
             }
-            img.Save(filname, System.Drawing.Imaging.ImageFormat.Png);
+            img.Save(iconFile, System.Drawing.Imaging.ImageFormat.Png);
             img.Dispose();
             imgs.Dispose();
             ico.Dispose();
 
             WriteHotkeyXml(filename, appNo);
 
-            string path = filname;
+            string path = iconFile;
 
             Uri uri = new Uri(path);
 
