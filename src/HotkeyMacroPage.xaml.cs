@@ -23,17 +23,17 @@ namespace ObvoTra
         private int previousIndex = -1;
         private int previousIndexMacro = -1;
         ImageSource ImgBackground = new BitmapImage(new Uri(@"pics\hh.png", UriKind.Relative));
-        System.Windows.Forms.Timer Timer1;
+        System.Windows.Forms.Timer listsTimer;
         /// <summary>
-        /// Timer1 acts as a one-shot 2-second delay: Timer1_Tick disables itself, and OnLoad
+        /// listsTimer acts as a one-shot 2-second delay: listsTimer_Tick disables itself, and OnLoad
         /// re-enables it on every load.
         /// </summary>
         public HotkeyMacroPage()
         {
             InitializeComponent();
-            Timer1 = new System.Windows.Forms.Timer();
-            Timer1.Interval = 2000;
-            Timer1.Tick += new EventHandler(Timer1_Tick);
+            listsTimer = new System.Windows.Forms.Timer();
+            listsTimer.Interval = 2000;
+            listsTimer.Tick += new EventHandler(listsTimer_Tick);
         }
         private void OnLoad(object sender, RoutedEventArgs e)
         {
@@ -45,13 +45,13 @@ namespace ObvoTra
                 listBoxBasic.ItemsSource = MainWindow._Window1._BasicsK7;
             }
             
-            Timer1.Enabled = true;
+            listsTimer.Enabled = true;
             Native.lastSelectedIndex = Native.nowSelectedIndex;
             Native.nowSelectedIndex = 7;
         }
-        private void Timer1_Tick(object sender, EventArgs e)
+        private void listsTimer_Tick(object sender, EventArgs e)
         {
-            Timer1.Enabled = false;
+            listsTimer.Enabled = false;
             listBoxMacros.ItemsSource = MainWindow._Window1._MacrosK7;
             listBoxKeyMapping.ItemsSource = MainWindow._Window1._Keymapping;
         }
@@ -130,7 +130,6 @@ namespace ObvoTra
         {
             try
             {
-                ListBox lb = sender as ListBox;
                 if (previousIndexMacro >= 0 && listBoxMacros.ItemContainerGenerator.ContainerFromIndex(previousIndexMacro) != null)
                 {
                     // ContainerFromIndex returns null for items whose container has not been
@@ -157,7 +156,6 @@ namespace ObvoTra
 
         private void listBoxKeyMapping_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ListBox lb = sender as ListBox;
             ImageBrush bgNow = new ImageBrush();
             bgNow.ImageSource = ImgBackground;
             if (previousIndexKeyMapping >= 0 && listBoxKeyMapping.ItemContainerGenerator.ContainerFromIndex(previousIndexKeyMapping) != null)
@@ -182,7 +180,6 @@ namespace ObvoTra
         }
         private void listBoxBasic_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ListBox lb = sender as ListBox;
             ImageBrush bgNow = new ImageBrush();
             bgNow.ImageSource = ImgBackground;
             if (previousIndex >= 0 && listBoxBasic.ItemContainerGenerator.ContainerFromIndex(previousIndex) != null)
