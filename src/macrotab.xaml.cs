@@ -49,7 +49,6 @@ namespace ObvoTra
 
         private void listBoxMacro_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var listBox = (ListBox)sender;
 
             // -1 means nothing is highlighted yet, and an item scrolled out of view has no
             // container, so there is no old background to clear.
@@ -133,13 +132,13 @@ namespace ObvoTra
             Native.lastSelectedIndex = 9;
 
             // Both template buttons carry the same slot number in Tag, so either can raise this handler.
-            var Sende = (Button)sender;
-            string value = Sende.Tag.ToString();
+            var button = (Button)sender;
+            string tag = button.Tag.ToString();
             // Tag holds the 1-based slot number; 1 becomes editor index 0.
-            int integerValue = Convert.ToInt32(value) - 1;
-            Native.editMacroIndex = integerValue;
+            int index = Convert.ToInt32(tag) - 1;
+            Native.editMacroIndex = index;
             
-            MainWindow._Window1.LoadMacroData(integerValue, Native.currentId);
+            MainWindow._Window1.LoadMacroData(index, Native.currentId);
             MainWindow._Window1.viewList.SelectedIndex = 8;
 
         }
