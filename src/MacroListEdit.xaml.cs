@@ -15,7 +15,7 @@ namespace ObvoTra
     {
         private Image LastMacroImage = null;
         private System.Windows.Forms.Timer focusTimer;
-        private System.Windows.Forms.Timer focusTimer2;
+        private System.Windows.Forms.Timer macrosTimer;
         public MacroListEdit()
         {
             InitializeComponent();
@@ -24,9 +24,9 @@ namespace ObvoTra
             focusTimer = new System.Windows.Forms.Timer();
             focusTimer.Interval = 1000;
             focusTimer.Tick += focusTimer_Tick;
-            focusTimer2 = new System.Windows.Forms.Timer();
-            focusTimer2.Interval = 500;
-            focusTimer2.Tick += focusTimer2_Tick;
+            macrosTimer = new System.Windows.Forms.Timer();
+            macrosTimer.Interval = 500;
+            macrosTimer.Tick += macrosTimer_Tick;
             // Set localized caption
             editbtn.Text = Native.edit;
         }
@@ -79,10 +79,10 @@ namespace ObvoTra
         private void OnUnload(object sender, RoutedEventArgs e)
         {
         }
-        private void focusTimer2_Tick(object sender, EventArgs e)
+        private void macrosTimer_Tick(object sender, EventArgs e)
         {
             // Disabled first so the timer fires only once.
-            focusTimer2.Enabled = false;
+            macrosTimer.Enabled = false;
             listBoxMacros.ItemsSource = MainWindow._Window1._Macros;
         }
         private void focusTimer_Tick(object sender, EventArgs e)
@@ -174,17 +174,17 @@ namespace ObvoTra
             int index = Convert.ToInt32(tag) - 1;
             Native.editMacroIndex = index; // remember which index to edit
             MainWindow._Window1.LoadMacroData_X7(index, Native.currentId); // load the macro
-            int temp = 0;
+            int position = 0;
             // Finds the title at the edit index; if the index is past the end, macroNameText keeps
             // its old value.
             foreach (HotkeyMacro macro in MainWindow._Window1._Macros)
             {
-                if (temp == Native.editMacroIndex)
+                if (position == Native.editMacroIndex)
                 {
                     MainWindow._Window1.macroNameText = macro.Title;
                     break;
                 }
-                temp++;
+                position++;
             }
             // Runs after the data load so the edit page opens on the loaded macro.
             MainWindow._Window1.viewList.SelectedIndex = 3; // go to edit macro page
@@ -206,15 +206,15 @@ namespace ObvoTra
     }
     // Value Converters
     [ValueConversion(typeof(string), typeof(bool))]
-    public class DateConverter : System.Windows.Data.IValueConverter
+    public class MacroNumberToEnabledConverter : System.Windows.Data.IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter,
                               System.Globalization.CultureInfo culture)
         {
             // A value that is not a string throws here. The strings "89" to "100" map to false;
             // everything else, including null, maps to true.
-            string day = (string)value;
-            if (day == "89" || day == "90" || day == "91" || day == "92" || day == "93" || day == "94" || day == "95" || day == "96" || day == "97" || day == "98" || day == "99" || day == "100")
+            string number = (string)value;
+            if (number == "89" || number == "90" || number == "91" || number == "92" || number == "93" || number == "94" || number == "95" || number == "96" || number == "97" || number == "98" || number == "99" || number == "100")
             {
                 return false;
             }
@@ -238,15 +238,15 @@ namespace ObvoTra
         }
     }
     [ValueConversion(typeof(string), typeof(string))]
-    public class DateConverter1 : System.Windows.Data.IValueConverter
+    public class MacroNumberToOpacityConverter : System.Windows.Data.IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter,
                               System.Globalization.CultureInfo culture)
         {
-            string day = (string)value;
-            if (day == "89" || day == "90" || day == "91" || day == "92" || day == "93" || day == "94" || day == "95" || day == "96" || day == "97" || day == "98" || day == "99" || day == "100")
+            string number = (string)value;
+            if (number == "89" || number == "90" || number == "91" || number == "92" || number == "93" || number == "94" || number == "95" || number == "96" || number == "97" || number == "98" || number == "99" || number == "100")
             {
-                // Same set as DateConverter. The opacity is returned as text, 0.3 for the dimmed
+                // Same set as MacroNumberToEnabledConverter. The opacity is returned as text, 0.3 for the dimmed
                 // case, the same dim level the list uses.
                 return "0.3";
             }
