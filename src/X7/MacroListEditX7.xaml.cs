@@ -4,11 +4,11 @@ using System.Windows.Media.Animation;
 namespace ObvoTra.X7
 {
     /// <summary>
-    /// MacroListEdit_new.xaml 的互動邏輯
+    /// MacroListEditX7.xaml 的互動邏輯
     /// </summary>
-    public partial class MacroListEdit_new : UserControl
+    public partial class MacroListEditX7 : UserControl
     {
-        public MacroListEdit_new()
+        public MacroListEditX7()
         {
             InitializeComponent();
         }
