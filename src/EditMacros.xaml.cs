@@ -134,22 +134,22 @@ namespace ObvoTra
                     // Substring tests on Native.osLanguage; the first match wins.
                     if (Native.osLanguage.Contains("TW"))
                     {
-                        newFontWidth.FontFamily = new FontFamily("Segoe UI");
-                        newFontWidth.Width = 14;
-                        newFontWidth2.Width = 14;
+                        fontSpacer.FontFamily = new FontFamily("Segoe UI");
+                        fontSpacer.Width = 14;
+                        fontSpacer2.Width = 14;
                     }
                     else if (Native.osLanguage.Contains("CN"))
-                        newFontWidth.Width = 12;
+                        fontSpacer.Width = 12;
                     else if (Native.osLanguage.Contains("RU"))
                     {
-                        newFontWidth.Width = 12;
-                        newFontWidth2.Width = 11;
+                        fontSpacer.Width = 12;
+                        fontSpacer2.Width = 11;
                     }
                     else
                     {
-                        newFontWidth.FontFamily = new FontFamily("Verdana");
-                        newFontWidth.Width = 12;
-                        newFontWidth2.Width = 12;
+                        fontSpacer.FontFamily = new FontFamily("Verdana");
+                        fontSpacer.Width = 12;
+                        fontSpacer2.Width = 12;
                     }
                     // On each load this screen starts idle.
                     optionStartStop = 1;
@@ -162,7 +162,7 @@ namespace ObvoTra
                         this.Height = 520;
                         this.gridRec.Width = 80;
                         this.gridPause.Width = 85;
-                        this.newFontWidth.Width = 10;
+                        this.fontSpacer.Width = 10;
                         this.btnPause.Margin = new Thickness(10, 10, 0, 0);
                         this.btnPause.Width = 70;
                         this.gridSave.Width = 90;
@@ -180,9 +180,9 @@ namespace ObvoTra
                         this.ImgMacroSelected1.Height = 78;
                         this.ImgMacroSelected1.Margin = new Thickness(0, 0, 0, 0);
                         this.ImgMacroSelected.Width = 55;
-                        this.P64.Width = 70;
-                        this.P641.Width = 50;
-                        this.P641.Margin = new Thickness(0, -60, 0, 0);
+                        this.compactSpacer.Width = 70;
+                        this.compactSpacer2.Width = 50;
+                        this.compactSpacer2.Margin = new Thickness(0, -60, 0, 0);
                         this.gridDeleteAll.Margin = new Thickness(80, -45, 0, 0);
                         this.gridDeleteOne.Margin = new Thickness(330, -45, 0, 0);
                         this.gridOpt1.Margin = new Thickness(-75, 10, -30, 10);
@@ -191,7 +191,7 @@ namespace ObvoTra
                         this.pOpt3.Margin = new Thickness(-5, 10, -50, 0);
                         this.macroName.FontSize = 12;
                         this.macroName.Margin = new Thickness(5, 0, 0, 0);
-                        this.newFontWidth2.Width = 10;
+                        this.fontSpacer2.Width = 10;
                     }
                 }
 
