@@ -849,7 +849,7 @@ namespace ObvoTra
                                 }
                                 else if (item.Title.IndexOf("X:") > -1)
                                 {
-                                        int Hypotenuse = Native.realX;  int newHypotenuse = Native.realY;
+                                        int screenWidth = Native.realX;  int screenHeight = Native.realY;
                                         // The title must read "X:<x>,Y:<y>" with no spaces. The X
                                         // number is cut from index 2 up to the comma, and the Y
                                         // number from after "Y:" to the end. Example:
@@ -862,17 +862,17 @@ namespace ObvoTra
                                         // high bytes. Example: X 960 on a 1920-wide screen gives
                                         // 960 * 32767 / 1920 = 16383, written as 255 then 63. Y
                                         // 540 on a 1080-high screen gives the same 16383.
-                                        int hPosX = (iXPos * 32767) / Hypotenuse;
-                                        int plusPosX = hPosX % 256; int multiplyPosX = hPosX / 256;
-                                        out_char_array[out_char_array_count] = (byte)plusPosX; out_char_array_count ++; // === x low(byte)===
-                                        out_char_array[out_char_array_count] = (byte)multiplyPosX; out_char_array_count ++; // === x high(byte) ===
+                                        int scaledX = (iXPos * 32767) / screenWidth;
+                                        int lowX = scaledX % 256; int highX = scaledX / 256;
+                                        out_char_array[out_char_array_count] = (byte)lowX; out_char_array_count ++; // === x low(byte)===
+                                        out_char_array[out_char_array_count] = (byte)highX; out_char_array_count ++; // === x high(byte) ===
 
                                         int YPos = item.Title.IndexOf("Y:"); string newYPos = item.Title.Substring(YPos + 2, (item.Title.Length - (YPos + 1)) - 1);
                                         int iYPos = Convert.ToInt32(newYPos);
-                                        int hPosY = (iYPos * 32767) / newHypotenuse;
-                                        int plusPosY = hPosY % 256; int multiplyPosY = hPosY / 256;
-                                        out_char_array[out_char_array_count] = (byte)plusPosY; out_char_array_count ++; // === y low(byte)===
-                                        out_char_array[out_char_array_count] = (byte)multiplyPosY; out_char_array_count ++; // === y high(byte) ===
+                                        int scaledY = (iYPos * 32767) / screenHeight;
+                                        int lowY = scaledY % 256; int highY = scaledY / 256;
+                                        out_char_array[out_char_array_count] = (byte)lowY; out_char_array_count ++; // === y low(byte)===
+                                        out_char_array[out_char_array_count] = (byte)highY; out_char_array_count ++; // === y high(byte) ===
                                         out_char_array[out_char_array_count] = 0xff; out_char_array_count ++;
                                 }
                                 else if (item.Title.IndexOf(Native.TimeStr[0]) > -1) // upper
@@ -947,7 +947,7 @@ namespace ObvoTra
                         Native.YPos = Application.Current.MainWindow.Top;
 
                         String fileName = "";
-                        int return_total_int = 0;
+                        int count = 0;
                         Native.importFileName = "";
                         if (OpenFileForm == null)
                                 OpenFileForm = new OpenFile();
@@ -968,11 +968,11 @@ namespace ObvoTra
 
                                 line = reader.ReadLine();
                                 int pos0 = line.IndexOf("=");
-                                return_total_int = Convert.ToInt32(line.Substring(pos0 + 1, line.Length - pos0 - 1));
+                                count = Convert.ToInt32(line.Substring(pos0 + 1, line.Length - pos0 - 1));
 
-                                if (return_total_int == 0) return;
+                                if (count == 0) return;
 
-                                m_str_char = new byte[return_total_int];
+                                m_str_char = new byte[count];
                                 int pos = 0; int iValue = 0;
                                 int itemNo = 0;
                                 // Values are placed by line order; the index before "=" is not
@@ -986,7 +986,7 @@ namespace ObvoTra
                                         itemNo ++;
                                 }
                         }
-                        SetMacroList(return_total_int);
+                        SetMacroList(count);
                         hasChangeMacroDetails = true;
                         Native.hasChangeMacroDetails = true;
                 }
@@ -1061,9 +1061,9 @@ namespace ObvoTra
                                     // for GetKeyNameText. The scan code goes in bits 16-23, and
                                     // bit 24 is the extended-key flag, set when the mapped value
                                     // has any of the bits in 0xe000.
-                                    int pos = MainWindow._Window1.MapCodeMKandHW(true, m_str_char[i]);
-                                    int lParam = (pos & 0xff) << 16;
-                                    if( (pos&0xe000) >0)
+                                    int scanCode = MainWindow._Window1.MapCodeMKandHW(true, m_str_char[i]);
+                                    int lParam = (scanCode & 0xff) << 16;
+                                    if( (scanCode&0xe000) >0)
                                         lParam |= 0x01000000;
                                     // Two specific values get extra bits before the name lookup.
                                     // The 0x28 branch below repeats the same adjustments, so the
@@ -1083,9 +1083,9 @@ namespace ObvoTra
                             else if (m_str_char[i] == 0x28)
                             {
                                     i++;
-                                    int pos = MainWindow._Window1.MapCodeMKandHW(true, m_str_char[i]);
-                                    int lParam = (pos & 0xff) << 16;
-                                    if ((pos & 0xe000) > 0)
+                                    int scanCode = MainWindow._Window1.MapCodeMKandHW(true, m_str_char[i]);
+                                    int lParam = (scanCode & 0xff) << 16;
+                                    if ((scanCode & 0xe000) > 0)
                                         lParam |= 0x01000000;
                                     if (lParam == 0x450000)
                                         lParam |= 0x01000000;
@@ -1103,13 +1103,13 @@ namespace ObvoTra
                                     dataInt[0] = m_str_char[i]; // low byte
                                     i++; // enter real key
                                     dataInt[1] = m_str_char[i]; // high byte
-                                    int hkey1 = dataInt[0];
-                                    int hkey2 = dataInt[1] * 0x100;
-                                    int newKeyCode = hkey1 + hkey2;
+                                    int keyLow = dataInt[0];
+                                    int keyHigh = dataInt[1] * 0x100;
+                                    int newKeyCode = keyLow + keyHigh;
                                     // 0x32 and 0x52 share this reader. A zero low byte comes back
                                     // as a KeyboardString[2] Multi-Media entry, which is what the
                                     // 0x52 00 00 record from the export turns into.
-                                    if (hkey1 == 0x00)
+                                    if (keyLow == 0x00)
                                         MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " Multi-Media", imgMouseDown, "", ""));
                                     else
                                     {
@@ -1143,15 +1143,15 @@ namespace ObvoTra
                                             MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.MouseString[1].ToString(), imgMouseUp, "", ""));                                                        
                                     else
                                     {
-                                            int Hypotenuse = Native.realX; int newHypotenuse = Native.realY;
+                                            int screenWidth = Native.realX; int screenHeight = Native.realY;
 
                                             byte hvalueL = dataInt[0]; byte hvalueH = dataInt[1];
                                             int pointHx = hvalueH * 0x100 + hvalueL;
-                                            int pointX = pointHx * Hypotenuse / 32767;
+                                            int pointX = pointHx * screenWidth / 32767;
 
                                             byte vvalueL = dataInt[2]; byte vvalueH = dataInt[3];
                                             int pointHy = vvalueH * 0x100 + vvalueL;
-                                            int pointY = pointHy * newHypotenuse / 32767;
+                                            int pointY = pointHy * screenHeight / 32767;
                                             // The position is scaled back from 0..32767 to the
                                             // screen size in Native.realX/realY. Integer division
                                             // truncates, so one is added to any non-zero axis.
@@ -1197,9 +1197,9 @@ namespace ObvoTra
                                     i++; // enter real key
                                     dataInt[1] = m_str_char[i]; // low byte
 
-                                    int i32Valuer = dataInt[1];
-                                    int i32Valuel = dataInt[0] * 0x100;
-                                    int i32Value = i32Valuer + i32Valuel;
+                                    int delayLow = dataInt[1];
+                                    int delayHigh = dataInt[0] * 0x100;
+                                    int i32Value = delayLow + delayHigh;
                                     MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + i32Value.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
                                     m_timecount = i32Value;
                             }
@@ -1208,9 +1208,9 @@ namespace ObvoTra
                                 // A short delay carries one value byte. The 0x00 pad after it is
                                 // skipped by the main loop.
                                 i++; // enter real key
-                                int temp = m_str_char[i];
+                                int delay = m_str_char[i];
 
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + temp.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + delay.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
                             }
                     }
 
@@ -1356,8 +1356,8 @@ namespace ObvoTra
                                 XyDlgWpf.InitForm();
                                 XyDlgWpf.ShowDialog();
                                 Native.dropOption = -1;
-                                string itemTile = "X:" + Native.newXPos + "," + "Y:" + Native.newYPos;
-                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", itemTile, imgXYPoint, "", ""));
+                                string itemTitle = "X:" + Native.newXPos + "," + "Y:" + Native.newYPos;
+                                MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", itemTitle, imgXYPoint, "", ""));
                                 XyDlgWpf = null;
                         }
                 }
@@ -1587,14 +1587,14 @@ namespace ObvoTra
                 XyDlgWpf.InitForm();
                 XyDlgWpf.ShowDialog();
                 Native.dropOption = -1;
-                string itemTile = "X:" + Native.newXPos + "," + "Y:" + Native.newYPos;
+                string itemTitle = "X:" + Native.newXPos + "," + "Y:" + Native.newYPos;
                 XyDlgWpf = null;
 
                 object obj = listViewMacros.SelectedItem;
                 HotkeyMacro item = (HotkeyMacro)obj;
                 int items_selectedIndex = listViewMacros.SelectedIndex;
                 MainWindow._Window1._MacroDetails.Remove(item);
-                HotkeyMacro itemInsert = new HotkeyMacro("", itemTile, imgXYPoint, "", "");
+                HotkeyMacro itemInsert = new HotkeyMacro("", itemTitle, imgXYPoint, "", "");
                 MainWindow._Window1._MacroDetails.Insert(items_selectedIndex, itemInsert);
         }
 
@@ -1636,8 +1636,8 @@ namespace ObvoTra
             no_1b.Text = no_2b.Text;
             // Each click slides MovingGridb up another 70 units: with offsetNob 2 the top margin
             // is -175, then -245, and so on. offsetNob only grows.
-            int x1 = -105 - (70 * (offsetNob - 1));
-            MovingGridb.Margin = new Thickness(-5, x1, 5, 0);
+            int top = -105 - (70 * (offsetNob - 1));
+            MovingGridb.Margin = new Thickness(-5, top, 5, 0);
 
             offsetNob += 1;
             // Cycles optionRun 0 → 1 → 2 → 0. no_1b takes the label already preloaded in no_2b,
@@ -1676,8 +1676,8 @@ namespace ObvoTra
             processTimer = false;
             TimerClocka.IsEnabled = false;
             no_1a.Text = no_2a.Text;
-            int x1 = -105 - (70 * (offsetNoa - 1));
-            MovingGrida.Margin = new Thickness(0, x1, -15, 0);
+            int top = -105 - (70 * (offsetNoa - 1));
+            MovingGrida.Margin = new Thickness(0, top, -15, 0);
 
             offsetNoa = offsetNoa + 1;
             // Cycles optionTimePeriod 0 → 1 → 2 → 0. The shown TimeIntervalStr index is one ahead,
@@ -1741,8 +1741,8 @@ namespace ObvoTra
             TimerClock.IsEnabled = false;
             no_1.Text = no_2.Text;
 
-            int x1 = -105 - (70 * (offsetNo - 1));
-            MovingGrid.Margin = new Thickness(0, x1, -5, 0);
+            int top = -105 - (70 * (offsetNo - 1));
+            MovingGrid.Margin = new Thickness(0, top, -5, 0);
 
             offsetNo = offsetNo + 1;
             int okm = optionKeyboardMouse;
