@@ -414,7 +414,7 @@ namespace ObvoTra
                 {
                 }
 
-                private void combox1click(object sender, EventArgs e) // custom icons
+                private void defaultIcon_click(object sender, EventArgs e) // custom icons
                 {
                         if (IconsForm == null)
                                 IconsForm = new CustomIcons();
@@ -444,7 +444,7 @@ namespace ObvoTra
                         }
                 }
 
-                private void combox2click(object sender, EventArgs e) // The custom file path is selected.
+                private void userIcon_click(object sender, EventArgs e) // The custom file path is selected.
                 {
                         Native.XPos = Application.Current.MainWindow.Left;
                         Native.YPos = Application.Current.MainWindow.Top;
