@@ -12,7 +12,7 @@ namespace ObvoTra
     /// </summary>
     public partial class CustomIcons : System.Windows.Window
     {
-        public event EventHandler MyEvent;
+        public event EventHandler IconSelected;
         protected ObservableCollection<HotkeyMacro> _Icons = new ObservableCollection<HotkeyMacro>();
 
         public CustomIcons()
@@ -71,7 +71,7 @@ namespace ObvoTra
             {
                 // Stores the list position: 0 to 39 for numbered icons, 40 for the empty one.
                 Native.newIconIndex = listBoxIcons.SelectedIndex;
-                OnMyEvent();
+                OnIconSelected();
             }
             // Hide keeps the window object for reuse. The event fires only when something is
             // selected.
@@ -83,11 +83,11 @@ namespace ObvoTra
             e.Cancel = true;
             Hide();
         }
-        private void OnMyEvent()
+        private void OnIconSelected()
         {
-            if (MyEvent != null)
+            if (IconSelected != null)
             {
-                MyEvent(this, EventArgs.Empty);
+                IconSelected(this, EventArgs.Empty);
             }
         }
     }
