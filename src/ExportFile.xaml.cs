@@ -60,14 +60,14 @@ namespace ObvoTra
         {
             System.Management.ManagementScope MyScope = new System.Management.ManagementScope("\\\\.\\Root\\cimv2");
             System.Management.ObjectQuery query = new System.Management.ObjectQuery("SELECT * FROM Win32_ComputerSystem");
-            System.Management.ManagementObjectSearcher query1 = new System.Management.ManagementObjectSearcher(MyScope, query);
-            System.Management.ManagementObjectCollection queryCollection1 = query1.Get();
-            foreach (System.Management.ManagementObject mo in queryCollection1)
+            System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher(MyScope, query);
+            System.Management.ManagementObjectCollection results = searcher.Get();
+            foreach (System.Management.ManagementObject mo in results)
             {
                 username = (string)mo["PrimaryOwnerName"];
             }
-            queryCollection1.Dispose();
-            query1.Dispose();
+            results.Dispose();
+            searcher.Dispose();
         }
 
         /// <summary>
@@ -91,19 +91,19 @@ namespace ObvoTra
                 System.Collections.Generic.List<string> subDirs = new System.Collections.Generic.List<string>(System.IO.Directory.EnumerateDirectories(OutputPath));
                 System.Collections.Generic.List<string> subFiles = new System.Collections.Generic.List<string>(System.IO.Directory.EnumerateFiles(OutputPath, search_term));
                 BitmapImage bm = new BitmapImage(new Uri(@"..\Pics\folder.png", UriKind.Relative));
-                System.Drawing.Bitmap bitmap = BitmapImage2Bitmap(bm);
+                System.Drawing.Bitmap bitmap = FolderBitmapImage2Bitmap(bm);
                 System.Drawing.Icon ic = BitmapToIcon(bitmap);
                 bitmap.Dispose();
-                bool bFirst = false;
-                bool bFirst1 = false;
+                bool folderIconMade = false;
+                bool fileIconMade = false;
 
                 // The icon is built only for the first folder, and that one ImageSource is shared
                 // by every folder entry.
                 foreach (string s in subDirs)
                 {
-                    if (!bFirst)
+                    if (!folderIconMade)
                     {
-                        bFirst = true;
+                        folderIconMade = true;
                         IconFolder = ic;
 
                         using (IconFolder)
@@ -130,9 +130,9 @@ namespace ObvoTra
                 // Every file shares the shell icon associated with the first matching file.
                 foreach (string s in subFiles)
                 {
-                    if (!bFirst1)
+                    if (!fileIconMade)
                     {
-                        bFirst1 = true;
+                        fileIconMade = true;
                         IconFile = System.Drawing.Icon.ExtractAssociatedIcon(s);
 
                         using (IconFile)
@@ -245,7 +245,7 @@ namespace ObvoTra
 
                 string[] drives = System.IO.Directory.GetLogicalDrives();
                 BitmapImage bm = new BitmapImage(new Uri(@"..\Pics\diskdrive.png", UriKind.Relative));
-                System.Drawing.Bitmap bitmap = BitmapImage2Bitmap1(bm);
+                System.Drawing.Bitmap bitmap = DriveBitmapImage2Bitmap(bm);
                 System.Drawing.Icon ic = BitmapToIcon(bitmap);
                 bitmap.Dispose();
                 bool bFirst = false;
@@ -316,7 +316,7 @@ namespace ObvoTra
         /// The result is a second Bitmap copied from the first, so it does not depend on the stream
         /// that is disposed when the using block ends.
         /// </summary>
-        private System.Drawing.Bitmap BitmapImage2Bitmap(BitmapImage bitmapImage)
+        private System.Drawing.Bitmap FolderBitmapImage2Bitmap(BitmapImage bitmapImage)
         {
             BitmapImage bm = new BitmapImage(new Uri("folder.png", UriKind.Relative));
 
@@ -331,7 +331,7 @@ namespace ObvoTra
                 }
             }
         }
-        private System.Drawing.Bitmap BitmapImage2Bitmap1(BitmapImage bitmapImage)
+        private System.Drawing.Bitmap DriveBitmapImage2Bitmap(BitmapImage bitmapImage)
         {
             BitmapImage bm = new BitmapImage(new Uri("diskdrive.png", UriKind.Relative));
 
