@@ -270,7 +270,7 @@ namespace ObvoTra
                     // such as an empty optical drive, are skipped.
                     try
                     {
-                        string[] entries = Directory.GetFileSystemEntries(s + @"\");
+                        Directory.GetFileSystemEntries(s + @"\");
                     }
                     catch (SystemException) { bDrive = false; }
 
@@ -346,9 +346,8 @@ namespace ObvoTra
                 }
             }
         }
-        public System.Drawing.Icon BitmapToIcon(System.Drawing.Bitmap zz)
+        public System.Drawing.Icon BitmapToIcon(System.Drawing.Bitmap bmp)
         {
-            System.Drawing.Bitmap bmp = zz;
             IntPtr hicon = bmp.GetHicon();
             // FromHandle does not own the handle: the copy owns its own, so this one is freed here.
             System.Drawing.Icon icon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(hicon).Clone();
@@ -362,8 +361,7 @@ namespace ObvoTra
         /// </summary>
         private void OpenDir(object sender, RoutedEventArgs e)
         {
-            object o = listViewFiles.SelectedItem;
-            myFile myDir = (myFile)o;
+            myFile myDir = (myFile)listViewFiles.SelectedItem;
 
             try
             {
