@@ -97,15 +97,15 @@ namespace ObvoTra
                 var files = new List<string>(Directory.EnumerateFiles(newPath, "*.*").Where(s => extensions.Any(ext => ext == Path.GetExtension(s).ToLowerInvariant())));
 
                 BitmapImage bitmapImage = new BitmapImage(new Uri(@"..\\Pics\\folder.png", UriKind.Relative));
-                var bitmap = BitmapImage2Bitmap(bitmapImage);
+                var bitmap = FolderBitmapImage2Bitmap(bitmapImage);
                 var Icon = BitmapToIcon(bitmap);
                 bitmap.Dispose();
-                bool ff = false;
+                bool folderIconMade = false;
                 foreach (var dir in dirs)
                 {
-                    if (ff == false)
+                    if (folderIconMade == false)
                     {
-                        ff = true;
+                        folderIconMade = true;
                         icon = Icon;
                         using (icon)
                         {
@@ -159,7 +159,7 @@ namespace ObvoTra
             }
         }
 
-        private void GetFiles1(string picPath)
+        private void GetFilesIn(string picPath)
         {
             System.Drawing.Icon icon = null;
             ImageSource resource = null;
@@ -170,15 +170,15 @@ namespace ObvoTra
                 var dirs = new List<string>(Directory.EnumerateDirectories(picPath));
                 var files = new List<string>(Directory.EnumerateFiles(picPath, "*.*").Where(s => extensions.Any(ext => ext == Path.GetExtension(s).ToLowerInvariant())));
                 BitmapImage bitmapImage = new BitmapImage(new Uri(@"..\\Pics\\folder.png", UriKind.Relative));
-                var bitmap = BitmapImage2Bitmap(bitmapImage);
+                var bitmap = FolderBitmapImage2Bitmap(bitmapImage);
                 var Icon = BitmapToIcon(bitmap);
                 bitmap.Dispose();
-                bool ff = false;
+                bool folderIconMade = false;
                 foreach (var dir in dirs)
                 {
-                    if (ff == false)
+                    if (folderIconMade == false)
                     {
-                        ff = true;
+                        folderIconMade = true;
                         icon = Icon;
                         using (icon)
                         {
@@ -248,7 +248,7 @@ namespace ObvoTra
             this.Hide();
         }
 
-        private void button2_Click(object sender, System.Windows.RoutedEventArgs e)
+        private void cancel_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             this.Hide();
         }
@@ -262,14 +262,14 @@ namespace ObvoTra
                 string[] drivers = Directory.GetLogicalDrives();
 
                 BitmapImage bitmapImage = new BitmapImage(new Uri(@"..\\Pics\\diskdrive.png", UriKind.Relative));
-                var bitmap = BitmapImage2Bitmap1(bitmapImage);
+                var bitmap = DriveBitmapImage2Bitmap(bitmapImage);
                 var Icon = BitmapToIcon(bitmap);
                 bitmap.Dispose();
-                bool ff = false;
+                bool driveIconMade = false;
 
-                if (ff == false)
+                if (driveIconMade == false)
                 {
-                    ff = true;
+                    driveIconMade = true;
                     icon = Icon;
                     using (icon)
                     {
@@ -325,7 +325,7 @@ namespace ObvoTra
                     }
                     OutputPath = txtDir.Text;
                     _myPics.Clear();
-                    GetFiles1(txtDir.Text);
+                    GetFilesIn(txtDir.Text);
                 }
             }
         }
@@ -351,7 +351,7 @@ namespace ObvoTra
 
         }
 
-        private void OpenDir(object f, System.Windows.RoutedEventArgs e)
+        private void OpenDir(object sender, System.Windows.RoutedEventArgs e)
         {
 
             object f1 = listViewFilesPics.SelectedItem;
@@ -364,7 +364,7 @@ namespace ObvoTra
                     txtDir.Text = loadfile.Title;
                     OutputPath = txtDir.Text;
                     _myPics.Clear();
-                    GetFiles1(OutputPath);
+                    GetFilesIn(OutputPath);
                 }
             }
             catch
@@ -372,7 +372,7 @@ namespace ObvoTra
             }
         }
 
-        private System.Drawing.Bitmap BitmapImage2Bitmap1(BitmapImage bitmapImage)
+        private System.Drawing.Bitmap DriveBitmapImage2Bitmap(BitmapImage bitmapImage)
         {
             BitmapImage bitmap1 = new BitmapImage(new Uri(@"diskdrive.png", UriKind.Relative));
             using (MemoryStream outStream = new MemoryStream())
@@ -387,7 +387,7 @@ namespace ObvoTra
             }
         }
 
-        private System.Drawing.Bitmap BitmapImage2Bitmap(BitmapImage bitmapImage)
+        private System.Drawing.Bitmap FolderBitmapImage2Bitmap(BitmapImage bitmapImage)
         {
             BitmapImage bitmap1 = new BitmapImage(new Uri(@"folder.png", UriKind.Relative));
             using (MemoryStream outStream = new MemoryStream())
