@@ -354,8 +354,7 @@ namespace ObvoTra
         private void OpenDir(object sender, System.Windows.RoutedEventArgs e)
         {
 
-            object f1 = listViewFilesPics.SelectedItem;
-            myFile loadfile = (myFile)f1;
+            myFile loadfile = (myFile)listViewFilesPics.SelectedItem;
 
             try
             {
@@ -402,11 +401,9 @@ namespace ObvoTra
             }
         }
         
-        public System.Drawing.Icon BitmapToIcon(System.Drawing.Bitmap zz)
+        public System.Drawing.Icon BitmapToIcon(System.Drawing.Bitmap bitmap)
         {
-            System.Drawing.Bitmap colorchange;
-            colorchange = zz;
-            IntPtr iconResult = colorchange.GetHicon();
+            IntPtr iconResult = bitmap.GetHicon();
             System.Drawing.Icon myIcon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(iconResult).Clone();
             Win32.DestroyIcon(iconResult);
 
