@@ -1251,8 +1251,7 @@ namespace ObvoTra.Krypton
             no_2b.Text = Native.RunModeStr[(optionRun + 1) % 3];
             Native.isRecordPeriodTime = optionTimePeriod != 2;
 
-            StringBuilder str = new StringBuilder(100);
-            BitmapImage imgKeyDown = this.imgKeyDown;
+            StringBuilder keyName = new StringBuilder(100);
 
             // Each branch consumes its opcode and operand bytes by advancing i. Pad bytes written
             // by the export are not consumed: the 0xff after key and mouse steps and the 0x00
@@ -1266,7 +1265,7 @@ namespace ObvoTra.Krypton
                     // the end of the file is dropped along with anything after it.
                     if (i + 1 >= total) break;
                     i++;
-                    int code = (int)MainWindow._Window1.MapCodeMKandHW(true, m_str_char[i]);
+                    int code = MainWindow._Window1.MapCodeMKandHW(true, m_str_char[i]);
 
                     // Builds the lParam for GetKeyNameText: scan code in bits 16 to 23, and bit 24
                     // as the extended-key flag. Codes from MapCodeMKandHW with any of bits 13 to
@@ -1284,16 +1283,16 @@ namespace ObvoTra.Krypton
                     {
                         lParam |= 0x450000;
                     }
-                    Win32.GetKeyNameText(lParam, str, 100);
+                    Win32.GetKeyNameText(lParam, keyName, 100);
 
                     // The last field holds the raw key byte as decimal text, not the mapped code.
-                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " " + str.ToString(), imgKeyDown, "", m_str_char[i].ToString()));
+                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " " + keyName.ToString(), imgKeyDown, "", m_str_char[i].ToString()));
                 }
                 else if (m_str_char[i] == 0x28)
                 {
                     if (i + 1 >= total) break;
                     i++;
-                    int code = (int)MainWindow._Window1.MapCodeMKandHW(true, m_str_char[i]);
+                    int code = MainWindow._Window1.MapCodeMKandHW(true, m_str_char[i]);
 
                     int lParam = (code & 0xff) << 16;
                     if ((code & 0xe000) > 0)    // Echap
@@ -1308,21 +1307,21 @@ namespace ObvoTra.Krypton
                     {
                         lParam |= 0x450000;
                     }
-                    Win32.GetKeyNameText(lParam, str, 100);
-                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " " + str.ToString(), imgKeyUp, "", m_str_char[i].ToString()));
+                    Win32.GetKeyNameText(lParam, keyName, 100);
+                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " " + keyName.ToString(), imgKeyUp, "", m_str_char[i].ToString()));
                 }
                 else if (m_str_char[i] == 0x32 || m_str_char[i] == 0x52)
                 {
                     if (i + 2 >= total) break;
-                    byte[] pos2 = new byte[2];
+                    byte[] idBytes = new byte[2];
                     i++;
-                    pos2[0] = m_str_char[i];
+                    idBytes[0] = m_str_char[i];
                     i++;
-                    pos2[1] = m_str_char[i];
+                    idBytes[1] = m_str_char[i];
                     // Two-byte ids are read low byte first, matching the export: 0x24, 0x02 gives
                     // 0x24 + 2*256 = 0x224.
-                    int firstByteValue = (int)pos2[0];
-                    int secondByteValue = (int)pos2[1] * 256;
+                    int firstByteValue = idBytes[0];
+                    int secondByteValue = idBytes[1] * 256;
                     int multiKeyGpKeyValue = (firstByteValue + secondByteValue);
 
                     // A zero low byte is the three-byte release form written for listed ids
@@ -1367,26 +1366,26 @@ namespace ObvoTra.Krypton
                         int xScreen = Native.realX;
                         int yScreen = Native.realY;
 
-                        byte xStart = XYPos[0];
-                        byte xEnd = XYPos[1];
+                        byte xLow = XYPos[0];
+                        byte xHigh = XYPos[1];
                         // Reverses the export scaling. With x bytes 255, 63 on a 1920-wide screen,
                         // 16383*1920/32767 gives 959 after integer division, and the +1 below
                         // brings it back to 960.
-                        int xTemp = (xEnd) * 256 + xStart;
+                        int xTemp = (xHigh) * 256 + xLow;
                         int xNew = (xTemp * xScreen) / 32767;
 
-                        byte yStart = XYPos[2];
-                        byte yEnd = XYPos[3];
-                        int yTemp = (yEnd) * 256 + yStart;
+                        byte yLow = XYPos[2];
+                        byte yHigh = XYPos[3];
+                        int yTemp = (yHigh) * 256 + yLow;
                         int yNew = (yTemp * yScreen) / 32767;
 
                         // The +1 offsets the truncation of both divisions. A stored 0 stays 0, so
                         // the left or top edge does not move to 1.
-                        if (xStart != 0 || xEnd != 0)
+                        if (xLow != 0 || xHigh != 0)
                         {
                             xNew += 1;
                         }
-                        if (yStart != 0 || yEnd != 0)
+                        if (yLow != 0 || yHigh != 0)
                         {
                             yNew += 1;
                         }
@@ -1437,19 +1436,19 @@ namespace ObvoTra.Krypton
                 else if (m_str_char[i] == 0x43)
                 {
                     if (i + 2 >= total) break;
-                    byte[] Hi = new byte[2];
+                    byte[] delayBytes = new byte[2];
                     i++;
-                    Hi[0] = m_str_char[i];
+                    delayBytes[0] = m_str_char[i];
                     i++;
-                    Hi[1] = m_str_char[i];
+                    delayBytes[1] = m_str_char[i];
                     // Delay bytes are high byte first, unlike key ids: 0x03, 0xE8 gives 3*256 +
                     // 232 = 1000.
-                    int Hi1 = Hi[1];
-                    int Hi0 = Hi[0] * 256;
-                    int Hi_1 = Hi1 + Hi0;
+                    int low = delayBytes[1];
+                    int high = delayBytes[0] * 256;
+                    int delay = low + high;
 
-                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + Hi_1.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
-                    m_timecount = Hi_1;
+                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + delay.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
+                    m_timecount = delay;
 
                 }
                 else if (m_str_char[i] == 0x41)
@@ -1458,8 +1457,8 @@ namespace ObvoTra.Krypton
                     // unknown byte.
                     if (i + 1 >= total) break;
                     i++;
-                    int Hi_1 = m_str_char[i];
-                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + Hi_1.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
+                    int delay = m_str_char[i];
+                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + delay.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
 
                 }
             }
