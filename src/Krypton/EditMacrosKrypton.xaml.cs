@@ -820,20 +820,20 @@ namespace ObvoTra.Krypton
 
                 if (listHot.Title.IndexOf(Native.KeyboardString[1]) > -1)
                 {
-                    int Id1 = 0;
-                    Id1 = System.Convert.ToInt32(listHot.Id);
+                    int keyId = 0;
+                    keyId = System.Convert.ToInt32(listHot.Id);
 
                     // Ids in this list are written as a 0x32 step with two id bytes, low byte
                     // first. Any other id, and any listed id whose title contains "Alt" or "ALT",
                     // is written as a 0x22 step with only the low byte plus a 0xff pad. Example:
                     // id 0x224 becomes 0x32, 0x24, 0x02.
-                    if ((Id1 == 0xb0) || (Id1 == 0xcd) || (Id1 == 0x224) || (Id1 == 0x225) || (Id1 == 0xe2) || (Id1 == 0x18a) || (Id1 == 0xb7) || (Id1 == 0x223) || (Id1 == 0x22a) || (Id1 == 0x221) || (Id1 == 0x183) || (Id1 == 0xe9) || (Id1 == 0xea) || (Id1 == 0xb5) || (Id1 == 0xb6) || (Id1 == 0x192) || (Id1 == 0xe2))
+                    if ((keyId == 0xb0) || (keyId == 0xcd) || (keyId == 0x224) || (keyId == 0x225) || (keyId == 0xe2) || (keyId == 0x18a) || (keyId == 0xb7) || (keyId == 0x223) || (keyId == 0x22a) || (keyId == 0x221) || (keyId == 0x183) || (keyId == 0xe9) || (keyId == 0xea) || (keyId == 0xb5) || (keyId == 0xb6) || (keyId == 0x192) || (keyId == 0xe2))
                     {
                         if (listHot.Title.IndexOf("Alt") >= 0 || listHot.Title.IndexOf("ALT") >= 0)
                         {
                             bufTemp[wp] = 0x22;
                             wp++;
-                            bufTemp[wp] = (byte)(Id1 & 0x00ff);
+                            bufTemp[wp] = (byte)(keyId & 0x00ff);
                             wp++;
                             bufTemp[wp] = 0xff;
                             wp++;
@@ -842,12 +842,12 @@ namespace ObvoTra.Krypton
                         {
                             bufTemp[wp] = 0x32;
                             wp++;
-                            byte[] pos1 = new byte[2];
-                            pos1[0] = (byte)(Id1 & 0x00ff);
-                            pos1[1] = (byte)((Id1 >> 8) & 0x00ff);
-                            bufTemp[wp] = pos1[0];
+                            byte[] idBytes = new byte[2];
+                            idBytes[0] = (byte)(keyId & 0x00ff);
+                            idBytes[1] = (byte)((keyId >> 8) & 0x00ff);
+                            bufTemp[wp] = idBytes[0];
                             wp++;
-                            bufTemp[wp] = pos1[1];
+                            bufTemp[wp] = idBytes[1];
                             wp++;
                         }
                     }
@@ -855,7 +855,7 @@ namespace ObvoTra.Krypton
                     {
                         bufTemp[wp] = 0x22;
                         wp++;
-                        bufTemp[wp] = (byte)(Id1 & 0x00ff);
+                        bufTemp[wp] = (byte)(keyId & 0x00ff);
                         wp++;
                         bufTemp[wp] = 0xff;
                         wp++;
@@ -879,19 +879,19 @@ namespace ObvoTra.Krypton
                     else
                     {
 
-                        int Id2 = 0;
-                        Id2 = System.Convert.ToInt32(listHot.Id);
+                        int keyId = 0;
+                        keyId = System.Convert.ToInt32(listHot.Id);
 
                         // Same id list as for key presses. Listed ids without Alt become the
                         // three-byte 0x52, 0x00, 0x00 form; everything else becomes a 0x28 step
                         // carrying the low id byte and a 0xff pad.
-                        if ((Id2 == 0xb0) || (Id2 == 0xcd) || (Id2 == 0x224) || (Id2 == 0x225) || (Id2 == 0xe2) || (Id2 == 0x18a) || (Id2 == 0xb7) || (Id2 == 0x223) || (Id2 == 0x22a) || (Id2 == 0x221) || (Id2 == 0x183) || (Id2 == 0xe9) || (Id2 == 0xea) || (Id2 == 0xb5) || (Id2 == 0xb6) || (Id2 == 0x192) || (Id2 == 0xe2))
+                        if ((keyId == 0xb0) || (keyId == 0xcd) || (keyId == 0x224) || (keyId == 0x225) || (keyId == 0xe2) || (keyId == 0x18a) || (keyId == 0xb7) || (keyId == 0x223) || (keyId == 0x22a) || (keyId == 0x221) || (keyId == 0x183) || (keyId == 0xe9) || (keyId == 0xea) || (keyId == 0xb5) || (keyId == 0xb6) || (keyId == 0x192) || (keyId == 0xe2))
                         {
                             if (listHot.Title.IndexOf("Alt") >= 0 || listHot.Title.IndexOf("ALT") >= 0)
                             {
                                 bufTemp[wp] = 0x28;
                                 wp++;
-                                bufTemp[wp] = (byte)(Id2 & 0x00ff);
+                                bufTemp[wp] = (byte)(keyId & 0x00ff);
                                 wp++;
                                 bufTemp[wp] = 0xff;
                                 wp++;
@@ -910,7 +910,7 @@ namespace ObvoTra.Krypton
                         {
                             bufTemp[wp] = 0x28;
                             wp++;
-                            bufTemp[wp] = (byte)(Id2 & 0x00ff);
+                            bufTemp[wp] = (byte)(keyId & 0x00ff);
                             wp++;
                             bufTemp[wp] = 0xff;
                             wp++;
@@ -1033,11 +1033,11 @@ namespace ObvoTra.Krypton
                     // Native.realY, and stored low byte first. Example on a 1920-wide screen: x
                     // 960 gives 960*32767/1920 = 16383, written as 255 then 63.
                     int xTemp = (xPoint * 32767) / xScreen;
-                    int a1 = xTemp % 256;
-                    int a2 = xTemp / 256;
-                    bufTemp[wp] = (byte)a1;
+                    int xLow = xTemp % 256;
+                    int xHigh = xTemp / 256;
+                    bufTemp[wp] = (byte)xLow;
                     wp++;
-                    bufTemp[wp] = (byte)a2;
+                    bufTemp[wp] = (byte)xHigh;
                     wp++;
 
                     int pos2 = listHot.Title.IndexOf("Y:");
@@ -1047,11 +1047,11 @@ namespace ObvoTra.Krypton
                     string curY = listHot.Title.Substring(pos2 + 2, listHot.Title.Length - (pos2 + 1) - 1);
                     int yPoint = System.Convert.ToInt32(curY);
                     int yTemp = (yPoint * 32767) / yScreen;
-                    int b1 = yTemp % 256;
-                    int b2 = yTemp / 256;
-                    bufTemp[wp] = (byte)b1;
+                    int yLow = yTemp % 256;
+                    int yHigh = yTemp / 256;
+                    bufTemp[wp] = (byte)yLow;
                     wp++;
-                    bufTemp[wp] = (byte)b2;
+                    bufTemp[wp] = (byte)yHigh;
                     wp++;
                     // Closes the 0x1a step: two x bytes, two y bytes, then a 0xff pad, six bytes
                     // in all.
@@ -1065,31 +1065,30 @@ namespace ObvoTra.Krypton
                     // a title of length L, the digits are the L minus both affix lengths
                     // characters starting right after the prefix. The text must parse as an
                     // integer or Convert.ToInt32 throws.
-                    string sR = listHot.Title.Substring(Native.TimeStr[0].Length, listHot.Title.Length - Native.TimeStr[0].Length - Native.TimeStr[1].Length);
-                    string s = sR;
+                    string delayText = listHot.Title.Substring(Native.TimeStr[0].Length, listHot.Title.Length - Native.TimeStr[0].Length - Native.TimeStr[1].Length);
 
                     // Up to 255 the delay fits in one byte: 0x41, value, 0x00. Larger values use
                     // 0x43 with the high byte first, the reverse of the key ids' order, so 1000
                     // (0x03E8) becomes 0x43, 0x03, 0xE8. Only the low 16 bits are kept, so values
                     // over 65535 wrap.
-                    if (System.Convert.ToInt32(s) > 255)
+                    if (System.Convert.ToInt32(delayText) > 255)
                     {
                         bufTemp[wp] = 0x43;
                         wp++;
-                        int Id1 = System.Convert.ToInt32(s);
-                        byte[] pos1 = new byte[2];
-                        pos1[0] = (byte)(Id1 & 0x00ff);
-                        pos1[1] = (byte)((Id1 >> 8) & 0x00ff);
-                        bufTemp[wp] = pos1[1];
+                        int delay = System.Convert.ToInt32(delayText);
+                        byte[] delayBytes = new byte[2];
+                        delayBytes[0] = (byte)(delay & 0x00ff);
+                        delayBytes[1] = (byte)((delay >> 8) & 0x00ff);
+                        bufTemp[wp] = delayBytes[1];
                         wp++;
-                        bufTemp[wp] = pos1[0];
+                        bufTemp[wp] = delayBytes[0];
                         wp++;
                     }
                     else
                     {
                         bufTemp[wp] = 0x41;
                         wp++;
-                        bufTemp[wp] = (byte)(System.Convert.ToInt32(s) & 0x00ff);
+                        bufTemp[wp] = (byte)(System.Convert.ToInt32(delayText) & 0x00ff);
                         wp++;
                         bufTemp[wp] = 0x00;
                         wp++;
