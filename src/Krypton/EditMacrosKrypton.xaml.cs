@@ -1155,19 +1155,19 @@ namespace ObvoTra.Krypton
             fileName = Native.importFileName;
             using (StreamReader sr = new StreamReader(fileName))
             {
-                string Message;
-                Message = sr.ReadLine();
+                string line;
+                line = sr.ReadLine();
                 // Any first line other than "[MacroK]" ends the import without touching the
                 // current steps.
-                if (Message != "[MacroK]")
+                if (line != "[MacroK]")
                 {
                     return;
                 }
-                Message = sr.ReadLine();
-                int i1 = Message.IndexOf("=");
+                line = sr.ReadLine();
+                int countEq = line.IndexOf("=");
                 // The count is the text after the first "=". It must be 1 to 4096, the export
                 // buffer size, or the import stops here.
-                nCount = System.Convert.ToInt32(Message.Substring(i1 + 1, Message.Length - i1 - 1));
+                nCount = System.Convert.ToInt32(line.Substring(countEq + 1, line.Length - countEq - 1));
                 if (nCount <= 0 || nCount > 4096)
                 {
                     return;
@@ -1176,17 +1176,17 @@ namespace ObvoTra.Krypton
                 // A fresh zeroed array. If the file has fewer value lines than count, the missing
                 // bytes stay 0; 0 matches no step in SetMacroList, so they are skipped.
                 m_str_char = new byte[nCount];
-                int i = 0; int j = 0;
-                int m = 0;
+                int eq = 0; int value = 0;
+                int index = 0;
                 // Reads at most count lines, and extra lines are ignored. Only the text after "="
                 // is used; the index before it is not checked, and the cast keeps the low 8 bits
                 // of each value.
-                while (m < nCount && (Message = sr.ReadLine()) != null)
+                while (index < nCount && (line = sr.ReadLine()) != null)
                 {
-                    i = Message.IndexOf("=");
-                    j = System.Convert.ToInt32(Message.Substring(i + 1, Message.Length - i - 1));
-                    m_str_char[m] = (byte)j;
-                    m++;
+                    eq = line.IndexOf("=");
+                    value = System.Convert.ToInt32(line.Substring(eq + 1, line.Length - eq - 1));
+                    m_str_char[index] = (byte)value;
+                    index++;
                 }
             }
 
@@ -2026,8 +2026,7 @@ namespace ObvoTra.Krypton
             offsetNoa++;
             // Time mode cycles 0 → 1 → 2 → 0. isRecordPeriodTime ends up true for 0 and 1 and
             // false for 2; the second switch only overrides it for 0 and 2.
-            int temp_option = optionTimePeriod;
-            switch (temp_option)
+            switch (optionTimePeriod)
             {
                 case 0:
                     no_2a.Text = Native.TimeIntervalStr[0];
@@ -2093,8 +2092,7 @@ namespace ObvoTra.Krypton
             offsetNo++;
             // Starting from 1, the source cycles 1 → 2 → 4 → 1. Cases 0 and 3 are reached only if
             // optionKeyboardMouse is set to them, which this class never does.
-            int temp_option = optionKeyboardMouse;
-            switch (temp_option)
+            switch (optionKeyboardMouse)
             {
                 case 0:
                     no_2.Text = Native.KeyboardMouseXYStr[2];
