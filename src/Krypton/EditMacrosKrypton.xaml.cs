@@ -1762,8 +1762,8 @@ namespace ObvoTra.Krypton
                 // Removing and then inserting at the saved index replaces the step in place and
                 // keeps its position.
                 MainWindow._Window1._MacroDetails.Remove(oneMacro);
-                HotkeyMacro MyMacro1 = new HotkeyMacro("", Native.TimeStr[0] + Native.newTimeInterval.ToString() + Native.TimeStr[1], imgTime, "", "");
-                MainWindow._Window1._MacroDetails.Insert(ItemIndex, MyMacro1);
+                HotkeyMacro newMacro = new HotkeyMacro("", Native.TimeStr[0] + Native.newTimeInterval.ToString() + Native.TimeStr[1], imgTime, "", "");
+                MainWindow._Window1._MacroDetails.Insert(ItemIndex, newMacro);
             }
             else if (oneMacro.Title.IndexOf(Native.MouseString[0]) > -1) //mouseLeftclick
             {
@@ -1780,16 +1780,16 @@ namespace ObvoTra.Krypton
                 this.MouseFormWpf.ShowDialog();
                 Native.dropOption = -1;
                 MainWindow._Window1._MacroDetails.Remove(oneMacro);
-                HotkeyMacro MyMacro1;
+                HotkeyMacro newMacro;
                 if (Native.isMouseLeft)
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[0], imgMouseDown, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[0], imgMouseDown, "", "");
                 }
                 else
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[2], imgMouseDown, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[2], imgMouseDown, "", "");
                 }
-                MainWindow._Window1._MacroDetails.Insert(ItemIndex, MyMacro1);
+                MainWindow._Window1._MacroDetails.Insert(ItemIndex, newMacro);
                 this.MouseFormWpf = null;
             }
             else if (oneMacro.Title.IndexOf(Native.MouseString[1]) > -1) //mouseLeftrelease
@@ -1805,16 +1805,16 @@ namespace ObvoTra.Krypton
                 this.MouseFormWpf.ShowDialog();
                 Native.dropOption = -1;
                 MainWindow._Window1._MacroDetails.Remove(oneMacro);
-                HotkeyMacro MyMacro1;
+                HotkeyMacro newMacro;
                 if (Native.isMouseLeft)
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[1], imgMouseUp, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[1], imgMouseUp, "", "");
                 }
                 else
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[3], imgMouseUp, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[3], imgMouseUp, "", "");
                 }
-                MainWindow._Window1._MacroDetails.Insert(ItemIndex, MyMacro1);
+                MainWindow._Window1._MacroDetails.Insert(ItemIndex, newMacro);
                 this.MouseFormWpf = null;
             }
             else if (oneMacro.Title.IndexOf(Native.MouseString[2]) > -1) //mouseRightclick
@@ -1830,16 +1830,16 @@ namespace ObvoTra.Krypton
                 this.MouseFormWpf.ShowDialog();
                 Native.dropOption = -1;
                 MainWindow._Window1._MacroDetails.Remove(oneMacro);
-                HotkeyMacro MyMacro1;
+                HotkeyMacro newMacro;
                 if (Native.isMouseLeft)
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[0], imgMouseDown, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[0], imgMouseDown, "", "");
                 }
                 else
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[2], imgMouseDown, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[2], imgMouseDown, "", "");
                 }
-                MainWindow._Window1._MacroDetails.Insert(ItemIndex, MyMacro1);
+                MainWindow._Window1._MacroDetails.Insert(ItemIndex, newMacro);
                 this.MouseFormWpf = null;
             }
             else if (oneMacro.Title.IndexOf(Native.MouseString[3]) > -1) //mouseRightrelease
@@ -1855,16 +1855,16 @@ namespace ObvoTra.Krypton
                 this.MouseFormWpf.ShowDialog();
                 Native.dropOption = -1;
                 MainWindow._Window1._MacroDetails.Remove(oneMacro);
-                HotkeyMacro MyMacro1;
+                HotkeyMacro newMacro;
                 if (Native.isMouseLeft)
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[1], imgMouseUp, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[1], imgMouseUp, "", "");
                 }
                 else
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[3], imgMouseUp, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[3], imgMouseUp, "", "");
                 }
-                MainWindow._Window1._MacroDetails.Insert(ItemIndex, MyMacro1);
+                MainWindow._Window1._MacroDetails.Insert(ItemIndex, newMacro);
                 this.MouseFormWpf = null;
             }
             else if (oneMacro.Title.IndexOf(Native.KeyboardString[1]) > -1) //keyboardkey down
@@ -1919,9 +1919,9 @@ namespace ObvoTra.Krypton
             this.XyDlgWpf.ShowDialog();
 
             Native.dropOption = -1;
-            string s;
+            string title;
             // Builds the "X:<x>,Y:<y>" form that SaveDataToFile parses.
-            s = "X:" + Native.newXPos + ",Y:" + Native.newYPos;
+            title = "X:" + Native.newXPos + ",Y:" + Native.newYPos;
             this.XyDlgWpf = null;
 
             // The selection is read at tick time, so the step replaced is whichever one is still
@@ -1931,8 +1931,8 @@ namespace ObvoTra.Krypton
             int ItemIndex = listViewMacros.SelectedIndex;
 
             MainWindow._Window1._MacroDetails.Remove(oneMacro);
-            HotkeyMacro MyMacro1 = new HotkeyMacro("", s, imgXYPoint, "", "");
-            MainWindow._Window1._MacroDetails.Insert(ItemIndex, MyMacro1);
+            HotkeyMacro newMacro = new HotkeyMacro("", title, imgXYPoint, "", "");
+            MainWindow._Window1._MacroDetails.Insert(ItemIndex, newMacro);
         }
 
 
