@@ -31,7 +31,7 @@ namespace ObvoTra.Krypton
         public SettingsMode()
         {
             InitializeComponent();            
-            gridErase.Text = Native.edit;
+            gridColorP1.Text = Native.edit;
             gridColorP2.Text = Native.edit;
             gridColorP3.Text = Native.edit;
             gridColorP4.Text = Native.edit;
@@ -124,84 +124,84 @@ namespace ObvoTra.Krypton
         }
 
         /// <summary>
-        /// Picks a preview image for the cached colour of profile j. Each channel uses levels 0 to
+        /// Picks a preview image for the cached colour of the profile. Each channel uses levels 0 to
         /// 2. Any combination not listed here, including 0,0,0, falls through to the black image. A
-        /// j outside 0 to 4 loads an image but changes no preview.
+        /// profile outside 0 to 4 loads an image but changes no preview.
         /// </summary>
-        private void ProfileLedInEdit(int j)
+        private void ProfileLedInEdit(int profile)
         {
             byte redVal, greenVal, blueVal;
-            redVal = Native.StructProfile[j].r;
-            greenVal = Native.StructProfile[j].g;
-            blueVal = Native.StructProfile[j].b;
+            redVal = Native.StructProfile[profile].r;
+            greenVal = Native.StructProfile[profile].g;
+            blueVal = Native.StructProfile[profile].b;
 
-            BitmapImage redImg = null;
+            BitmapImage colorImg = null;
 
             if (redVal == 2 && greenVal == 0 && blueVal == 0)
             {
-                redImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-red.jpg", UriKind.Relative));
+                colorImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-red.jpg", UriKind.Relative));
             }
             else if (redVal == 0 && greenVal == 2 && blueVal == 0)
             {
-                redImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-green.jpg", UriKind.Relative));
+                colorImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-green.jpg", UriKind.Relative));
             }
             else if (redVal == 0 && greenVal == 0 && blueVal == 2)
             {
-                redImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-blue.jpg", UriKind.Relative));
+                colorImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-blue.jpg", UriKind.Relative));
             }
             else if (redVal == 1 && greenVal == 0 && blueVal == 2)
             {
-                redImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-purple.jpg", UriKind.Relative));
+                colorImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-purple.jpg", UriKind.Relative));
             }
             else if (redVal == 2 && greenVal == 1 && blueVal == 0)
             {
-                redImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-orange.jpg", UriKind.Relative));
+                colorImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-orange.jpg", UriKind.Relative));
             }
             else if (redVal == 0 && greenVal == 2 && blueVal == 2)
             {
-                redImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-sblue.jpg", UriKind.Relative));
+                colorImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-sblue.jpg", UriKind.Relative));
             }
             else if (redVal == 0 && greenVal == 1 && blueVal == 2)
             {
-                redImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-lblue.jpg", UriKind.Relative));
+                colorImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-lblue.jpg", UriKind.Relative));
             }
             else if (redVal == 1 && greenVal == 2 && blueVal == 0)
             {
-                redImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-yellowgreen.jpg", UriKind.Relative));
+                colorImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-yellowgreen.jpg", UriKind.Relative));
             }
             else if (redVal == 2 && greenVal == 0 && blueVal == 1)
             {
-                redImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-magenta.jpg", UriKind.Relative));
+                colorImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-magenta.jpg", UriKind.Relative));
             }
             else if (redVal == 2 && greenVal == 0 && blueVal == 2)
             {
                 // Both 1,0,2 and 2,0,2 show the purple image.
-                redImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-purple.jpg", UriKind.Relative));
+                colorImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-purple.jpg", UriKind.Relative));
             }
             else
             {
-                redImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-black.jpg", UriKind.Relative));
+                colorImg = new BitmapImage(new Uri(@"..\pics\Krypton\1-black.jpg", UriKind.Relative));
             }
 
-            if (j == 0)
+            if (profile == 0)
             {
-                imgP1.Source = redImg;
+                imgP1.Source = colorImg;
             }
-            else if (j == 1)
+            else if (profile == 1)
             {
-                imgP2.Source = redImg;
+                imgP2.Source = colorImg;
             }
-            else if (j == 2)
+            else if (profile == 2)
             {
-                imgP3.Source = redImg;
+                imgP3.Source = colorImg;
             }
-            else if (j == 3)
+            else if (profile == 3)
             {
-                imgP4.Source = redImg;
+                imgP4.Source = colorImg;
             }
-            else if (j == 4)
+            else if (profile == 4)
             {
-                imgP5.Source = redImg;
+                imgP5.Source = colorImg;
             }
         }
 
@@ -212,11 +212,11 @@ namespace ObvoTra.Krypton
         /// </summary>
         private void GetProfileState()
         {
-            byte wmask = MainWindow._Window1.get_mode_mask(0);
+            byte mask = MainWindow._Window1.get_mode_mask(0);
 
-            byte bval = (byte)(wmask & 0x01);
+            byte bit = (byte)(mask & 0x01);
 
-            if(0 != bval)
+            if(0 != bit)
             {
                 p1 = false;
                 imgP1.Opacity = 0.3;
@@ -227,9 +227,9 @@ namespace ObvoTra.Krypton
                 imgP1.Opacity = 1;
             }
 
-            bval = (byte)(wmask & 0x02);
+            bit = (byte)(mask & 0x02);
 
-            if (0 != bval)
+            if (0 != bit)
             {
                 p2 = false;
                 imgP2.Opacity = 0.3;
@@ -240,9 +240,9 @@ namespace ObvoTra.Krypton
                 imgP2.Opacity = 1;
             }
 
-            bval = (byte)(wmask & 0x04);
+            bit = (byte)(mask & 0x04);
 
-            if (0 != bval)
+            if (0 != bit)
             {
                 p3 = false;
                 imgP3.Opacity = 0.3;
@@ -253,9 +253,9 @@ namespace ObvoTra.Krypton
                 imgP3.Opacity = 1;
             }
 
-            bval = (byte)(wmask & 0x08);
+            bit = (byte)(mask & 0x08);
 
-            if (0 != bval)
+            if (0 != bit)
             {
                 p4 = false;
                 imgP4.Opacity = 0.3;
@@ -266,9 +266,9 @@ namespace ObvoTra.Krypton
                 imgP4.Opacity = 1;
             }
 
-            bval = (byte)(wmask & 0x10);
+            bit = (byte)(mask & 0x10);
 
-            if (0 != bval)
+            if (0 != bit)
             {
                 p5 = false;
                 imgP5.Opacity = 0.3;
