@@ -222,12 +222,12 @@ namespace ObvoTra.Krypton
         private void S12_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             Slider slider = sender as Slider;
-            double x = slider.Value;
+            double y = slider.Value;
 
             try
             {
-                txtS12.Text = ((int)x).ToString();
-                Native.StructDPI[0].y = (int)x / 200;
+                txtS12.Text = ((int)y).ToString();
+                Native.StructDPI[0].y = (int)y / 200;
             }
             catch { }
         }
@@ -257,12 +257,12 @@ namespace ObvoTra.Krypton
         private void S22_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             Slider slider = sender as Slider;
-            double x = slider.Value;
+            double y = slider.Value;
 
             try
             {
-                txtS22.Text = ((int)x).ToString();
-                Native.StructDPI[1].y = (int)x / 200;
+                txtS22.Text = ((int)y).ToString();
+                Native.StructDPI[1].y = (int)y / 200;
             }
             catch { }
         }
@@ -286,12 +286,12 @@ namespace ObvoTra.Krypton
         private void S32_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             Slider slider = sender as Slider;
-            double x = slider.Value;
+            double y = slider.Value;
 
             try
             {
-                txtS32.Text = ((int)x).ToString();
-                Native.StructDPI[2].y = (int)x / 200;
+                txtS32.Text = ((int)y).ToString();
+                Native.StructDPI[2].y = (int)y / 200;
             }
             catch { }
         }
@@ -314,12 +314,12 @@ namespace ObvoTra.Krypton
         private void S42_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             Slider slider = sender as Slider;
-            double x = slider.Value;
+            double y = slider.Value;
 
             try
             {
-                txtS42.Text = ((int)x).ToString();
-                Native.StructDPI[3].y = (int)x / 200;
+                txtS42.Text = ((int)y).ToString();
+                Native.StructDPI[3].y = (int)y / 200;
             }
             catch { }
         }
