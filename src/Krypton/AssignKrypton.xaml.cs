@@ -70,7 +70,7 @@ namespace ObvoTra.Krypton
             // the device and to Native.CurrentProfile. A tab already selected raises no
             // tab_changed, so Native.CurrentProfile is set from it here as well.
             doSwitchTab = true;
-            tab_HksMas.SelectedIndex = (int)MainWindow._Window1.Get_Profile_Index(0);
+            tab_HksMas.SelectedIndex = MainWindow._Window1.Get_Profile_Index(0);
             Native.CurrentProfile = tab_HksMas.SelectedIndex;
             MainWindow._Window1.setBlock(false);
             // Enabled profiles dim to 0.3 and the selected one then goes to 1; disabled ones stay

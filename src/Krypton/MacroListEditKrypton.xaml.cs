@@ -62,13 +62,13 @@ namespace ObvoTra.Krypton
             ListBoxItem myListBoxItem = (ListBoxItem)(listBoxMacros.ItemContainerGenerator.ContainerFromItem(item));
             ContentPresenter myContentPresenter = FindVisualChild<ContentPresenter>(myListBoxItem);
             DataTemplate myDataTemplate = myContentPresenter.ContentTemplate;
-            var LeftEditButton = (Image)myDataTemplate.FindName("MacroPhoto", myContentPresenter);
+            var macroImage = (Image)myDataTemplate.FindName("MacroPhoto", myContentPresenter);
             if (LastMacroImage != null)
             {
                 LastMacroImage.Opacity = 0.3;
             }
-            LeftEditButton.Opacity = 1;
-            LastMacroImage = LeftEditButton;
+            macroImage.Opacity = 1;
+            LastMacroImage = macroImage;
         }
 
         /// <summary>
@@ -110,17 +110,17 @@ namespace ObvoTra.Krypton
         private void editMacro(object sender, RoutedEventArgs e)
         {
             PresentationSource source =
-               PresentationSource.FromVisual((Visual)MainWindow._Window1);
+               PresentationSource.FromVisual(MainWindow._Window1);
             Matrix m = source.CompositionTarget.TransformToDevice;
 
             double DpiWidthFactor = m.M11;      //水平
             double DpiHeightFactor = m.M22;     //垂直
 
-            double prw = SystemParameters.PrimaryScreenWidth * DpiWidthFactor;
-            double prh = SystemParameters.PrimaryScreenHeight * DpiHeightFactor;
+            double screenWidth = SystemParameters.PrimaryScreenWidth * DpiWidthFactor;
+            double screenHeight = SystemParameters.PrimaryScreenHeight * DpiHeightFactor;
 
-            Native.realX = (int)prw;
-            Native.realY = (int)prh;
+            Native.realX = (int)screenWidth;
+            Native.realY = (int)screenHeight;
 
             MainWindow._Window1.hideTabs();
             MainWindow._Window1.showGoBackButton();
@@ -153,13 +153,13 @@ namespace ObvoTra.Krypton
         private void Macro_change_focus(object sender, MouseButtonEventArgs e)
         {
             // The sender is the MacroPhoto image from the item template.
-            var LeftEditButton = sender as Image;
+            var macroImage = sender as Image;
             if (LastMacroImage != null)
             {
                 LastMacroImage.Opacity = 0.3;
             }
-            LeftEditButton.Opacity = 1;
-            LastMacroImage = LeftEditButton;
+            macroImage.Opacity = 1;
+            LastMacroImage = macroImage;
         }
     }
 }

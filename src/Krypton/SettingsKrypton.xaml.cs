@@ -120,9 +120,9 @@ namespace ObvoTra.Krypton
 		/// <summary>
 		/// 0 shows the right-hand picture, and any other value shows the left-hand one.
 		/// </summary>
-		private void handset(int i)
+		private void handset(int hand)
 		{
-			if (i == 0)
+			if (hand == 0)
 				front4.Source = new BitmapImage(new Uri("../pics/Krypton/rhand.PNG", UriKind.Relative));
 			else front4.Source = new BitmapImage(new Uri("../pics/Krypton/lhand.PNG", UriKind.Relative));
 		}
@@ -133,8 +133,8 @@ namespace ObvoTra.Krypton
 			MainWindow._Window1.setBlock(true);
 			BlockTimer.Enabled = true;
 			// Only 0 counts as right hand. Any other value is treated as left, so it toggles to 0.
-			int next = MainWindow._Window1.get_hand(Native.currentId);
-			if (next == 0)
+			int hand = MainWindow._Window1.get_hand(Native.currentId);
+			if (hand == 0)
 			{
 				handset(1);
 				MainWindow._Window1.set_hand(Native.currentId, 1);

@@ -27,7 +27,7 @@ namespace ObvoTra.Krypton
 			this.scrollLines = MainWindow._Window1.Get_Wheel_Lines();
 			this.txtRolls.Text = this.scrollLines.ToString();
 			// Setting Value raises Roll_ValueChanged, which stores the same number back.
-			this.sliderScrollLines.Value = (double)this.scrollLines;
+			this.sliderScrollLines.Value = this.scrollLines;
 		}
 
 		private void slider_MouseUp(object sender, MouseButtonEventArgs e)
