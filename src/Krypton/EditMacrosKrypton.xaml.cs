@@ -820,20 +820,20 @@ namespace ObvoTra.Krypton
 
                 if (listHot.Title.IndexOf(Native.KeyboardString[1]) > -1)
                 {
-                    int Id1 = 0;
-                    Id1 = System.Convert.ToInt32(listHot.Id);
+                    int keyId = 0;
+                    keyId = System.Convert.ToInt32(listHot.Id);
 
                     // Ids in this list are written as a 0x32 step with two id bytes, low byte
                     // first. Any other id, and any listed id whose title contains "Alt" or "ALT",
                     // is written as a 0x22 step with only the low byte plus a 0xff pad. Example:
                     // id 0x224 becomes 0x32, 0x24, 0x02.
-                    if ((Id1 == 0xb0) || (Id1 == 0xcd) || (Id1 == 0x224) || (Id1 == 0x225) || (Id1 == 0xe2) || (Id1 == 0x18a) || (Id1 == 0xb7) || (Id1 == 0x223) || (Id1 == 0x22a) || (Id1 == 0x221) || (Id1 == 0x183) || (Id1 == 0xe9) || (Id1 == 0xea) || (Id1 == 0xb5) || (Id1 == 0xb6) || (Id1 == 0x192) || (Id1 == 0xe2))
+                    if ((keyId == 0xb0) || (keyId == 0xcd) || (keyId == 0x224) || (keyId == 0x225) || (keyId == 0xe2) || (keyId == 0x18a) || (keyId == 0xb7) || (keyId == 0x223) || (keyId == 0x22a) || (keyId == 0x221) || (keyId == 0x183) || (keyId == 0xe9) || (keyId == 0xea) || (keyId == 0xb5) || (keyId == 0xb6) || (keyId == 0x192) || (keyId == 0xe2))
                     {
                         if (listHot.Title.IndexOf("Alt") >= 0 || listHot.Title.IndexOf("ALT") >= 0)
                         {
                             bufTemp[wp] = 0x22;
                             wp++;
-                            bufTemp[wp] = (byte)(Id1 & 0x00ff);
+                            bufTemp[wp] = (byte)(keyId & 0x00ff);
                             wp++;
                             bufTemp[wp] = 0xff;
                             wp++;
@@ -842,12 +842,12 @@ namespace ObvoTra.Krypton
                         {
                             bufTemp[wp] = 0x32;
                             wp++;
-                            byte[] pos1 = new byte[2];
-                            pos1[0] = (byte)(Id1 & 0x00ff);
-                            pos1[1] = (byte)((Id1 >> 8) & 0x00ff);
-                            bufTemp[wp] = pos1[0];
+                            byte[] idBytes = new byte[2];
+                            idBytes[0] = (byte)(keyId & 0x00ff);
+                            idBytes[1] = (byte)((keyId >> 8) & 0x00ff);
+                            bufTemp[wp] = idBytes[0];
                             wp++;
-                            bufTemp[wp] = pos1[1];
+                            bufTemp[wp] = idBytes[1];
                             wp++;
                         }
                     }
@@ -855,7 +855,7 @@ namespace ObvoTra.Krypton
                     {
                         bufTemp[wp] = 0x22;
                         wp++;
-                        bufTemp[wp] = (byte)(Id1 & 0x00ff);
+                        bufTemp[wp] = (byte)(keyId & 0x00ff);
                         wp++;
                         bufTemp[wp] = 0xff;
                         wp++;
@@ -879,19 +879,19 @@ namespace ObvoTra.Krypton
                     else
                     {
 
-                        int Id2 = 0;
-                        Id2 = System.Convert.ToInt32(listHot.Id);
+                        int keyId = 0;
+                        keyId = System.Convert.ToInt32(listHot.Id);
 
                         // Same id list as for key presses. Listed ids without Alt become the
                         // three-byte 0x52, 0x00, 0x00 form; everything else becomes a 0x28 step
                         // carrying the low id byte and a 0xff pad.
-                        if ((Id2 == 0xb0) || (Id2 == 0xcd) || (Id2 == 0x224) || (Id2 == 0x225) || (Id2 == 0xe2) || (Id2 == 0x18a) || (Id2 == 0xb7) || (Id2 == 0x223) || (Id2 == 0x22a) || (Id2 == 0x221) || (Id2 == 0x183) || (Id2 == 0xe9) || (Id2 == 0xea) || (Id2 == 0xb5) || (Id2 == 0xb6) || (Id2 == 0x192) || (Id2 == 0xe2))
+                        if ((keyId == 0xb0) || (keyId == 0xcd) || (keyId == 0x224) || (keyId == 0x225) || (keyId == 0xe2) || (keyId == 0x18a) || (keyId == 0xb7) || (keyId == 0x223) || (keyId == 0x22a) || (keyId == 0x221) || (keyId == 0x183) || (keyId == 0xe9) || (keyId == 0xea) || (keyId == 0xb5) || (keyId == 0xb6) || (keyId == 0x192) || (keyId == 0xe2))
                         {
                             if (listHot.Title.IndexOf("Alt") >= 0 || listHot.Title.IndexOf("ALT") >= 0)
                             {
                                 bufTemp[wp] = 0x28;
                                 wp++;
-                                bufTemp[wp] = (byte)(Id2 & 0x00ff);
+                                bufTemp[wp] = (byte)(keyId & 0x00ff);
                                 wp++;
                                 bufTemp[wp] = 0xff;
                                 wp++;
@@ -910,7 +910,7 @@ namespace ObvoTra.Krypton
                         {
                             bufTemp[wp] = 0x28;
                             wp++;
-                            bufTemp[wp] = (byte)(Id2 & 0x00ff);
+                            bufTemp[wp] = (byte)(keyId & 0x00ff);
                             wp++;
                             bufTemp[wp] = 0xff;
                             wp++;
@@ -1033,11 +1033,11 @@ namespace ObvoTra.Krypton
                     // Native.realY, and stored low byte first. Example on a 1920-wide screen: x
                     // 960 gives 960*32767/1920 = 16383, written as 255 then 63.
                     int xTemp = (xPoint * 32767) / xScreen;
-                    int a1 = xTemp % 256;
-                    int a2 = xTemp / 256;
-                    bufTemp[wp] = (byte)a1;
+                    int xLow = xTemp % 256;
+                    int xHigh = xTemp / 256;
+                    bufTemp[wp] = (byte)xLow;
                     wp++;
-                    bufTemp[wp] = (byte)a2;
+                    bufTemp[wp] = (byte)xHigh;
                     wp++;
 
                     int pos2 = listHot.Title.IndexOf("Y:");
@@ -1047,11 +1047,11 @@ namespace ObvoTra.Krypton
                     string curY = listHot.Title.Substring(pos2 + 2, listHot.Title.Length - (pos2 + 1) - 1);
                     int yPoint = System.Convert.ToInt32(curY);
                     int yTemp = (yPoint * 32767) / yScreen;
-                    int b1 = yTemp % 256;
-                    int b2 = yTemp / 256;
-                    bufTemp[wp] = (byte)b1;
+                    int yLow = yTemp % 256;
+                    int yHigh = yTemp / 256;
+                    bufTemp[wp] = (byte)yLow;
                     wp++;
-                    bufTemp[wp] = (byte)b2;
+                    bufTemp[wp] = (byte)yHigh;
                     wp++;
                     // Closes the 0x1a step: two x bytes, two y bytes, then a 0xff pad, six bytes
                     // in all.
@@ -1065,31 +1065,30 @@ namespace ObvoTra.Krypton
                     // a title of length L, the digits are the L minus both affix lengths
                     // characters starting right after the prefix. The text must parse as an
                     // integer or Convert.ToInt32 throws.
-                    string sR = listHot.Title.Substring(Native.TimeStr[0].Length, listHot.Title.Length - Native.TimeStr[0].Length - Native.TimeStr[1].Length);
-                    string s = sR;
+                    string delayText = listHot.Title.Substring(Native.TimeStr[0].Length, listHot.Title.Length - Native.TimeStr[0].Length - Native.TimeStr[1].Length);
 
                     // Up to 255 the delay fits in one byte: 0x41, value, 0x00. Larger values use
                     // 0x43 with the high byte first, the reverse of the key ids' order, so 1000
                     // (0x03E8) becomes 0x43, 0x03, 0xE8. Only the low 16 bits are kept, so values
                     // over 65535 wrap.
-                    if (System.Convert.ToInt32(s) > 255)
+                    if (System.Convert.ToInt32(delayText) > 255)
                     {
                         bufTemp[wp] = 0x43;
                         wp++;
-                        int Id1 = System.Convert.ToInt32(s);
-                        byte[] pos1 = new byte[2];
-                        pos1[0] = (byte)(Id1 & 0x00ff);
-                        pos1[1] = (byte)((Id1 >> 8) & 0x00ff);
-                        bufTemp[wp] = pos1[1];
+                        int delay = System.Convert.ToInt32(delayText);
+                        byte[] delayBytes = new byte[2];
+                        delayBytes[0] = (byte)(delay & 0x00ff);
+                        delayBytes[1] = (byte)((delay >> 8) & 0x00ff);
+                        bufTemp[wp] = delayBytes[1];
                         wp++;
-                        bufTemp[wp] = pos1[0];
+                        bufTemp[wp] = delayBytes[0];
                         wp++;
                     }
                     else
                     {
                         bufTemp[wp] = 0x41;
                         wp++;
-                        bufTemp[wp] = (byte)(System.Convert.ToInt32(s) & 0x00ff);
+                        bufTemp[wp] = (byte)(System.Convert.ToInt32(delayText) & 0x00ff);
                         wp++;
                         bufTemp[wp] = 0x00;
                         wp++;
@@ -1156,19 +1155,19 @@ namespace ObvoTra.Krypton
             fileName = Native.importFileName;
             using (StreamReader sr = new StreamReader(fileName))
             {
-                string Message;
-                Message = sr.ReadLine();
+                string line;
+                line = sr.ReadLine();
                 // Any first line other than "[MacroK]" ends the import without touching the
                 // current steps.
-                if (Message != "[MacroK]")
+                if (line != "[MacroK]")
                 {
                     return;
                 }
-                Message = sr.ReadLine();
-                int i1 = Message.IndexOf("=");
+                line = sr.ReadLine();
+                int countEq = line.IndexOf("=");
                 // The count is the text after the first "=". It must be 1 to 4096, the export
                 // buffer size, or the import stops here.
-                nCount = System.Convert.ToInt32(Message.Substring(i1 + 1, Message.Length - i1 - 1));
+                nCount = System.Convert.ToInt32(line.Substring(countEq + 1, line.Length - countEq - 1));
                 if (nCount <= 0 || nCount > 4096)
                 {
                     return;
@@ -1177,17 +1176,17 @@ namespace ObvoTra.Krypton
                 // A fresh zeroed array. If the file has fewer value lines than count, the missing
                 // bytes stay 0; 0 matches no step in SetMacroList, so they are skipped.
                 m_str_char = new byte[nCount];
-                int i = 0; int j = 0;
-                int m = 0;
+                int eq = 0; int value = 0;
+                int index = 0;
                 // Reads at most count lines, and extra lines are ignored. Only the text after "="
                 // is used; the index before it is not checked, and the cast keeps the low 8 bits
                 // of each value.
-                while (m < nCount && (Message = sr.ReadLine()) != null)
+                while (index < nCount && (line = sr.ReadLine()) != null)
                 {
-                    i = Message.IndexOf("=");
-                    j = System.Convert.ToInt32(Message.Substring(i + 1, Message.Length - i - 1));
-                    m_str_char[m] = (byte)j;
-                    m++;
+                    eq = line.IndexOf("=");
+                    value = System.Convert.ToInt32(line.Substring(eq + 1, line.Length - eq - 1));
+                    m_str_char[index] = (byte)value;
+                    index++;
                 }
             }
 
@@ -1251,8 +1250,7 @@ namespace ObvoTra.Krypton
             no_2b.Text = Native.RunModeStr[(optionRun + 1) % 3];
             Native.isRecordPeriodTime = optionTimePeriod != 2;
 
-            StringBuilder str = new StringBuilder(100);
-            BitmapImage imgKeyDown = this.imgKeyDown;
+            StringBuilder keyName = new StringBuilder(100);
 
             // Each branch consumes its opcode and operand bytes by advancing i. Pad bytes written
             // by the export are not consumed: the 0xff after key and mouse steps and the 0x00
@@ -1266,7 +1264,7 @@ namespace ObvoTra.Krypton
                     // the end of the file is dropped along with anything after it.
                     if (i + 1 >= total) break;
                     i++;
-                    int code = (int)MainWindow._Window1.MapCodeMKandHW(true, m_str_char[i]);
+                    int code = MainWindow._Window1.MapCodeMKandHW(true, m_str_char[i]);
 
                     // Builds the lParam for GetKeyNameText: scan code in bits 16 to 23, and bit 24
                     // as the extended-key flag. Codes from MapCodeMKandHW with any of bits 13 to
@@ -1284,16 +1282,16 @@ namespace ObvoTra.Krypton
                     {
                         lParam |= 0x450000;
                     }
-                    Win32.GetKeyNameText(lParam, str, 100);
+                    Win32.GetKeyNameText(lParam, keyName, 100);
 
                     // The last field holds the raw key byte as decimal text, not the mapped code.
-                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " " + str.ToString(), imgKeyDown, "", m_str_char[i].ToString()));
+                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[1].ToString() + " " + keyName.ToString(), imgKeyDown, "", m_str_char[i].ToString()));
                 }
                 else if (m_str_char[i] == 0x28)
                 {
                     if (i + 1 >= total) break;
                     i++;
-                    int code = (int)MainWindow._Window1.MapCodeMKandHW(true, m_str_char[i]);
+                    int code = MainWindow._Window1.MapCodeMKandHW(true, m_str_char[i]);
 
                     int lParam = (code & 0xff) << 16;
                     if ((code & 0xe000) > 0)    // Echap
@@ -1308,21 +1306,21 @@ namespace ObvoTra.Krypton
                     {
                         lParam |= 0x450000;
                     }
-                    Win32.GetKeyNameText(lParam, str, 100);
-                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " " + str.ToString(), imgKeyUp, "", m_str_char[i].ToString()));
+                    Win32.GetKeyNameText(lParam, keyName, 100);
+                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.KeyboardString[2].ToString() + " " + keyName.ToString(), imgKeyUp, "", m_str_char[i].ToString()));
                 }
                 else if (m_str_char[i] == 0x32 || m_str_char[i] == 0x52)
                 {
                     if (i + 2 >= total) break;
-                    byte[] pos2 = new byte[2];
+                    byte[] idBytes = new byte[2];
                     i++;
-                    pos2[0] = m_str_char[i];
+                    idBytes[0] = m_str_char[i];
                     i++;
-                    pos2[1] = m_str_char[i];
+                    idBytes[1] = m_str_char[i];
                     // Two-byte ids are read low byte first, matching the export: 0x24, 0x02 gives
                     // 0x24 + 2*256 = 0x224.
-                    int firstByteValue = (int)pos2[0];
-                    int secondByteValue = (int)pos2[1] * 256;
+                    int firstByteValue = idBytes[0];
+                    int secondByteValue = idBytes[1] * 256;
                     int multiKeyGpKeyValue = (firstByteValue + secondByteValue);
 
                     // A zero low byte is the three-byte release form written for listed ids
@@ -1367,26 +1365,26 @@ namespace ObvoTra.Krypton
                         int xScreen = Native.realX;
                         int yScreen = Native.realY;
 
-                        byte xStart = XYPos[0];
-                        byte xEnd = XYPos[1];
+                        byte xLow = XYPos[0];
+                        byte xHigh = XYPos[1];
                         // Reverses the export scaling. With x bytes 255, 63 on a 1920-wide screen,
                         // 16383*1920/32767 gives 959 after integer division, and the +1 below
                         // brings it back to 960.
-                        int xTemp = (xEnd) * 256 + xStart;
+                        int xTemp = (xHigh) * 256 + xLow;
                         int xNew = (xTemp * xScreen) / 32767;
 
-                        byte yStart = XYPos[2];
-                        byte yEnd = XYPos[3];
-                        int yTemp = (yEnd) * 256 + yStart;
+                        byte yLow = XYPos[2];
+                        byte yHigh = XYPos[3];
+                        int yTemp = (yHigh) * 256 + yLow;
                         int yNew = (yTemp * yScreen) / 32767;
 
                         // The +1 offsets the truncation of both divisions. A stored 0 stays 0, so
                         // the left or top edge does not move to 1.
-                        if (xStart != 0 || xEnd != 0)
+                        if (xLow != 0 || xHigh != 0)
                         {
                             xNew += 1;
                         }
-                        if (yStart != 0 || yEnd != 0)
+                        if (yLow != 0 || yHigh != 0)
                         {
                             yNew += 1;
                         }
@@ -1437,19 +1435,19 @@ namespace ObvoTra.Krypton
                 else if (m_str_char[i] == 0x43)
                 {
                     if (i + 2 >= total) break;
-                    byte[] Hi = new byte[2];
+                    byte[] delayBytes = new byte[2];
                     i++;
-                    Hi[0] = m_str_char[i];
+                    delayBytes[0] = m_str_char[i];
                     i++;
-                    Hi[1] = m_str_char[i];
+                    delayBytes[1] = m_str_char[i];
                     // Delay bytes are high byte first, unlike key ids: 0x03, 0xE8 gives 3*256 +
                     // 232 = 1000.
-                    int Hi1 = Hi[1];
-                    int Hi0 = Hi[0] * 256;
-                    int Hi_1 = Hi1 + Hi0;
+                    int low = delayBytes[1];
+                    int high = delayBytes[0] * 256;
+                    int delay = low + high;
 
-                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + Hi_1.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
-                    m_timecount = Hi_1;
+                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + delay.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
+                    m_timecount = delay;
 
                 }
                 else if (m_str_char[i] == 0x41)
@@ -1458,8 +1456,8 @@ namespace ObvoTra.Krypton
                     // unknown byte.
                     if (i + 1 >= total) break;
                     i++;
-                    int Hi_1 = m_str_char[i];
-                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + Hi_1.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
+                    int delay = m_str_char[i];
+                    MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("", Native.TimeStr[0].ToString() + delay.ToString() + Native.TimeStr[1].ToString(), imgTime, "", ""));
 
                 }
             }
@@ -1764,8 +1762,8 @@ namespace ObvoTra.Krypton
                 // Removing and then inserting at the saved index replaces the step in place and
                 // keeps its position.
                 MainWindow._Window1._MacroDetails.Remove(oneMacro);
-                HotkeyMacro MyMacro1 = new HotkeyMacro("", Native.TimeStr[0] + Native.newTimeInterval.ToString() + Native.TimeStr[1], imgTime, "", "");
-                MainWindow._Window1._MacroDetails.Insert(ItemIndex, MyMacro1);
+                HotkeyMacro newMacro = new HotkeyMacro("", Native.TimeStr[0] + Native.newTimeInterval.ToString() + Native.TimeStr[1], imgTime, "", "");
+                MainWindow._Window1._MacroDetails.Insert(ItemIndex, newMacro);
             }
             else if (oneMacro.Title.IndexOf(Native.MouseString[0]) > -1) //mouseLeftclick
             {
@@ -1782,16 +1780,16 @@ namespace ObvoTra.Krypton
                 this.MouseFormWpf.ShowDialog();
                 Native.dropOption = -1;
                 MainWindow._Window1._MacroDetails.Remove(oneMacro);
-                HotkeyMacro MyMacro1;
+                HotkeyMacro newMacro;
                 if (Native.isMouseLeft)
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[0], imgMouseDown, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[0], imgMouseDown, "", "");
                 }
                 else
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[2], imgMouseDown, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[2], imgMouseDown, "", "");
                 }
-                MainWindow._Window1._MacroDetails.Insert(ItemIndex, MyMacro1);
+                MainWindow._Window1._MacroDetails.Insert(ItemIndex, newMacro);
                 this.MouseFormWpf = null;
             }
             else if (oneMacro.Title.IndexOf(Native.MouseString[1]) > -1) //mouseLeftrelease
@@ -1807,16 +1805,16 @@ namespace ObvoTra.Krypton
                 this.MouseFormWpf.ShowDialog();
                 Native.dropOption = -1;
                 MainWindow._Window1._MacroDetails.Remove(oneMacro);
-                HotkeyMacro MyMacro1;
+                HotkeyMacro newMacro;
                 if (Native.isMouseLeft)
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[1], imgMouseUp, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[1], imgMouseUp, "", "");
                 }
                 else
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[3], imgMouseUp, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[3], imgMouseUp, "", "");
                 }
-                MainWindow._Window1._MacroDetails.Insert(ItemIndex, MyMacro1);
+                MainWindow._Window1._MacroDetails.Insert(ItemIndex, newMacro);
                 this.MouseFormWpf = null;
             }
             else if (oneMacro.Title.IndexOf(Native.MouseString[2]) > -1) //mouseRightclick
@@ -1832,16 +1830,16 @@ namespace ObvoTra.Krypton
                 this.MouseFormWpf.ShowDialog();
                 Native.dropOption = -1;
                 MainWindow._Window1._MacroDetails.Remove(oneMacro);
-                HotkeyMacro MyMacro1;
+                HotkeyMacro newMacro;
                 if (Native.isMouseLeft)
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[0], imgMouseDown, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[0], imgMouseDown, "", "");
                 }
                 else
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[2], imgMouseDown, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[2], imgMouseDown, "", "");
                 }
-                MainWindow._Window1._MacroDetails.Insert(ItemIndex, MyMacro1);
+                MainWindow._Window1._MacroDetails.Insert(ItemIndex, newMacro);
                 this.MouseFormWpf = null;
             }
             else if (oneMacro.Title.IndexOf(Native.MouseString[3]) > -1) //mouseRightrelease
@@ -1857,16 +1855,16 @@ namespace ObvoTra.Krypton
                 this.MouseFormWpf.ShowDialog();
                 Native.dropOption = -1;
                 MainWindow._Window1._MacroDetails.Remove(oneMacro);
-                HotkeyMacro MyMacro1;
+                HotkeyMacro newMacro;
                 if (Native.isMouseLeft)
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[1], imgMouseUp, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[1], imgMouseUp, "", "");
                 }
                 else
                 {
-                    MyMacro1 = new HotkeyMacro("", Native.MouseString[3], imgMouseUp, "", "");
+                    newMacro = new HotkeyMacro("", Native.MouseString[3], imgMouseUp, "", "");
                 }
-                MainWindow._Window1._MacroDetails.Insert(ItemIndex, MyMacro1);
+                MainWindow._Window1._MacroDetails.Insert(ItemIndex, newMacro);
                 this.MouseFormWpf = null;
             }
             else if (oneMacro.Title.IndexOf(Native.KeyboardString[1]) > -1) //keyboardkey down
@@ -1921,9 +1919,9 @@ namespace ObvoTra.Krypton
             this.XyDlgWpf.ShowDialog();
 
             Native.dropOption = -1;
-            string s;
+            string title;
             // Builds the "X:<x>,Y:<y>" form that SaveDataToFile parses.
-            s = "X:" + Native.newXPos + ",Y:" + Native.newYPos;
+            title = "X:" + Native.newXPos + ",Y:" + Native.newYPos;
             this.XyDlgWpf = null;
 
             // The selection is read at tick time, so the step replaced is whichever one is still
@@ -1933,8 +1931,8 @@ namespace ObvoTra.Krypton
             int ItemIndex = listViewMacros.SelectedIndex;
 
             MainWindow._Window1._MacroDetails.Remove(oneMacro);
-            HotkeyMacro MyMacro1 = new HotkeyMacro("", s, imgXYPoint, "", "");
-            MainWindow._Window1._MacroDetails.Insert(ItemIndex, MyMacro1);
+            HotkeyMacro newMacro = new HotkeyMacro("", title, imgXYPoint, "", "");
+            MainWindow._Window1._MacroDetails.Insert(ItemIndex, newMacro);
         }
 
 
@@ -2028,8 +2026,7 @@ namespace ObvoTra.Krypton
             offsetNoa++;
             // Time mode cycles 0 → 1 → 2 → 0. isRecordPeriodTime ends up true for 0 and 1 and
             // false for 2; the second switch only overrides it for 0 and 2.
-            int temp_option = optionTimePeriod;
-            switch (temp_option)
+            switch (optionTimePeriod)
             {
                 case 0:
                     no_2a.Text = Native.TimeIntervalStr[0];
@@ -2095,8 +2092,7 @@ namespace ObvoTra.Krypton
             offsetNo++;
             // Starting from 1, the source cycles 1 → 2 → 4 → 1. Cases 0 and 3 are reached only if
             // optionKeyboardMouse is set to them, which this class never does.
-            int temp_option = optionKeyboardMouse;
-            switch (temp_option)
+            switch (optionKeyboardMouse)
             {
                 case 0:
                     no_2.Text = Native.KeyboardMouseXYStr[2];
