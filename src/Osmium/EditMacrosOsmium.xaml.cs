@@ -1179,11 +1179,11 @@ namespace ObvoTra.Osmium
                     twoBytes[0] = m_str_char[i];
                     i++;
                     twoBytes[1] = m_str_char[i];
-                    byte p1 = twoBytes[0];
-                    int p2 = ((int)twoBytes[1]) * 256;
-                    int param = p2 + p1;
+                    byte low = twoBytes[0];
+                    int highPart = twoBytes[1] * 256;
+                    int keyCode = highPart + low;
 
-                    if (p1 == 0)
+                    if (low == 0)
                     {
                         MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("",
                             Native.KeyboardString[2].ToString() + " Multi-Media", this.imgMouseDown, "", ""));
@@ -1192,9 +1192,9 @@ namespace ObvoTra.Osmium
                     {
                         // A non-zero id goes through sc_convert_consumer_key and is kept as the
                         // step's Id.
-                        MainWindow._Window1.sc_convert_consumer_key(param);
+                        MainWindow._Window1.sc_convert_consumer_key(keyCode);
                         MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("",
-                            Native.KeyboardString[1].ToString() + " Multi-Media", this.imgMouseDown, "", param.ToString()));
+                            Native.KeyboardString[1].ToString() + " Multi-Media", this.imgMouseDown, "", keyCode.ToString()));
                     }
                 }
                 else if (m_str_char[i] == 0x11)
@@ -1229,20 +1229,20 @@ namespace ObvoTra.Osmium
                         int width = Native.realX;
                         int height = Native.realY;
 
-                        byte h1 = fiveBytes[0];
-                        byte l1 = fiveBytes[1];
-                        int p1 = (((int)l1) * 256) + h1;
+                        byte lowX = fiveBytes[0];
+                        byte highX = fiveBytes[1];
+                        int storedX = (highX * 256) + lowX;
                         // Reverses the export scaling. Truncation loses up to a pixel, so a
                         // non-zero coordinate is raised by 1. Example: 16383 * 1920 / 32767 = 959,
                         // shown as 960. A coordinate stored as 0 stays 0.
-                        int xPos = p1 * width / 32767;
-                        byte h2 = fiveBytes[2];
-                        byte l2 = fiveBytes[3];
-                        int p2 = (((int)l2) * 256) + h2;
-                        int yPos = p2 * height / 32767;
+                        int xPos = storedX * width / 32767;
+                        byte lowY = fiveBytes[2];
+                        byte highY = fiveBytes[3];
+                        int storedY = (highY * 256) + lowY;
+                        int yPos = storedY * height / 32767;
                                             
-                        if (h1 != 0 || l1 != 0) xPos++;
-                        if (h2 != 0 || l2 != 0) yPos++;
+                        if (lowX != 0 || highX != 0) xPos++;
+                        if (lowY != 0 || highY != 0) yPos++;
 
                         MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("",
                             "X:" + xPos.ToString() + ",Y:" + yPos.ToString(), this.imgXYPoint, "", ""));
@@ -1307,24 +1307,24 @@ namespace ObvoTra.Osmium
                     twoBytes[1] = m_str_char[i]; 
 
                     // High byte first, as the export wrote it, so 3, 232 gives 1000.
-                    byte p2 = twoBytes[1];
-                    int p1 = ((int)(twoBytes[0])) * 256;
-                    int param = p2 + p1;
+                    byte low = twoBytes[1];
+                    int highPart = twoBytes[0] * 256;
+                    int delay = low + highPart;
 
                     MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("",
-                            Native.TimeStr[0].ToString() + (param).ToString() + Native.TimeStr[1].ToString(),
+                            Native.TimeStr[0].ToString() + (delay).ToString() + Native.TimeStr[1].ToString(),
                             this.imgTime, "", "")); 
                     
-                    m_timecount = param;
+                    m_timecount = delay;
                 }
                 else if (m_str_char[i] == 0x41)
                 {
                     // Short delay: only the value byte is consumed, and the 0x00 pad after it
                     // matches no opcode.
                     i++; 
-                    byte t1 = m_str_char[i];
+                    byte delay = m_str_char[i];
                     MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("",
-                            Native.TimeStr[0].ToString() + t1.ToString() + Native.TimeStr[1].ToString(),
+                            Native.TimeStr[0].ToString() + delay.ToString() + Native.TimeStr[1].ToString(),
                             this.imgTime, "", "")); 
                 }
             }
