@@ -914,33 +914,33 @@ namespace ObvoTra.Osmium
                 {
                     int width = Native.realX;
                     int height = Native.realY;
-                    int index1 = hotM.Title.IndexOf(","); 
+                    int commaIndex = hotM.Title.IndexOf(","); 
                     // For "X:960,Y:540" the comma is at 5, so x is the 3 characters starting at 2.
-                    string xPosStr = hotM.Title.Substring(2, index1-2);
+                    string xPosStr = hotM.Title.Substring(2, commaIndex-2);
 
                     data[index] = 0x1a;
                     index++;
-                    int intValue = Convert.ToInt32(xPosStr);
-                    int fourBytes = intValue * 32767 / width;
-                    int low = fourBytes % 256;
-                    int high = fourBytes / 256;
-                    data[index] = (byte)low;
+                    int xPos = Convert.ToInt32(xPosStr);
+                    int scaledX = xPos * 32767 / width;
+                    int lowX = scaledX % 256;
+                    int highX = scaledX / 256;
+                    data[index] = (byte)lowX;
                     index++;
-                    data[index] = (byte)high;
+                    data[index] = (byte)highX;
                     index++;
 
-                    int index2 = hotM.Title.IndexOf("Y:");
+                    int yIndex = hotM.Title.IndexOf("Y:");
                     // Takes everything after "Y:" to the end of the title. The length works out to
-                    // Length - index2 - 2, which gives "540" in the example.
-                    string yPosStr = hotM.Title.Substring(index2 + 2, hotM.Title.Length - (index2 + 1) - 1);
+                    // Length - yIndex - 2, which gives "540" in the example.
+                    string yPosStr = hotM.Title.Substring(yIndex + 2, hotM.Title.Length - (yIndex + 1) - 1);
 
-                    int intValue1 = Convert.ToInt32(yPosStr);
-                    int fourBytes1 = intValue1 * 32767 / height;
-                    int low1 = fourBytes1 % 256;
-                    int high1 = fourBytes1 / 256;
-                    data[index] = (byte)low1;
+                    int yPos = Convert.ToInt32(yPosStr);
+                    int scaledY = yPos * 32767 / height;
+                    int lowY = scaledY % 256;
+                    int highY = scaledY / 256;
+                    data[index] = (byte)lowY;
                     index++;
-                    data[index] = (byte)high1;
+                    data[index] = (byte)highY;
                     index++;
                     // The trailing 0xff pads the position to the same five payload bytes as the
                     // MouseString[1] step.
@@ -952,8 +952,7 @@ namespace ObvoTra.Osmium
                     // Time titles are TimeStr[0] + number + TimeStr[1]. Stripping both parts
                     // leaves the number, which Convert.ToInt32 must be able to parse or the export
                     // throws.
-                    string str1 = hotM.Title.Substring(Native.TimeStr[0].Length, hotM.Title.Length - Native.TimeStr[0].Length - Native.TimeStr[1].Length);
-                    string time = str1;
+                    string time = hotM.Title.Substring(Native.TimeStr[0].Length, hotM.Title.Length - Native.TimeStr[0].Length - Native.TimeStr[1].Length);
 
                     // Delays over 255 use 0x43 with the high byte first, unlike the key ids.
                     // Example: 1000 = 0x03E8 is written 0x43, 3, 232, and bits above 16 are
@@ -1019,8 +1018,8 @@ namespace ObvoTra.Osmium
             }
             Native.XPos = Application.Current.MainWindow.Left;
             Native.YPos = Application.Current.MainWindow.Top;
-            string str1 = "";
-            int index = 0;
+            string fileName = "";
+            int count = 0;
             Native.importFileName = "";
             if (this.OpenFileForm == null)
                 this.OpenFileForm = new OpenFile();
@@ -1029,9 +1028,9 @@ namespace ObvoTra.Osmium
 
             if (Native.importFileName.Length < 1)
                 return;
-            str1 = Native.importFileName; 
+            fileName = Native.importFileName; 
 
-            using (StreamReader sr = new StreamReader(str1))
+            using (StreamReader sr = new StreamReader(fileName))
             {
                 string line = "";
                 // The first line must be exactly "[MacroK]". Anything else returns with the
@@ -1039,28 +1038,28 @@ namespace ObvoTra.Osmium
                 if (sr.ReadLine() != "[MacroK]")
                     return;
                 line = sr.ReadLine();
-                int index1 = line.IndexOf("=");
+                int equalsIndex = line.IndexOf("=");
                 // count sets the size of m_str_char. A count of 0 returns here, before the list is
                 // cleared.
-                index = Convert.ToInt32(line.Substring(index1+1, line.Length - index1 - 1));
-                if (index == 0) return;
-                m_str_char = new byte[index];
+                count = Convert.ToInt32(line.Substring(equalsIndex+1, line.Length - equalsIndex - 1));
+                if (count == 0) return;
+                m_str_char = new byte[count];
                                
-                int len = 0;
+                int pos = 0;
                 int intValue = 0;
                 int i=0;
                 // Only the value after '=' is used and the number before it is ignored, so bytes
                 // land in file order.
                 while ((line = sr.ReadLine()) != null)
                 {
-                    len = line.IndexOf("=");
-                    intValue = Convert.ToInt32(line.Substring(len + 1, line.Length - len - 1));
+                    pos = line.IndexOf("=");
+                    intValue = Convert.ToInt32(line.Substring(pos + 1, line.Length - pos - 1));
                     m_str_char[i] = (byte)intValue;
                     i++;
                 }
             }
             // Replaces all current steps with the decoded ones.
-            SetMacroList(index);
+            SetMacroList(count);
 
             hasChangeMacroDetails = true;  
             Native.hasChangeMacroDetails = true;
