@@ -1413,9 +1413,7 @@ namespace ObvoTra.Osmium
 
             if (DropSourceType == 0)
             {
-                object data = e.Data.GetData(typeof(HotkeyMacro));
-
-                HotkeyMacro hotMacro = (HotkeyMacro)data;
+                HotkeyMacro hotMacro = (HotkeyMacro)e.Data.GetData(typeof(HotkeyMacro));
 
                 // No values "1" to "6" come from InitSelectOptions. Each opens its dialog and
                 // appends the new step at the end of the list, whatever the drop position.
@@ -1518,10 +1516,10 @@ namespace ObvoTra.Osmium
                     // moved down lands after its target, and one moved up lands before it.
                     // Example: dragging A onto C in [A,B,C,D] gives [B,C,A,D], and dragging D onto
                     // B gives [A,D,B,C].
-                    int removedIdx = MainWindow._Window1._MacroDetails.IndexOf(target);
+                    int targetIdx = MainWindow._Window1._MacroDetails.IndexOf(target);
 
                     MainWindow._Window1._MacroDetails.Remove(myOngoingDragable);
-                    MainWindow._Window1._MacroDetails.Insert(removedIdx, myOngoingDragable);
+                    MainWindow._Window1._MacroDetails.Insert(targetIdx, myOngoingDragable);
                  
                     listViewMacros.SelectedItem = myOngoingDragable;                    
                 }
@@ -1601,8 +1599,7 @@ namespace ObvoTra.Osmium
             if (listViewMacros.SelectedIndex < 0)
                 return;
             Native.hasChangeMacroDetails = true;
-            object obj = listViewMacros.SelectedItem;
-            HotkeyMacro hotMacro = (HotkeyMacro)obj;
+            HotkeyMacro hotMacro = (HotkeyMacro)listViewMacros.SelectedItem;
             int removedIdx = listViewMacros.SelectedIndex;
             if (hotMacro.Title.IndexOf(Native.TimeStr[0]) > -1)
             {
@@ -1773,8 +1770,7 @@ namespace ObvoTra.Osmium
             string strXYPos = "X:" + Native.newXPos + ",Y:" + Native.newYPos;
             this.XyDlgWpf = null;
 
-            object obj = listViewMacros.SelectedItem;
-            HotkeyMacro hotM = (HotkeyMacro)obj;
+            HotkeyMacro hotM = (HotkeyMacro)listViewMacros.SelectedItem;
             int removedIdx = listViewMacros.SelectedIndex;
 
             MainWindow._Window1._MacroDetails.Remove(hotM);
@@ -1797,8 +1793,7 @@ namespace ObvoTra.Osmium
             // Does nothing when no step is selected.
             if (listViewMacros.SelectedIndex < 0)
                 return;
-            object obj = listViewMacros.SelectedItem;
-            HotkeyMacro hotM = (HotkeyMacro)obj;
+            HotkeyMacro hotM = (HotkeyMacro)listViewMacros.SelectedItem;
             MainWindow._Window1._MacroDetails.Remove(hotM); 
             hasChangeMacroDetails = true; 
             Native.hasChangeMacroDetails = true;
