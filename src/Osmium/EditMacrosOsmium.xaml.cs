@@ -413,7 +413,7 @@ namespace ObvoTra.Osmium
                     iconNo = (Native.newIconIndex + 1).ToString();
                 BitmapImage IconImg = new BitmapImage(
                     new Uri(@"..\Pics\Macro\macro-" + (Native.editMacroIndex + 1).ToString() + ".png", UriKind.Relative));
-                // Icon 41 stands for the macro's default icon. UpdateXmlData1 stores it as "null",
+                // Icon 41 stands for the macro's default icon. UpdateIconNumber stores it as "null",
                 // which LoadMacroDataTimer_Tick maps back to macro-N.png.
                 if (iconNo != "41")
                 {
@@ -423,7 +423,7 @@ namespace ObvoTra.Osmium
                 this.ImgMacroSelected.Source = IconImg;
 
                 // Passes the 1-based number without padding; the loader pads single digits.
-                UpdateXmlData1(Native.newIconIndex + 1, Native.editMacroIndex); 
+                UpdateIconNumber(Native.newIconIndex + 1, Native.editMacroIndex); 
             }        
         }
 
@@ -449,22 +449,22 @@ namespace ObvoTra.Osmium
             BitmapImage IconImg = new BitmapImage(new Uri(IconPath)); 
             this.ImgMacroSelected.Source = IconImg;
 
-            UpdateXmlData2(IconPath, Native.editMacroIndex); 
+            UpdateIconPath(IconPath, Native.editMacroIndex); 
         }
         /// <summary>
         /// Writes the new PicPath for the node whose ID attribute equals macroIndexNo and saves the
         /// file. It then reloads every PicPath into Native.IconPath by node position, not by ID,
         /// and rebuilds the macro list. The file name is relative to the current directory.
         /// </summary>
-        private void UpdateXmlData1(int newIconIndex, int macroIndexNo)
+        private void UpdateIconNumber(int iconNumber, int macroIndexNo)
         {
             XmlDocument doc = new XmlDocument();
             // With no resolver, no external DTD or entity is fetched while loading.
             doc.XmlResolver = null;
             doc.Load("IconPicsData.xml");
-            XmlNodeList NewNdEditName = doc.SelectSingleNode("Company").ChildNodes;
+            XmlNodeList macroNodes = doc.SelectSingleNode("Company").ChildNodes;
 
-            foreach (XmlNode n in NewNdEditName)
+            foreach (XmlNode n in macroNodes)
             {
                 XmlElement er = (XmlElement)n;
                 if (er.GetAttribute("ID") == macroIndexNo.ToString())
@@ -475,9 +475,9 @@ namespace ObvoTra.Osmium
                         XmlElement e = (XmlElement)n1;
                         if (e.Name == "PicPath")
                         {
-                            if (newIconIndex == 41)
+                            if (iconNumber == 41)
                                 e.InnerText = "null";
-                            else e.InnerText = newIconIndex.ToString();
+                            else e.InnerText = iconNumber.ToString();
                             break;
                         }
                     }
@@ -488,7 +488,7 @@ namespace ObvoTra.Osmium
             doc.Save("IconPicsData.xml");
 
             int nodeIndex = 0;
-            foreach (XmlNode n in NewNdEditName)
+            foreach (XmlNode n in macroNodes)
             {
                 XmlElement er = (XmlElement)n;
 
@@ -508,16 +508,16 @@ namespace ObvoTra.Osmium
         }
 
         /// <summary>
-        /// Same as UpdateXmlData1, but stores a file path as given.
+        /// Same as UpdateIconNumber, but stores a file path as given.
         /// </summary>
-        private void UpdateXmlData2(string IconPath, int macroIndexNo)
+        private void UpdateIconPath(string IconPath, int macroIndexNo)
         {
             System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
             doc.XmlResolver = null;
             doc.Load("IconPicsData.xml"); 
-            System.Xml.XmlNodeList NewNdEditName = doc.SelectSingleNode("Company").ChildNodes;
+            System.Xml.XmlNodeList macroNodes = doc.SelectSingleNode("Company").ChildNodes;
 
-            foreach (System.Xml.XmlNode n in NewNdEditName)
+            foreach (System.Xml.XmlNode n in macroNodes)
             {
                 System.Xml.XmlElement er = (System.Xml.XmlElement)n;
                 if (er.GetAttribute("ID") == macroIndexNo.ToString())
@@ -539,7 +539,7 @@ namespace ObvoTra.Osmium
             doc.Save("IconPicsData.xml");
 
             int nodeIndex = 0;
-            foreach (System.Xml.XmlNode n in NewNdEditName)
+            foreach (System.Xml.XmlNode n in macroNodes)
             {
                 System.Xml.XmlElement er = (System.Xml.XmlElement)n;
                 
