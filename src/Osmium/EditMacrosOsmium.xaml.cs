@@ -389,7 +389,7 @@ namespace ObvoTra.Osmium
              
         }
 
-        private void combox1click(object sender, EventArgs e)
+        private void defaultIcon_click(object sender, EventArgs e)
         {
             if (this.IconsForm == null)
                 this.IconsForm = new CustomIcons();
@@ -427,7 +427,7 @@ namespace ObvoTra.Osmium
             }        
         }
 
-        private void combox2click(object sender, EventArgs e)
+        private void customIcon_click(object sender, EventArgs e)
         {
             Native.XPos = Application.Current.MainWindow.Left;
             Native.YPos = Application.Current.MainWindow.Top;
