@@ -62,8 +62,7 @@ namespace ObvoTra.Osmium
             }
             catch
             {
-                string cap = Native.Error;
-                System.Windows.MessageBox.Show(cap);
+                System.Windows.MessageBox.Show(Native.Error);
                 isUpdating = false;
                 Keyboard.Focus(btnNull);
                 return;
@@ -104,8 +103,7 @@ namespace ObvoTra.Osmium
                 else
                 {
 
-                    string cap = Native.already;
-                    System.Windows.MessageBox.Show(cap);
+                    System.Windows.MessageBox.Show(Native.already);
                     isUpdating = false;
                     Keyboard.Focus(btnNull);
                 }
@@ -170,8 +168,7 @@ namespace ObvoTra.Osmium
             }
             catch
             {
-                string cap = Native.Error;
-                System.Windows.MessageBox.Show(cap);
+                System.Windows.MessageBox.Show(Native.Error);
                 isUpdating = false;
                 Keyboard.Focus(btnNull);
                 return;
@@ -219,16 +216,14 @@ namespace ObvoTra.Osmium
                 else
                 {
 
-                    string cap = Native.already;
-                    System.Windows.MessageBox.Show(cap);
+                    System.Windows.MessageBox.Show(Native.already);
                     isUpdating = false;
                     Keyboard.Focus(btnNull);
                 }
             }
             else
             {
-                string cap = Native.already;
-                System.Windows.MessageBox.Show(cap);
+                System.Windows.MessageBox.Show(Native.already);
                 isUpdating = false;
                 Keyboard.Focus(btnNull);
             }
