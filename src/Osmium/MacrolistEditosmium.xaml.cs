@@ -83,7 +83,7 @@ namespace ObvoTra.Osmium
             DataTemplate dataTemplate = presenter.ContentTemplate;
 
             // 由資料模版(DataTemplate)中取得指定之控制項
-            Image circle = (Image)dataTemplate.FindName("MacroPhoto", presenter);
+            Image macroPhoto = (Image)dataTemplate.FindName("MacroPhoto", presenter);
 
             TextBlock MacroTitleCtl = (TextBlock)dataTemplate.FindName("MacroTitle", presenter);
 
@@ -94,8 +94,8 @@ namespace ObvoTra.Osmium
                 LastMacroImage.Opacity = 0.3;
             }
 
-            circle.Opacity = 1.0;
-            LastMacroImage = circle;
+            macroPhoto.Opacity = 1.0;
+            LastMacroImage = macroPhoto;
 
             // Shows the name held in macroNameText rather than the bound title.
             MacroTitleCtl.Text = MainWindow._Window1.macroNameText;
@@ -179,11 +179,11 @@ namespace ObvoTra.Osmium
             int i = 0;
             // Walks the list to the item at editMacroIndex. If the index is past the end,
             // macroNameText keeps its earlier value.
-            foreach (HotkeyMacro temp in MainWindow._Window1._MacrosOsmium)
+            foreach (HotkeyMacro macro in MainWindow._Window1._MacrosOsmium)
             {
                 if (i == Native.editMacroIndex)
                 {
-                    MainWindow._Window1.macroNameText = temp.Title;
+                    MainWindow._Window1.macroNameText = macro.Title;
                     break;
                 }
                 i++;
