@@ -389,7 +389,7 @@ namespace ObvoTra.Osmium
              
         }
 
-        private void combox1click(object sender, EventArgs e)
+        private void defaultIcon_click(object sender, EventArgs e)
         {
             if (this.IconsForm == null)
                 this.IconsForm = new CustomIcons();
@@ -413,7 +413,7 @@ namespace ObvoTra.Osmium
                     iconNo = (Native.newIconIndex + 1).ToString();
                 BitmapImage IconImg = new BitmapImage(
                     new Uri(@"..\Pics\Macro\macro-" + (Native.editMacroIndex + 1).ToString() + ".png", UriKind.Relative));
-                // Icon 41 stands for the macro's default icon. UpdateXmlData1 stores it as "null",
+                // Icon 41 stands for the macro's default icon. UpdateIconNumber stores it as "null",
                 // which LoadMacroDataTimer_Tick maps back to macro-N.png.
                 if (iconNo != "41")
                 {
@@ -423,11 +423,11 @@ namespace ObvoTra.Osmium
                 this.ImgMacroSelected.Source = IconImg;
 
                 // Passes the 1-based number without padding; the loader pads single digits.
-                UpdateXmlData1(Native.newIconIndex + 1, Native.editMacroIndex); 
+                UpdateIconNumber(Native.newIconIndex + 1, Native.editMacroIndex); 
             }        
         }
 
-        private void combox2click(object sender, EventArgs e)
+        private void customIcon_click(object sender, EventArgs e)
         {
             Native.XPos = Application.Current.MainWindow.Left;
             Native.YPos = Application.Current.MainWindow.Top;
@@ -449,22 +449,22 @@ namespace ObvoTra.Osmium
             BitmapImage IconImg = new BitmapImage(new Uri(IconPath)); 
             this.ImgMacroSelected.Source = IconImg;
 
-            UpdateXmlData2(IconPath, Native.editMacroIndex); 
+            UpdateIconPath(IconPath, Native.editMacroIndex); 
         }
         /// <summary>
         /// Writes the new PicPath for the node whose ID attribute equals macroIndexNo and saves the
         /// file. It then reloads every PicPath into Native.IconPath by node position, not by ID,
         /// and rebuilds the macro list. The file name is relative to the current directory.
         /// </summary>
-        private void UpdateXmlData1(int newIconIndex, int macroIndexNo)
+        private void UpdateIconNumber(int iconNumber, int macroIndexNo)
         {
             XmlDocument doc = new XmlDocument();
             // With no resolver, no external DTD or entity is fetched while loading.
             doc.XmlResolver = null;
             doc.Load("IconPicsData.xml");
-            XmlNodeList NewNdEditName = doc.SelectSingleNode("Company").ChildNodes;
+            XmlNodeList macroNodes = doc.SelectSingleNode("Company").ChildNodes;
 
-            foreach (XmlNode n in NewNdEditName)
+            foreach (XmlNode n in macroNodes)
             {
                 XmlElement er = (XmlElement)n;
                 if (er.GetAttribute("ID") == macroIndexNo.ToString())
@@ -475,9 +475,9 @@ namespace ObvoTra.Osmium
                         XmlElement e = (XmlElement)n1;
                         if (e.Name == "PicPath")
                         {
-                            if (newIconIndex == 41)
+                            if (iconNumber == 41)
                                 e.InnerText = "null";
-                            else e.InnerText = newIconIndex.ToString();
+                            else e.InnerText = iconNumber.ToString();
                             break;
                         }
                     }
@@ -488,7 +488,7 @@ namespace ObvoTra.Osmium
             doc.Save("IconPicsData.xml");
 
             int nodeIndex = 0;
-            foreach (XmlNode n in NewNdEditName)
+            foreach (XmlNode n in macroNodes)
             {
                 XmlElement er = (XmlElement)n;
 
@@ -508,16 +508,16 @@ namespace ObvoTra.Osmium
         }
 
         /// <summary>
-        /// Same as UpdateXmlData1, but stores a file path as given.
+        /// Same as UpdateIconNumber, but stores a file path as given.
         /// </summary>
-        private void UpdateXmlData2(string IconPath, int macroIndexNo)
+        private void UpdateIconPath(string IconPath, int macroIndexNo)
         {
             System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
             doc.XmlResolver = null;
             doc.Load("IconPicsData.xml"); 
-            System.Xml.XmlNodeList NewNdEditName = doc.SelectSingleNode("Company").ChildNodes;
+            System.Xml.XmlNodeList macroNodes = doc.SelectSingleNode("Company").ChildNodes;
 
-            foreach (System.Xml.XmlNode n in NewNdEditName)
+            foreach (System.Xml.XmlNode n in macroNodes)
             {
                 System.Xml.XmlElement er = (System.Xml.XmlElement)n;
                 if (er.GetAttribute("ID") == macroIndexNo.ToString())
@@ -539,7 +539,7 @@ namespace ObvoTra.Osmium
             doc.Save("IconPicsData.xml");
 
             int nodeIndex = 0;
-            foreach (System.Xml.XmlNode n in NewNdEditName)
+            foreach (System.Xml.XmlNode n in macroNodes)
             {
                 System.Xml.XmlElement er = (System.Xml.XmlElement)n;
                 
@@ -914,33 +914,33 @@ namespace ObvoTra.Osmium
                 {
                     int width = Native.realX;
                     int height = Native.realY;
-                    int index1 = hotM.Title.IndexOf(","); 
+                    int commaIndex = hotM.Title.IndexOf(","); 
                     // For "X:960,Y:540" the comma is at 5, so x is the 3 characters starting at 2.
-                    string xPosStr = hotM.Title.Substring(2, index1-2);
+                    string xPosStr = hotM.Title.Substring(2, commaIndex-2);
 
                     data[index] = 0x1a;
                     index++;
-                    int intValue = Convert.ToInt32(xPosStr);
-                    int fourBytes = intValue * 32767 / width;
-                    int low = fourBytes % 256;
-                    int high = fourBytes / 256;
-                    data[index] = (byte)low;
+                    int xPos = Convert.ToInt32(xPosStr);
+                    int scaledX = xPos * 32767 / width;
+                    int lowX = scaledX % 256;
+                    int highX = scaledX / 256;
+                    data[index] = (byte)lowX;
                     index++;
-                    data[index] = (byte)high;
+                    data[index] = (byte)highX;
                     index++;
 
-                    int index2 = hotM.Title.IndexOf("Y:");
+                    int yIndex = hotM.Title.IndexOf("Y:");
                     // Takes everything after "Y:" to the end of the title. The length works out to
-                    // Length - index2 - 2, which gives "540" in the example.
-                    string yPosStr = hotM.Title.Substring(index2 + 2, hotM.Title.Length - (index2 + 1) - 1);
+                    // Length - yIndex - 2, which gives "540" in the example.
+                    string yPosStr = hotM.Title.Substring(yIndex + 2, hotM.Title.Length - (yIndex + 1) - 1);
 
-                    int intValue1 = Convert.ToInt32(yPosStr);
-                    int fourBytes1 = intValue1 * 32767 / height;
-                    int low1 = fourBytes1 % 256;
-                    int high1 = fourBytes1 / 256;
-                    data[index] = (byte)low1;
+                    int yPos = Convert.ToInt32(yPosStr);
+                    int scaledY = yPos * 32767 / height;
+                    int lowY = scaledY % 256;
+                    int highY = scaledY / 256;
+                    data[index] = (byte)lowY;
                     index++;
-                    data[index] = (byte)high1;
+                    data[index] = (byte)highY;
                     index++;
                     // The trailing 0xff pads the position to the same five payload bytes as the
                     // MouseString[1] step.
@@ -952,8 +952,7 @@ namespace ObvoTra.Osmium
                     // Time titles are TimeStr[0] + number + TimeStr[1]. Stripping both parts
                     // leaves the number, which Convert.ToInt32 must be able to parse or the export
                     // throws.
-                    string str1 = hotM.Title.Substring(Native.TimeStr[0].Length, hotM.Title.Length - Native.TimeStr[0].Length - Native.TimeStr[1].Length);
-                    string time = str1;
+                    string time = hotM.Title.Substring(Native.TimeStr[0].Length, hotM.Title.Length - Native.TimeStr[0].Length - Native.TimeStr[1].Length);
 
                     // Delays over 255 use 0x43 with the high byte first, unlike the key ids.
                     // Example: 1000 = 0x03E8 is written 0x43, 3, 232, and bits above 16 are
@@ -1019,8 +1018,8 @@ namespace ObvoTra.Osmium
             }
             Native.XPos = Application.Current.MainWindow.Left;
             Native.YPos = Application.Current.MainWindow.Top;
-            string str1 = "";
-            int index = 0;
+            string fileName = "";
+            int count = 0;
             Native.importFileName = "";
             if (this.OpenFileForm == null)
                 this.OpenFileForm = new OpenFile();
@@ -1029,9 +1028,9 @@ namespace ObvoTra.Osmium
 
             if (Native.importFileName.Length < 1)
                 return;
-            str1 = Native.importFileName; 
+            fileName = Native.importFileName; 
 
-            using (StreamReader sr = new StreamReader(str1))
+            using (StreamReader sr = new StreamReader(fileName))
             {
                 string line = "";
                 // The first line must be exactly "[MacroK]". Anything else returns with the
@@ -1039,28 +1038,28 @@ namespace ObvoTra.Osmium
                 if (sr.ReadLine() != "[MacroK]")
                     return;
                 line = sr.ReadLine();
-                int index1 = line.IndexOf("=");
+                int equalsIndex = line.IndexOf("=");
                 // count sets the size of m_str_char. A count of 0 returns here, before the list is
                 // cleared.
-                index = Convert.ToInt32(line.Substring(index1+1, line.Length - index1 - 1));
-                if (index == 0) return;
-                m_str_char = new byte[index];
+                count = Convert.ToInt32(line.Substring(equalsIndex+1, line.Length - equalsIndex - 1));
+                if (count == 0) return;
+                m_str_char = new byte[count];
                                
-                int len = 0;
+                int pos = 0;
                 int intValue = 0;
                 int i=0;
                 // Only the value after '=' is used and the number before it is ignored, so bytes
                 // land in file order.
                 while ((line = sr.ReadLine()) != null)
                 {
-                    len = line.IndexOf("=");
-                    intValue = Convert.ToInt32(line.Substring(len + 1, line.Length - len - 1));
+                    pos = line.IndexOf("=");
+                    intValue = Convert.ToInt32(line.Substring(pos + 1, line.Length - pos - 1));
                     m_str_char[i] = (byte)intValue;
                     i++;
                 }
             }
             // Replaces all current steps with the decoded ones.
-            SetMacroList(index);
+            SetMacroList(count);
 
             hasChangeMacroDetails = true;  
             Native.hasChangeMacroDetails = true;
@@ -1179,11 +1178,11 @@ namespace ObvoTra.Osmium
                     twoBytes[0] = m_str_char[i];
                     i++;
                     twoBytes[1] = m_str_char[i];
-                    byte p1 = twoBytes[0];
-                    int p2 = ((int)twoBytes[1]) * 256;
-                    int param = p2 + p1;
+                    byte low = twoBytes[0];
+                    int highPart = twoBytes[1] * 256;
+                    int keyCode = highPart + low;
 
-                    if (p1 == 0)
+                    if (low == 0)
                     {
                         MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("",
                             Native.KeyboardString[2].ToString() + " Multi-Media", this.imgMouseDown, "", ""));
@@ -1192,9 +1191,9 @@ namespace ObvoTra.Osmium
                     {
                         // A non-zero id goes through sc_convert_consumer_key and is kept as the
                         // step's Id.
-                        MainWindow._Window1.sc_convert_consumer_key(param);
+                        MainWindow._Window1.sc_convert_consumer_key(keyCode);
                         MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("",
-                            Native.KeyboardString[1].ToString() + " Multi-Media", this.imgMouseDown, "", param.ToString()));
+                            Native.KeyboardString[1].ToString() + " Multi-Media", this.imgMouseDown, "", keyCode.ToString()));
                     }
                 }
                 else if (m_str_char[i] == 0x11)
@@ -1229,20 +1228,20 @@ namespace ObvoTra.Osmium
                         int width = Native.realX;
                         int height = Native.realY;
 
-                        byte h1 = fiveBytes[0];
-                        byte l1 = fiveBytes[1];
-                        int p1 = (((int)l1) * 256) + h1;
+                        byte lowX = fiveBytes[0];
+                        byte highX = fiveBytes[1];
+                        int storedX = (highX * 256) + lowX;
                         // Reverses the export scaling. Truncation loses up to a pixel, so a
                         // non-zero coordinate is raised by 1. Example: 16383 * 1920 / 32767 = 959,
                         // shown as 960. A coordinate stored as 0 stays 0.
-                        int xPos = p1 * width / 32767;
-                        byte h2 = fiveBytes[2];
-                        byte l2 = fiveBytes[3];
-                        int p2 = (((int)l2) * 256) + h2;
-                        int yPos = p2 * height / 32767;
+                        int xPos = storedX * width / 32767;
+                        byte lowY = fiveBytes[2];
+                        byte highY = fiveBytes[3];
+                        int storedY = (highY * 256) + lowY;
+                        int yPos = storedY * height / 32767;
                                             
-                        if (h1 != 0 || l1 != 0) xPos++;
-                        if (h2 != 0 || l2 != 0) yPos++;
+                        if (lowX != 0 || highX != 0) xPos++;
+                        if (lowY != 0 || highY != 0) yPos++;
 
                         MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("",
                             "X:" + xPos.ToString() + ",Y:" + yPos.ToString(), this.imgXYPoint, "", ""));
@@ -1307,24 +1306,24 @@ namespace ObvoTra.Osmium
                     twoBytes[1] = m_str_char[i]; 
 
                     // High byte first, as the export wrote it, so 3, 232 gives 1000.
-                    byte p2 = twoBytes[1];
-                    int p1 = ((int)(twoBytes[0])) * 256;
-                    int param = p2 + p1;
+                    byte low = twoBytes[1];
+                    int highPart = twoBytes[0] * 256;
+                    int delay = low + highPart;
 
                     MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("",
-                            Native.TimeStr[0].ToString() + (param).ToString() + Native.TimeStr[1].ToString(),
+                            Native.TimeStr[0].ToString() + (delay).ToString() + Native.TimeStr[1].ToString(),
                             this.imgTime, "", "")); 
                     
-                    m_timecount = param;
+                    m_timecount = delay;
                 }
                 else if (m_str_char[i] == 0x41)
                 {
                     // Short delay: only the value byte is consumed, and the 0x00 pad after it
                     // matches no opcode.
                     i++; 
-                    byte t1 = m_str_char[i];
+                    byte delay = m_str_char[i];
                     MainWindow._Window1._MacroDetails.Add(new HotkeyMacro("",
-                            Native.TimeStr[0].ToString() + t1.ToString() + Native.TimeStr[1].ToString(),
+                            Native.TimeStr[0].ToString() + delay.ToString() + Native.TimeStr[1].ToString(),
                             this.imgTime, "", "")); 
                 }
             }
@@ -1414,9 +1413,7 @@ namespace ObvoTra.Osmium
 
             if (DropSourceType == 0)
             {
-                object data = e.Data.GetData(typeof(HotkeyMacro));
-
-                HotkeyMacro hotMacro = (HotkeyMacro)data;
+                HotkeyMacro hotMacro = (HotkeyMacro)e.Data.GetData(typeof(HotkeyMacro));
 
                 // No values "1" to "6" come from InitSelectOptions. Each opens its dialog and
                 // appends the new step at the end of the list, whatever the drop position.
@@ -1519,10 +1516,10 @@ namespace ObvoTra.Osmium
                     // moved down lands after its target, and one moved up lands before it.
                     // Example: dragging A onto C in [A,B,C,D] gives [B,C,A,D], and dragging D onto
                     // B gives [A,D,B,C].
-                    int removedIdx = MainWindow._Window1._MacroDetails.IndexOf(target);
+                    int targetIdx = MainWindow._Window1._MacroDetails.IndexOf(target);
 
                     MainWindow._Window1._MacroDetails.Remove(myOngoingDragable);
-                    MainWindow._Window1._MacroDetails.Insert(removedIdx, myOngoingDragable);
+                    MainWindow._Window1._MacroDetails.Insert(targetIdx, myOngoingDragable);
                  
                     listViewMacros.SelectedItem = myOngoingDragable;                    
                 }
@@ -1602,8 +1599,7 @@ namespace ObvoTra.Osmium
             if (listViewMacros.SelectedIndex < 0)
                 return;
             Native.hasChangeMacroDetails = true;
-            object obj = listViewMacros.SelectedItem;
-            HotkeyMacro hotMacro = (HotkeyMacro)obj;
+            HotkeyMacro hotMacro = (HotkeyMacro)listViewMacros.SelectedItem;
             int removedIdx = listViewMacros.SelectedIndex;
             if (hotMacro.Title.IndexOf(Native.TimeStr[0]) > -1)
             {
@@ -1774,8 +1770,7 @@ namespace ObvoTra.Osmium
             string strXYPos = "X:" + Native.newXPos + ",Y:" + Native.newYPos;
             this.XyDlgWpf = null;
 
-            object obj = listViewMacros.SelectedItem;
-            HotkeyMacro hotM = (HotkeyMacro)obj;
+            HotkeyMacro hotM = (HotkeyMacro)listViewMacros.SelectedItem;
             int removedIdx = listViewMacros.SelectedIndex;
 
             MainWindow._Window1._MacroDetails.Remove(hotM);
@@ -1798,8 +1793,7 @@ namespace ObvoTra.Osmium
             // Does nothing when no step is selected.
             if (listViewMacros.SelectedIndex < 0)
                 return;
-            object obj = listViewMacros.SelectedItem;
-            HotkeyMacro hotM = (HotkeyMacro)obj;
+            HotkeyMacro hotM = (HotkeyMacro)listViewMacros.SelectedItem;
             MainWindow._Window1._MacroDetails.Remove(hotM); 
             hasChangeMacroDetails = true; 
             Native.hasChangeMacroDetails = true;
