@@ -440,7 +440,7 @@ namespace ObvoTra
                                 if (IconPath!="41")
                                         newIcon = new BitmapImage(new Uri(@"..\Pics\Others\" + IconPath + ".png", UriKind.Relative));
                                 ImgMacroSelected.Source = newIcon ;
-                                UpdateXmlData1(Native.newIconIndex + 1, Native.editMacroIndex);
+                                UpdateIconNumber(Native.newIconIndex + 1, Native.editMacroIndex);
                         }
                 }
 
@@ -461,7 +461,7 @@ namespace ObvoTra
                         string IconPath = Native.importPicFileName;
                         BitmapImage newIcon = new BitmapImage(new Uri(IconPath));
                         ImgMacroSelected.Source = newIcon;
-                        UpdateXmlData2(IconPath, Native.editMacroIndex);
+                        UpdateIconPath(IconPath, Native.editMacroIndex);
                 }
 
                 /// <summary>
@@ -470,7 +470,7 @@ namespace ObvoTra
                 /// into Native.IconPath by document order, so the i-th child fills IconPath[i]
                 /// whatever its ID.
                 /// </summary>
-                private void UpdateXmlData1(int newIconIndex, int macroIndexNo)
+                private void UpdateIconNumber(int newIconIndex, int macroIndexNo)
                 {
                         XmlDocument xmlDoc = new XmlDocument();
                         // With no resolver, loading does not fetch external DTDs or entities.
@@ -522,9 +522,9 @@ namespace ObvoTra
                 }
 
                 /// <summary>
-                /// Same steps as UpdateXmlData1, but stores a full file path.
+                /// Same steps as UpdateIconNumber, but stores a full file path.
                 /// </summary>
-                private void UpdateXmlData2(string IconPath, int macroIndexNo)
+                private void UpdateIconPath(string IconPath, int macroIndexNo)
                 {
                         XmlDocument xmlDoc = new XmlDocument();
                         xmlDoc.XmlResolver = null;

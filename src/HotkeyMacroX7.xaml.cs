@@ -438,7 +438,7 @@ namespace ObvoTra
             xml.XmlResolver = null;
             xml.Load("IconPicsData.xml");
             XmlNodeList xnList = xml.SelectSingleNode("Company").ChildNodes;
-            // Same positional fill as in UpdateXmlData2: the n-th child of Company lands in
+            // Same positional fill as in UpdateIconPath: the n-th child of Company lands in
             // Native.IconPath[n], whatever its ID says.
             int n = 0;
             foreach (XmlNode xn in xnList)
@@ -560,7 +560,7 @@ namespace ObvoTra
         {
             // PicPath becomes the literal text "null", which getAppIcons skips because it is
             // shorter than six characters.
-            UpdateXmlData2("null", macroIndex);     //UnHardCode
+            UpdateIconPath("null", macroIndex);     //UnHardCode
 
             switch (macroIndex)
             {
@@ -970,7 +970,7 @@ namespace ObvoTra
             saveNewMacroData_auto(filename, (appNo - 1));
             // IconPicsData.xml is keyed by the macro index (appNo - 1), while Hotkey.xml is keyed
             // by appNo. This call also reloads Native.IconPath and rebuilds the macro list.
-            UpdateXmlData2(path, appNo - 1);    //HardCode
+            UpdateIconPath(path, appNo - 1);    //HardCode
             WriteHotkeyXml(filename, appNo);
         }
         //Save New Macro Data Function
@@ -1028,7 +1028,7 @@ namespace ObvoTra
             xml.Save("Hotkey.xml");                  //保存成xml文件 
         }
 
-        private void UpdateXmlData2(string IconPath, int macroIndexNo)
+        private void UpdateIconPath(string IconPath, int macroIndexNo)
         {
             XmlDocument xml = new XmlDocument();
             xml.XmlResolver = null;

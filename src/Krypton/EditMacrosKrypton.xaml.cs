@@ -458,7 +458,7 @@ namespace ObvoTra.Krypton
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void combox1click(object sender, EventArgs e)
+        private void defaultIcon_click(object sender, EventArgs e)
         {
             if (IconsForm == null)
             {
@@ -493,18 +493,18 @@ namespace ObvoTra.Krypton
 
                 btm = new BitmapImage(new Uri("..\\Pics\\Macro\\macro-" + (Native.editMacroIndex + 1).ToString() + ".png", UriKind.Relative));
 
-                // Choice 41 means the macro's built-in image. UpdateXmlData1 stores it as "null",
+                // Choice 41 means the macro's built-in image. UpdateIconNumber stores it as "null",
                 // the value LoadMacroDataTimer_Tick maps back to that image.
                 if (imgString != "41")
                 {
                     btm = new BitmapImage(new Uri("..\\Pics\\Others\\" + imgString + ".png", UriKind.Relative));
                 }
                 ImgMacroSelected.Source = btm;
-                UpdateXmlData1(Native.newIconIndex + 1, Native.editMacroIndex);
+                UpdateIconNumber(Native.newIconIndex + 1, Native.editMacroIndex);
             }
         }
 
-        private void combox2click(object sender, EventArgs e)
+        private void userIcon_click(object sender, EventArgs e)
         {
             Native.XPos = System.Windows.Application.Current.MainWindow.Left;
             Native.YPos = System.Windows.Application.Current.MainWindow.Top;
@@ -533,7 +533,7 @@ namespace ObvoTra.Krypton
 
             // The full path is stored, and LoadMacroDataTimer_Tick later recognises it by its
             // length being over 5.
-            UpdateXmlData2(imgString, Native.editMacroIndex);
+            UpdateIconPath(imgString, Native.editMacroIndex);
 
         }
         /// <summary>
@@ -541,7 +541,7 @@ namespace ObvoTra.Krypton
         /// </summary>
         /// <param name="newIconIndex"></param>
         /// <param name="macroIndexNo"></param>
-        private void UpdateXmlData1(int newIconIndex, int macroIndexNo)
+        private void UpdateIconNumber(int newIconIndex, int macroIndexNo)
         {
 
             XmlDocument xmlDoc = new XmlDocument();
@@ -610,7 +610,7 @@ namespace ObvoTra.Krypton
         /// </summary>
         /// <param name="IconPath"></param>
         /// <param name="macroIndexNo"></param>
-        private void UpdateXmlData2(String IconPath, int macroIndexNo)
+        private void UpdateIconPath(String IconPath, int macroIndexNo)
         {
 
             XmlDocument xmlDoc = new XmlDocument();

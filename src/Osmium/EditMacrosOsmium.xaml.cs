@@ -427,7 +427,7 @@ namespace ObvoTra.Osmium
             }        
         }
 
-        private void customIcon_click(object sender, EventArgs e)
+        private void userIcon_click(object sender, EventArgs e)
         {
             Native.XPos = Application.Current.MainWindow.Left;
             Native.YPos = Application.Current.MainWindow.Top;
