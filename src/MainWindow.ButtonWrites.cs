@@ -298,9 +298,9 @@ namespace ObvoTra
 
             Parallel.For(0, 8, (index) =>
             {
-                // Bytes 3–7 of the command keep WM_INPUT and byte 8 stays 0. Bytes 0–2 are
+                // Bytes 3–7 of the command keep 0xFF and byte 8 stays 0. Bytes 0–2 are
                 // overwritten next.
-                CmdBuf[index] = (byte)WM_INPUT;
+                CmdBuf[index] = initialValue;
             });
 
             CmdBuf[0] = 2;
@@ -328,7 +328,7 @@ namespace ObvoTra
             {
                 WriteData[index] = initialValue;
             });
-            WriteData[0] = (byte)WM_INPUT;
+            WriteData[0] = initialValue;
             WriteData[1] = 0x4D;
             WriteData[2] = 0x00;
             WriteData[3] = button;
@@ -338,7 +338,7 @@ namespace ObvoTra
             {
                 WriteData[index] = initialValue;
             });
-            WriteData[0] = (byte)WM_INPUT;
+            WriteData[0] = initialValue;
             WriteData[1] = 0x4C;
             WriteData[2] = 0x00;
             WriteData[3] = slotHigh;
@@ -417,7 +417,7 @@ namespace ObvoTra
 
             Parallel.For(0, 8, (index) =>
             {
-                CmdBuf[index] = (byte)WM_INPUT;
+                CmdBuf[index] = initialValue;
             });
 
             CmdBuf[0] = 2;
@@ -477,7 +477,7 @@ namespace ObvoTra
 
             Parallel.For(0, 8, (index) =>
             {
-                CmdBuf[index] = (byte)WM_INPUT;
+                CmdBuf[index] = initialValue;
             });
 
             CmdBuf[0] = 2;
@@ -534,7 +534,7 @@ namespace ObvoTra
 
             Parallel.For(0, 8, (index) =>
             {
-                CmdBuf[index] = (byte)WM_INPUT;
+                CmdBuf[index] = initialValue;
             });
 
             CmdBuf[0] = 2;
@@ -571,7 +571,7 @@ namespace ObvoTra
 
             Parallel.For(0, 8, (index) =>
             {
-                CmdBuf[index] = (byte)WM_INPUT;
+                CmdBuf[index] = initialValue;
             });
 
             CmdBuf[0] = 2;
@@ -637,7 +637,7 @@ namespace ObvoTra
 
             Parallel.For(0, 8, (index) =>
             {
-                CmdBuf[index] = (byte)WM_INPUT;
+                CmdBuf[index] = initialValue;
             });
 
             CmdBuf[0] = 2;
@@ -679,7 +679,7 @@ namespace ObvoTra
                 WriteData[index] = initialValue;
             });
 
-            WriteData[0] = (byte)WM_INPUT;
+            WriteData[0] = initialValue;
             WriteData[1] = 0x4D;
             WriteData[2] = 0x00;
             WriteData[3] = button;
@@ -691,7 +691,7 @@ namespace ObvoTra
                 WriteData[index] = initialValue;
             });
 
-            WriteData[0] = (byte)WM_INPUT;
+            WriteData[0] = initialValue;
             WriteData[1] = 0x4C;
             WriteData[2] = 0x00;
             WriteData[3] = slotHigh;
@@ -762,7 +762,7 @@ namespace ObvoTra
 
             Parallel.For(0, 8, (index) =>
             {
-                CmdBuf[index] = (byte)WM_INPUT;
+                CmdBuf[index] = initialValue;
             });
 
             CmdBuf[0] = 2;
@@ -799,7 +799,7 @@ namespace ObvoTra
 
             Parallel.For(0, 8, (index) =>
             {
-                CmdBuf[index] = (byte)WM_INPUT;
+                CmdBuf[index] = initialValue;
             });
 
             CmdBuf[0] = 2;
@@ -874,7 +874,7 @@ namespace ObvoTra
 
             Parallel.For(0, 8, (index) =>
             {
-                CmdBuf[index] = (byte)WM_INPUT;
+                CmdBuf[index] = initialValue;
             });
 
             CmdBuf[0] = 2;

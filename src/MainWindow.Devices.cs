@@ -158,7 +158,7 @@ namespace ObvoTra
             byte[] reply = new byte[64];
             for (int i = 6; i < 64; i++)
                 request[i] = initialValue;
-            request[0] = WM_INPUT;
+            request[0] = initialValue;
             request[1] = 0x4B;
             request[3] = (byte)(addr >> 16);
             request[4] = (byte)(addr >> 8);

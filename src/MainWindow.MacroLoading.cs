@@ -63,11 +63,11 @@ namespace ObvoTra
                 command[5] = 0x40;
 
                 ReadWriteBulkRWprocAddr(command, WriteData, false, Native.currentId);
-                // If the first six bytes of a chunk all equal WM_INPUT, setting i to 64 ends the
+                // If the first six bytes of a chunk all equal 0xFF, setting i to 64 ends the
                 // read loop. That chunk is still copied and the 10 ms pause still runs; everything
                 // after it keeps the fill value.
-                if (WriteData[0] == WM_INPUT && WriteData[1] == WM_INPUT && WriteData[2] == WM_INPUT && WriteData[3] == WM_INPUT &&
-                    WriteData[4] == WM_INPUT && WriteData[5] == WM_INPUT)
+                if (WriteData[0] == initialValue && WriteData[1] == initialValue && WriteData[2] == initialValue && WriteData[3] == initialValue &&
+                    WriteData[4] == initialValue && WriteData[5] == initialValue)
                 {
                     i = 64;
                 }
@@ -409,11 +409,11 @@ namespace ObvoTra
                             num++;
                             point[4] = Macrotemp[num];
                             // This is a six-byte record: the opcode and five operand bytes. When
-                            // all five operand bytes equal WM_INPUT, it is listed as
+                            // all five operand bytes equal 0xFF, it is listed as
                             // MouseString[1] instead of a coordinate. Otherwise the fifth byte is
                             // read but not shown.
-                            if (point[0] == WM_INPUT && point[1] == WM_INPUT && point[2] == WM_INPUT &&
-                                point[3] == WM_INPUT && point[4] == WM_INPUT)
+                            if (point[0] == initialValue && point[1] == initialValue && point[2] == initialValue &&
+                                point[3] == initialValue && point[4] == initialValue)
                             {
                                 this._MacroDetails.Add(new HotkeyMacro("", Native.MouseString[1].ToString(), imgMouseUp, "", ""));
                                 num3++;
@@ -499,10 +499,10 @@ namespace ObvoTra
                 command[5] = 0x40;
 
                 ReadWriteBulkRWprocAddr(command, WriteData, false, deviceIndex);
-                // A chunk whose first six bytes all equal WM_INPUT ends the read after it has been
+                // A chunk whose first six bytes all equal 0xFF ends the read after it has been
                 // copied.
-                if (WriteData[0] == WM_INPUT && WriteData[1] == WM_INPUT && WriteData[2] == WM_INPUT && WriteData[3] == WM_INPUT &&
-                    WriteData[4] == WM_INPUT && WriteData[5] == WM_INPUT)
+                if (WriteData[0] == initialValue && WriteData[1] == initialValue && WriteData[2] == initialValue && WriteData[3] == initialValue &&
+                    WriteData[4] == initialValue && WriteData[5] == initialValue)
                 {
                     i = 64;
                 }
@@ -814,8 +814,8 @@ namespace ObvoTra
                             point[3] = Macrotemp[num];
                             num++;
                             point[4] = Macrotemp[num];
-                            if (point[0] == WM_INPUT && point[1] == WM_INPUT && point[2] == WM_INPUT &&
-                                point[3] == WM_INPUT && point[4] == WM_INPUT)
+                            if (point[0] == initialValue && point[1] == initialValue && point[2] == initialValue &&
+                                point[3] == initialValue && point[4] == initialValue)
                             {
                                 this._MacroDetails.Add(new HotkeyMacro("", Native.MouseString[1].ToString(), imgMouseUp, "", ""));
                                 num3++;

@@ -68,8 +68,8 @@ namespace ObvoTra
                     if (Native.StructMacro[Native.editMacroIndex].HaveMacro == 1)
                     {
                         this.CleanMacro(Native.editMacroIndex);
-                        this.WriteIconIndex(Native.editMacroIndex, WM_INPUT, WM_INPUT);
-                        Native.StructMacro[Native.editMacroIndex].HaveMacro = WM_INPUT;
+                        this.WriteIconIndex(Native.editMacroIndex, initialValue, initialValue);
+                        Native.StructMacro[Native.editMacroIndex].HaveMacro = initialValue;
                         Native.StructMacro[Native.editMacroIndex].MacroListString = "";
                         for (int ii = 0; ii < 25; ii++)
                         {
@@ -401,8 +401,8 @@ namespace ObvoTra
             }
             if (this.listViewMacrosItemsCount <= 0)
             {
-                Native.StructMacro[Native.editMacroIndex].HaveMacro = WM_INPUT;
-                Native.StructMacro[Native.editMacroIndex].ImageIndex = WM_INPUT;
+                Native.StructMacro[Native.editMacroIndex].HaveMacro = initialValue;
+                Native.StructMacro[Native.editMacroIndex].ImageIndex = initialValue;
                 Native.StructMacro[Native.editMacroIndex].MacroListString = "";
                 this.WriteMacroInfo_Holtek(Native.editMacroIndex, "");
                 this.EraseMacro(Native.editMacroIndex);

@@ -43,7 +43,7 @@ namespace ObvoTra
             Byte[] WriteData = new Byte[9];
             for (i = 0; i < 9; i++)
             {
-                WriteData[i] = WM_INPUT;
+                WriteData[i] = initialValue;
             }
 
             // 20 entries with 6 slots of 8 bytes each (bytes 0..47 of DataBuf). Each whole entry
@@ -52,14 +52,14 @@ namespace ObvoTra
             {
                 for (j = 0; j < 6; j++)
                 {
-                    Native.keyaddress[i].DataBuf[j * 8] =WM_INPUT;
-                    Native.keyaddress[i].DataBuf[j * 8 + 1] =WM_INPUT;
-                    Native.keyaddress[i].DataBuf[j * 8 + 2] =WM_INPUT;
-                    Native.keyaddress[i].DataBuf[j * 8 + 3] =WM_INPUT;
-                    Native.keyaddress[i].DataBuf[j * 8 + 4] =WM_INPUT;
-                    Native.keyaddress[i].DataBuf[j * 8 + 5] =WM_INPUT;
-                    Native.keyaddress[i].DataBuf[j * 8 + 6] =WM_INPUT;
-                    Native.keyaddress[i].DataBuf[j * 8 + 7] =WM_INPUT;
+                    Native.keyaddress[i].DataBuf[j * 8] =initialValue;
+                    Native.keyaddress[i].DataBuf[j * 8 + 1] =initialValue;
+                    Native.keyaddress[i].DataBuf[j * 8 + 2] =initialValue;
+                    Native.keyaddress[i].DataBuf[j * 8 + 3] =initialValue;
+                    Native.keyaddress[i].DataBuf[j * 8 + 4] =initialValue;
+                    Native.keyaddress[i].DataBuf[j * 8 + 5] =initialValue;
+                    Native.keyaddress[i].DataBuf[j * 8 + 6] =initialValue;
+                    Native.keyaddress[i].DataBuf[j * 8 + 7] =initialValue;
                     Native.keyaddress[i].ismacro[j] = 0x00;
                 }
 
@@ -84,8 +84,8 @@ namespace ObvoTra
 
             for (i = 0; i < 100; i++)
             {
-                Native.StructMacro[i].ImageIndex = WM_INPUT;
-                Native.StructMacro[i].HaveMacro = WM_INPUT;
+                Native.StructMacro[i].ImageIndex = initialValue;
+                Native.StructMacro[i].HaveMacro = initialValue;
                 Native.StructMacro[i].MacroListString = "";
                 EraseMacro(i);
 
@@ -112,7 +112,7 @@ namespace ObvoTra
 
                 WriteData[0] = 0x03;
                 WriteData[1] = 0x90;
-                WriteData[2] = WM_INPUT;
+                WriteData[2] = initialValue;
                 WriteData[3] = (byte)(add >> 8);
                 WriteData[4] = (byte)add;
 
@@ -120,7 +120,7 @@ namespace ObvoTra
                 Thread.Sleep(10);
                 // The cached row is erased too: WriteMacroInfo_Holtek rewrites whole rows from it.
                 for (int b = 0; b < 128; b++)
-                    MacroinfoDataBuf[i, b] = WM_INPUT;
+                    MacroinfoDataBuf[i, b] = initialValue;
 
                 Application.Current.Dispatcher.Invoke(
                   new Action(() =>
@@ -305,7 +305,7 @@ namespace ObvoTra
 
             for (i = 0; i < 9; i++)
             {
-                WriteData[i] = WM_INPUT;
+                WriteData[i] = initialValue;
             }
             for (i = 0; i < 20; i++)
             {
@@ -314,13 +314,13 @@ namespace ObvoTra
                     // This 0xff in byte 0 of each slot is the only difference from the LoadDefault
                     // key reset.
                     Native.keyaddress[i].DataBuf[j * 8] = 0xff;
-                    Native.keyaddress[i].DataBuf[j * 8 + 1] =WM_INPUT;
-                    Native.keyaddress[i].DataBuf[j * 8 + 2] = WM_INPUT;
-                    Native.keyaddress[i].DataBuf[j * 8 + 3] = WM_INPUT;
-                    Native.keyaddress[i].DataBuf[j * 8 + 4] = WM_INPUT;
-                    Native.keyaddress[i].DataBuf[j * 8 + 5] = WM_INPUT;
-                    Native.keyaddress[i].DataBuf[j * 8 + 6] = WM_INPUT;
-                    Native.keyaddress[i].DataBuf[j * 8 + 7] =WM_INPUT;
+                    Native.keyaddress[i].DataBuf[j * 8 + 1] =initialValue;
+                    Native.keyaddress[i].DataBuf[j * 8 + 2] = initialValue;
+                    Native.keyaddress[i].DataBuf[j * 8 + 3] = initialValue;
+                    Native.keyaddress[i].DataBuf[j * 8 + 4] = initialValue;
+                    Native.keyaddress[i].DataBuf[j * 8 + 5] = initialValue;
+                    Native.keyaddress[i].DataBuf[j * 8 + 6] = initialValue;
+                    Native.keyaddress[i].DataBuf[j * 8 + 7] =initialValue;
                     Native.keyaddress[i].ismacro[j] = 0x00;
                 }
 
@@ -342,8 +342,8 @@ namespace ObvoTra
 
             for (i = 0; i < 100; i++)
             {
-                Native.StructMacro[i].ImageIndex = WM_INPUT;
-                Native.StructMacro[i].HaveMacro = WM_INPUT;
+                Native.StructMacro[i].ImageIndex = initialValue;
+                Native.StructMacro[i].HaveMacro = initialValue;
                 Native.StructMacro[i].MacroListString = "";
                 EraseMacro(i);
 
@@ -366,7 +366,7 @@ namespace ObvoTra
 
                 WriteData[0] = 0x03;
                 WriteData[1] = 0x90;
-                WriteData[2] = WM_INPUT;
+                WriteData[2] = initialValue;
                 WriteData[3] = (byte)(add >> 8);
                 WriteData[4] = (byte)add;
 
@@ -374,7 +374,7 @@ namespace ObvoTra
                 Thread.Sleep(10);
                 // The cached row is erased too: WriteMacroInfo_Holtek rewrites whole rows from it.
                 for (int b = 0; b < 128; b++)
-                    MacroinfoDataBuf[i, b] = WM_INPUT;
+                    MacroinfoDataBuf[i, b] = initialValue;
 
                 Application.Current.Dispatcher.Invoke(
                   new Action(() =>
@@ -445,9 +445,9 @@ namespace ObvoTra
                 WriteData = new Byte[64];
                 for (j = 0; j < 64; j++)
                 {
-                    WriteData[j] = WM_INPUT;
+                    WriteData[j] = initialValue;
                 }
-                WriteData[0] = WM_INPUT;
+                WriteData[0] = initialValue;
                 WriteData[1] = 0x4d;
                 WriteData[2] = 0;
                 WriteData[3] = (byte)i;
@@ -489,7 +489,7 @@ namespace ObvoTra
             Native.ChangeButtonIndex = -1;
             Native.ChangeButtonTitle = "";
 
-            for (i = 0; i < WM_INPUT; i++)
+            for (i = 0; i < Native.StructMacro.Length; i++)
             {
                 Native.StructMacro[i].MacroListString = "";
             }
@@ -506,7 +506,7 @@ namespace ObvoTra
                         CheckBasicMem();
                         // The names are cleared a second time after CheckBasicMem, so
                         // PopulateMacros always sees them empty.
-                        for (int index = 0; index < WM_INPUT; index++)
+                        for (int index = 0; index < Native.StructMacro.Length; index++)
                         {
                             Native.StructMacro[index].MacroListString = "";
                         }
@@ -689,14 +689,14 @@ namespace ObvoTra
             {
                 int a = j * 8;
 
-                Native.keyaddress[i].DataBuf[a] = WM_INPUT;
-                Native.keyaddress[i].DataBuf[a + 1] = WM_INPUT;
-                Native.keyaddress[i].DataBuf[a + 2] = WM_INPUT;
-                Native.keyaddress[i].DataBuf[a + 3] = WM_INPUT;
-                Native.keyaddress[i].DataBuf[a + 4] = WM_INPUT;
-                Native.keyaddress[i].DataBuf[a + 5] = WM_INPUT;
-                Native.keyaddress[i].DataBuf[a + 6] = WM_INPUT;
-                Native.keyaddress[i].DataBuf[a + 7] = WM_INPUT;
+                Native.keyaddress[i].DataBuf[a] = initialValue;
+                Native.keyaddress[i].DataBuf[a + 1] = initialValue;
+                Native.keyaddress[i].DataBuf[a + 2] = initialValue;
+                Native.keyaddress[i].DataBuf[a + 3] = initialValue;
+                Native.keyaddress[i].DataBuf[a + 4] = initialValue;
+                Native.keyaddress[i].DataBuf[a + 5] = initialValue;
+                Native.keyaddress[i].DataBuf[a + 6] = initialValue;
+                Native.keyaddress[i].DataBuf[a + 7] = initialValue;
                 Native.keyaddress[i].ismacro[j] = 0x00;
 
 
@@ -706,7 +706,7 @@ namespace ObvoTra
             Byte[] CmdBuf = new Byte[9];
             Parallel.For(0, 8, index =>
             {
-                CmdBuf[index] = WM_INPUT;
+                CmdBuf[index] = initialValue;
             });
 
             CmdBuf[0] = 0x02;
@@ -726,8 +726,8 @@ namespace ObvoTra
         /// </summary>
         public void clearApp(int macroIndex1)
         {
-            Native.StructMacro[macroIndex1].HaveMacro =WM_INPUT;
-            Native.StructMacro[macroIndex1].ImageIndex =WM_INPUT;
+            Native.StructMacro[macroIndex1].HaveMacro =initialValue;
+            Native.StructMacro[macroIndex1].ImageIndex =initialValue;
             Native.StructMacro[macroIndex1].MacroListString = "";
 
             WriteMacroInfo_Holtek(macroIndex1, "");
@@ -776,7 +776,7 @@ namespace ObvoTra
                 {
                     Parallel.For(0, 63, index =>
                     {
-                        WriteData[index] = WM_INPUT;
+                        WriteData[index] = initialValue;
                     });
 
                     Parallel.For(0, 8, index =>
@@ -823,7 +823,7 @@ namespace ObvoTra
 
         /// <summary>
         /// Sends a 0x4b request for address 520192 (bytes 7, 240, 0 = 0x07F000) and reads the
-        /// reply. The basic functions are rewritten if that first byte equals WM_INPUT. Otherwise a
+        /// reply. The basic functions are rewritten if that first byte equals 0xFF. Otherwise a
         /// second address is probed the same way.
         /// </summary>
         public void CheckIsBasicMemFormated_Cypress()
@@ -836,7 +836,7 @@ namespace ObvoTra
                 WriteData[index] = initialValue;
             });
 
-            WriteData[0] = WM_INPUT;
+            WriteData[0] = initialValue;
             WriteData[1] = 0x4b;
             WriteData[2] = 1;
             WriteData[3] = 7;
@@ -857,14 +857,14 @@ namespace ObvoTra
 
             ReadFromEPROM64_Cypress(ref buf1);
 
-            if (buf1[0] != WM_INPUT)
+            if (buf1[0] != initialValue)
             {
                 Parallel.For(0, size - 1, index =>
                 {
                     WriteData[index] = initialValue;
                 });
 
-                WriteData[0] = WM_INPUT;
+                WriteData[0] = initialValue;
                 WriteData[1] = 0x4b;
                 WriteData[2] = 1;
                 // The last entry FormatFlashMemory writes.
@@ -885,9 +885,9 @@ namespace ObvoTra
 
                 ReadFromEPROM64_Cypress(ref buf1);
 
-                // Rewritten only if the second probe does read WM_INPUT. Otherwise nothing is
+                // Rewritten only if the second probe does read 0xFF. Otherwise nothing is
                 // written.
-                if (buf1[0] == WM_INPUT)
+                if (buf1[0] == initialValue)
                 {
                     // saving.exe runs only while WriteBasicFunction runs and is killed as soon as
                     // it returns.
@@ -921,7 +921,7 @@ namespace ObvoTra
                 WriteData[index] = initialValue;
             });
 
-            WriteData[0] = WM_INPUT;
+            WriteData[0] = initialValue;
             WriteData[1] = 0x4d;
             WriteData[2] = 0;
             WriteData[3] = 127;
@@ -962,7 +962,7 @@ namespace ObvoTra
                     });
 
 
-                    WriteData[0] = WM_INPUT;
+                    WriteData[0] = initialValue;
                     WriteData[1] = 0x4c;
                     WriteData[2] = 0x00;
 
@@ -1181,7 +1181,7 @@ namespace ObvoTra
 
         /// <summary>
         /// Reads the first basic block at 520192 and formats the whole area only if its first two
-        /// bytes both equal WM_INPUT.
+        /// bytes both equal 0xFF.
         /// </summary>
         public void CheckIsBasicMemFormated()
         {
@@ -1212,7 +1212,7 @@ namespace ObvoTra
 
             ReadWriteBulkHJ(ref CmdBuf, ref DataBuf,false);
 
-            if (DataBuf[0] == WM_INPUT && DataBuf[1] == WM_INPUT)
+            if (DataBuf[0] == initialValue && DataBuf[1] == initialValue)
             {
                 FormatBasicMemHoltek();
             }

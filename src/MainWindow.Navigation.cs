@@ -690,7 +690,7 @@ namespace ObvoTra
                 setBlock(true);
             }));
 
-            // Every byte starts as WM_INPUT. Each command below overwrites only its leading bytes,
+            // Every byte starts as 0xFF. Each command below overwrites only its leading bytes,
             // so the tail of the packet keeps that fill value; the FIFO packets keep it in bytes 5
             // to 8.
             byte[] tmp = new byte[9];
@@ -698,7 +698,7 @@ namespace ObvoTra
             int i;
             //clear all
             for (i = 0; i < 9; i++)
-                tmp[i] = WM_INPUT;
+                tmp[i] = initialValue;
 
             int j;
             // Covers keys 0 to 19. Each key's DataBuf holds 6 slots of 8 bytes, 48 bytes in all;
@@ -708,14 +708,14 @@ namespace ObvoTra
             {
                 for (j = 0; j < 6; j++)
                 {
-                    Native.keyaddress[key].DataBuf[j * 8] = WM_INPUT;
-                    Native.keyaddress[key].DataBuf[j * 8 + 1] = WM_INPUT;
-                    Native.keyaddress[key].DataBuf[j * 8 + 2] = WM_INPUT;
-                    Native.keyaddress[key].DataBuf[j * 8 + 3] = WM_INPUT;
-                    Native.keyaddress[key].DataBuf[j * 8 + 4] = WM_INPUT;
-                    Native.keyaddress[key].DataBuf[j * 8 + 5] = WM_INPUT;
-                    Native.keyaddress[key].DataBuf[j * 8 + 6] = WM_INPUT;
-                    Native.keyaddress[key].DataBuf[j * 8 + 7] = WM_INPUT;
+                    Native.keyaddress[key].DataBuf[j * 8] = initialValue;
+                    Native.keyaddress[key].DataBuf[j * 8 + 1] = initialValue;
+                    Native.keyaddress[key].DataBuf[j * 8 + 2] = initialValue;
+                    Native.keyaddress[key].DataBuf[j * 8 + 3] = initialValue;
+                    Native.keyaddress[key].DataBuf[j * 8 + 4] = initialValue;
+                    Native.keyaddress[key].DataBuf[j * 8 + 5] = initialValue;
+                    Native.keyaddress[key].DataBuf[j * 8 + 6] = initialValue;
+                    Native.keyaddress[key].DataBuf[j * 8 + 7] = initialValue;
                     Native.keyaddress[key].ismacro[j] = 0;
                 }
                 tmp[0] = 0x02;

@@ -75,8 +75,7 @@ namespace ObvoTra
 
         #region device memory
         /// <summary>
-        /// Compared with msg as the raw-input message and written into buffers as the 0xFF fill
-        /// byte.
+        /// Compared with msg as the raw-input message.
         /// </summary>
         const int WM_INPUT = 0x00FF;
         byte[] Macrotemp => MacroService.Macrotemp;

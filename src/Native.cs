@@ -98,7 +98,7 @@ namespace ObvoTra
 
         // Key assignments, macros and profiles.
         public static KeyAddress[] keyaddress = Fill<KeyAddress>(20);
-        // The resets loop over StructMacro up to WM_INPUT (255).
+        // The resets loop over all 255 entries of StructMacro.
         public static MacroInfo[] StructMacro = Fill<MacroInfo>(255);
         public static DpiStage[] StructDPI = Fill<DpiStage>(4);
         public static ProfileColor[] StructProfile = Fill<ProfileColor>(5);
