@@ -364,7 +364,7 @@ namespace ObvoTra
                         btnRecord.Text = Native.StopStr;
                         optionStartStop = 0;
                         Native.optionKeyboardMouse = optionKeyboardMouse;
-                        Native.keyboardonly = optionKeyboardMouse <= 1 ? 0 : optionKeyboardMouse;
+                        Native.recordInputOption = optionKeyboardMouse <= 1 ? 0 : optionKeyboardMouse;
                         MainWindow._Window1.bRecordMousePoint = optionKeyboardMouse != 1 && optionKeyboardMouse != 4;
                         Native.optionTimePeriod = optionTimePeriod;
                         
@@ -1772,29 +1772,29 @@ namespace ObvoTra
                     break;
             }
 
-            // Options 1 and 4 turn bRecordMousePoint off. Native.keyboardonly is 0 for options 0
+            // Options 1 and 4 turn bRecordMousePoint off. Native.recordInputOption is 0 for options 0
             // and 1 and equals the option for 2 to 4.
             switch (optionKeyboardMouse)
             {
                 case 0:
                     MainWindow._Window1.bRecordMousePoint = true;
-                    Native.keyboardonly =0;
+                    Native.recordInputOption =0;
                     break;
                 case 1:
                     MainWindow._Window1.bRecordMousePoint = false;
-                    Native.keyboardonly =0;
+                    Native.recordInputOption =0;
                     break;
                 case 2:
                     MainWindow._Window1.bRecordMousePoint = true;
-                    Native.keyboardonly =2;
+                    Native.recordInputOption =2;
                     break;
                 case 3:
                     MainWindow._Window1.bRecordMousePoint = true;
-                    Native.keyboardonly =3;
+                    Native.recordInputOption =3;
                     break;
                 case 4:
                     MainWindow._Window1.bRecordMousePoint = false;
-                    Native.keyboardonly =4;
+                    Native.recordInputOption =4;
                     break;
             }
             MainWindow._Window1.optionKeyboardMouse = optionKeyboardMouse;

@@ -252,16 +252,16 @@ namespace ObvoTra
 
                     if (rawInput.Header.dwType == Native.RIM_TYPEKEYBOARD)
                     {
-                        // keyboardonly values 3 and 4 drop keyboard events while recording, and
+                        // recordInputOption values 3 and 4 drop keyboard events while recording, and
                         // value 2 drops mouse events.
-                        if (Native.keyboardonly != 3 && Native.keyboardonly != 4)
+                        if (Native.recordInputOption != 3 && Native.recordInputOption != 4)
                         {
-                            KeyboardInputParser(rawInput, Native.keyboardonly);
+                            KeyboardInputParser(rawInput, Native.recordInputOption);
                         }
                     }
                     else if (rawInput.Header.dwType == Native.RIM_TYPEMOUSE)
                     {
-                        if (Native.keyboardonly != 2)
+                        if (Native.recordInputOption != 2)
                         {
                             MouseInputParser((int)rawInput.Mouse.ulButtons);
                         }

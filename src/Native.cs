@@ -169,7 +169,7 @@ namespace ObvoTra
         public static bool isWheelUp;
         /// <summary>What the drop palette asks for: 1 delay, 2/3 mouse, 4/5 and 14/15 one key, 6 position; -1 none.</summary>
         public static int dropOption = -1;
-        public static int keyboardonly;
+        public static int recordInputOption;
         public static int optionKeyboardMouse;
         public static int optionTimePeriod;
         public static int optionRun;

@@ -307,7 +307,7 @@ namespace ObvoTra
 					txtRecord.Text = Native.StopStr;
 					optionStartStop = 0;
 					Native.optionKeyboardMouse = this.optionKeyboardMouse;
-					Native.keyboardonly = this.optionKeyboardMouse <= 1 ? 0 : this.optionKeyboardMouse;
+					Native.recordInputOption = this.optionKeyboardMouse <= 1 ? 0 : this.optionKeyboardMouse;
 					MainWindow._Window1.bRecordMousePoint = this.optionKeyboardMouse != 1 && this.optionKeyboardMouse != 4;
 					Native.optionTimePeriod = this.optionTimePeriod;
 					MainWindow._Window1.optionTimePeriod = this.optionTimePeriod;
@@ -1407,7 +1407,7 @@ namespace ObvoTra
 		{
 			MainWindow._Window1.setBlock(true);
 			// Cycles 0..4. The second switch sets bRecordMousePoint (false for modes 1 and 4) and
-			// keyboardonly (0 for modes 0 and 1, else the mode number).
+			// recordInputOption (0 for modes 0 and 1, else the mode number).
 			switch (this.optionKeyboardMouse)
 			{
 				case 0:
@@ -1436,23 +1436,23 @@ namespace ObvoTra
 			{
 				case 0:
 					MainWindow._Window1.bRecordMousePoint = true;
-					Native.keyboardonly = 0;
+					Native.recordInputOption = 0;
 					break;
 				case 1:
 					MainWindow._Window1.bRecordMousePoint = false;
-					Native.keyboardonly = 0;
+					Native.recordInputOption = 0;
 					break;
 				case 2:
 					MainWindow._Window1.bRecordMousePoint = true;
-					Native.keyboardonly = 2;
+					Native.recordInputOption = 2;
 					break;
 				case 3:
 					MainWindow._Window1.bRecordMousePoint = true;
-					Native.keyboardonly = 3;
+					Native.recordInputOption = 3;
 					break;
 				case 4:
 					MainWindow._Window1.bRecordMousePoint = false;
-					Native.keyboardonly = 4;
+					Native.recordInputOption = 4;
 					break;
 			}
 			MainWindow._Window1.optionKeyboardMouse = this.optionKeyboardMouse;

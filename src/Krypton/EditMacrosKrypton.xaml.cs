@@ -410,7 +410,7 @@ namespace ObvoTra.Krypton
                     // isRecording turns on, so recording starts with the values chosen on this
                     // screen.
                     Native.optionKeyboardMouse = optionKeyboardMouse;
-                    Native.keyboardonly = optionKeyboardMouse <= 1 ? 0 : optionKeyboardMouse;
+                    Native.recordInputOption = optionKeyboardMouse <= 1 ? 0 : optionKeyboardMouse;
                     Native.optionTimePeriod = optionTimePeriod;
                     MainWindow._Window1.optionTimePeriod = optionTimePeriod;
                     MainWindow._Window1.bTimerStart = false;
@@ -2115,28 +2115,28 @@ namespace ObvoTra.Krypton
                     optionKeyboardMouse = 1;
                     break;
             }
-            // keyboardonly takes the mode number, except that modes 0 and 1 both give 0.
+            // recordInputOption takes the mode number, except that modes 0 and 1 both give 0.
             switch (optionKeyboardMouse)
             {
                 case 0:	//Recording Keyboard & Mouse & XY Point
                     MainWindow._Window1.bRecordMousePoint = true;
-                    Native.keyboardonly = 0;
+                    Native.recordInputOption = 0;
                     break;
                 case 1:	//Recording Only Keyboard & Mouse
                     MainWindow._Window1.bRecordMousePoint = false;
-                    Native.keyboardonly = 0;
+                    Native.recordInputOption = 0;
                     break;
                 case 2:	//Recording Only Mouse
                     MainWindow._Window1.bRecordMousePoint = true;
-                    Native.keyboardonly = 2;
+                    Native.recordInputOption = 2;
                     break;
                 case 3:	//Recording Only XY Point
                     MainWindow._Window1.bRecordMousePoint = true;
-                    Native.keyboardonly = 3;
+                    Native.recordInputOption = 3;
                     break;
                 case 4:	//Recording Only Keyboard
                     MainWindow._Window1.bRecordMousePoint = false;
-                    Native.keyboardonly = 4;
+                    Native.recordInputOption = 4;
                     break;
             }
             MainWindow._Window1.optionKeyboardMouse = optionKeyboardMouse;

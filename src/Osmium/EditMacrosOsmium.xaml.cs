@@ -334,7 +334,7 @@ namespace ObvoTra.Osmium
                     optionStartStop = 0;
                     // Options go to Native and the main window before isRecording is set.
                     Native.optionKeyboardMouse = this.optionKeyboardMouse;
-                    Native.keyboardonly = this.optionKeyboardMouse <= 1 ? 0 : this.optionKeyboardMouse;
+                    Native.recordInputOption = this.optionKeyboardMouse <= 1 ? 0 : this.optionKeyboardMouse;
                     MainWindow._Window1.bRecordMousePoint = this.optionKeyboardMouse != 1 && this.optionKeyboardMouse != 4;
                     Native.optionTimePeriod = this.optionTimePeriod;
 
@@ -1960,29 +1960,29 @@ namespace ObvoTra.Osmium
                     break; 
             }
 
-            // Modes 1 and 4 turn off mouse point recording. keyboardonly is 0 for modes 0 and 1
+            // Modes 1 and 4 turn off mouse point recording. recordInputOption is 0 for modes 0 and 1
             // and equals the mode number otherwise.
             switch (this.optionKeyboardMouse)
             {
                 case 0:
                     MainWindow._Window1.bRecordMousePoint = true;
-                    Native.keyboardonly = 0;
+                    Native.recordInputOption = 0;
                     break;
                 case 1:
                     MainWindow._Window1.bRecordMousePoint = false;
-                    Native.keyboardonly = 0;
+                    Native.recordInputOption = 0;
                     break;
                 case 2:
                     MainWindow._Window1.bRecordMousePoint = true;
-                    Native.keyboardonly = 2;
+                    Native.recordInputOption = 2;
                     break;
                 case 3:
                     MainWindow._Window1.bRecordMousePoint = true;
-                    Native.keyboardonly = 3;
+                    Native.recordInputOption = 3;
                     break;
                 case 4:
                     MainWindow._Window1.bRecordMousePoint = false;
-                    Native.keyboardonly = 4;
+                    Native.recordInputOption = 4;
                     break;
             }
             MainWindow._Window1.optionKeyboardMouse = this.optionKeyboardMouse;
