@@ -1937,7 +1937,7 @@ namespace ObvoTra
         /// a multiple of 39, it inserts the next packet's header, which lets a record run across
         /// two packets.
         /// </summary>
-        private static void over1(int macro)
+        private static void AddPacketHeaderIfDue(int macro)
         {
             if (buffercount % 39 == 0)
             {
@@ -2068,7 +2068,7 @@ namespace ObvoTra
             Macrotemp[41] = 0x00;
             buffercount++;
             // From here on buffercount tracks the write position exactly. It reaches 49 before the
-            // first event, so the first header that over1 inserts falls at 78.
+            // first event, so the first header that AddPacketHeaderIfDue inserts falls at 78.
             buffercount = 42;
             u32EEPROMADD = (UInt32)((4096 * macro) + 0x19000 + 0x20);
             Macrotemp[42] = (byte)(u32EEPROMADD >> 0x10);
@@ -2116,18 +2116,18 @@ namespace ObvoTra
                         {
                             Macrotemp[buffercount] = 0x32;
                             buffercount++;
-                            over1(macro);
+                            AddPacketHeaderIfDue(macro);
 
                             byte[] ByteBuffer = new byte[2];
                             ByteBuffer[0] = (byte)(idvalue & 0xff);
                             ByteBuffer[1] = (byte)((idvalue >> 8) & 0xff);
                             Macrotemp[buffercount] = ByteBuffer[0];
                             buffercount++;
-                            over1(macro);
+                            AddPacketHeaderIfDue(macro);
 
                             Macrotemp[buffercount] = ByteBuffer[1];
                             buffercount++;
-                            over1(macro);
+                            AddPacketHeaderIfDue(macro);
 
                         }
                         else
@@ -2137,22 +2137,22 @@ namespace ObvoTra
                             if (macroDetail.Title.IndexOf("Pause") > -1)
                             {
                                 Macrotemp[buffercount] = 0x22;
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                                 Macrotemp[buffercount] = 0x48;
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                                 Macrotemp[buffercount] = 0xFF;
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                             }
                             else
                             {
                                 // Key press record: 0x22, one code byte, then 0xFF. The decoder
                                 // reads the same three bytes back.
                                 Macrotemp[buffercount] = 0x22;
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                                 Macrotemp[buffercount] = (byte)(idvalue & 0xff);
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                                 Macrotemp[buffercount] = 0xFF;
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                             }
 
                         }
@@ -2162,20 +2162,20 @@ namespace ObvoTra
                         if (macroDetail.Title.IndexOf("Pause") > -1)
                         {
                             Macrotemp[buffercount] = 0x22;
-                            buffercount++; over1(macro);
+                            buffercount++; AddPacketHeaderIfDue(macro);
                             Macrotemp[buffercount] = 0x48;
-                            buffercount++; over1(macro);
+                            buffercount++; AddPacketHeaderIfDue(macro);
                             Macrotemp[buffercount] = 0xFF;
-                            buffercount++; over1(macro);
+                            buffercount++; AddPacketHeaderIfDue(macro);
                         }
                         else
                         {
                             Macrotemp[buffercount] = 0x22;
-                            buffercount++; over1(macro);
+                            buffercount++; AddPacketHeaderIfDue(macro);
                             Macrotemp[buffercount] = (byte)(idvalue & 0xff);
-                            buffercount++; over1(macro);
+                            buffercount++; AddPacketHeaderIfDue(macro);
                             Macrotemp[buffercount] = 0xFF;
-                            buffercount++; over1(macro);
+                            buffercount++; AddPacketHeaderIfDue(macro);
                         }
                     }
                 }
@@ -2186,11 +2186,11 @@ namespace ObvoTra
                     if (macroDetail.Title.IndexOf("Multi-Media") > 0)
                     {
                         Macrotemp[buffercount] = 0x52;
-                        buffercount++; over1(macro);
+                        buffercount++; AddPacketHeaderIfDue(macro);
                         Macrotemp[buffercount] = 0x00;
-                        buffercount++; over1(macro);
+                        buffercount++; AddPacketHeaderIfDue(macro);
                         Macrotemp[buffercount] = 0x00;
-                        buffercount++; over1(macro);
+                        buffercount++; AddPacketHeaderIfDue(macro);
                     }
                     else
                     {
@@ -2204,31 +2204,31 @@ namespace ObvoTra
                             if (macroDetail.Title.IndexOf("Alt") < 0 && macroDetail.Title.IndexOf("ALT") < 0)
                             {
                                 Macrotemp[buffercount] = 0x52;
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                                 Macrotemp[buffercount] = 0x00;
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                                 Macrotemp[buffercount] = 0x00;
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                             }
                             else
                             {
                                 if (macroDetail.Title.IndexOf("Pause") > -1)
                                 {
                                     Macrotemp[buffercount] = 0x28;
-                                    buffercount++; over1(macro);
+                                    buffercount++; AddPacketHeaderIfDue(macro);
                                     Macrotemp[buffercount] = 0x48;
-                                    buffercount++; over1(macro);
+                                    buffercount++; AddPacketHeaderIfDue(macro);
                                     Macrotemp[buffercount] = 0xFF;
-                                    buffercount++; over1(macro);
+                                    buffercount++; AddPacketHeaderIfDue(macro);
                                 }
                                 else
                                 {
                                     Macrotemp[buffercount] = 0x28;
-                                    buffercount++; over1(macro);
+                                    buffercount++; AddPacketHeaderIfDue(macro);
                                     Macrotemp[buffercount] = (byte)(idvalue & 0xff);
-                                    buffercount++; over1(macro);
+                                    buffercount++; AddPacketHeaderIfDue(macro);
                                     Macrotemp[buffercount] = 0xFF;
-                                    buffercount++; over1(macro);
+                                    buffercount++; AddPacketHeaderIfDue(macro);
                                 }
                             }
                         }
@@ -2237,20 +2237,20 @@ namespace ObvoTra
                             if (macroDetail.Title.IndexOf("Pause") > -1)
                             {
                                 Macrotemp[buffercount] = 0x28;
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                                 Macrotemp[buffercount] = 0x48;
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                                 Macrotemp[buffercount] = 0xFF;
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                             }
                             else
                             {
                                 Macrotemp[buffercount] = 0x28;
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                                 Macrotemp[buffercount] = (byte)(idvalue & 0xff);
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                                 Macrotemp[buffercount] = 0xFF;
-                                buffercount++; over1(macro);
+                                buffercount++; AddPacketHeaderIfDue(macro);
                             }
                         }
                     }
@@ -2259,185 +2259,185 @@ namespace ObvoTra
                 {
                     // Mouse events are six bytes: the opcode followed by five 0xFF.
                     Macrotemp[buffercount] = 0x11;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                 }
                 else if (macroDetail.Title.IndexOf(Native.MouseString[1]) > -1)
                 {
                     // This is the MouseString[1] event. Its five 0xFF bytes are exactly the
                     // pattern the decoders test for inside a 0x1A record.
                     Macrotemp[buffercount] = 0x1A;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                 }
                 else if (macroDetail.Title.IndexOf(Native.MouseString[2]) > -1)
                 {
                     Macrotemp[buffercount] = 0x12;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                 }
                 else if (macroDetail.Title.IndexOf(Native.MouseString[3]) > -1)
                 {
                     Macrotemp[buffercount] = 0x1B;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
 
                 }
                 else if (macroDetail.Title.IndexOf(Native.MouseString[4]) > -1)
                 {
                     Macrotemp[buffercount] = 0x14;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                 }
                 else if (macroDetail.Title.IndexOf(Native.MouseString[5]) > -1)
                 {
                     Macrotemp[buffercount] = 0x1D;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                 }
                 else if (macroDetail.Title.IndexOf(Native.MouseString[6]) > -1)
                 {
                     Macrotemp[buffercount] = 0x18;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                 }
                 else if (macroDetail.Title.IndexOf(Native.MouseString[7]) > -1)
                 {
                     Macrotemp[buffercount] = 0x21;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                 }
                 else if (macroDetail.Title.IndexOf(Native.MouseString[8]) > -1)
                 {
                     Macrotemp[buffercount] = 0x20;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                 }
                 else if (macroDetail.Title.IndexOf(Native.MouseString[9]) > -1)
                 {
                     Macrotemp[buffercount] = 0x29;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                 }
                 else if (macroDetail.Title.IndexOf(Native.MouseString[10]) > -1)
                 {
                     Macrotemp[buffercount] = 0x50;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                 }
                 else if (macroDetail.Title.IndexOf(Native.MouseString[11]) > -1)
                 {
                     Macrotemp[buffercount] = 0x30;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = 0xFF;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                 }
                 else if (macroDetail.Title.IndexOf("X:") > -1)
                 {
@@ -2450,7 +2450,7 @@ namespace ObvoTra
                     // For "X:960,Y:540", Substring(2, 5 - 2) yields "960".
                     string strX = macroDetail.Title.Substring(2, Xtemp - 2);
                     Macrotemp[buffercount] = 0x1A;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     int itempX = Convert.ToInt32(strX);
                     // Converts a pixel position to the 0-32767 range, stored low byte first. With
                     // realX 1920, X 960 gives 960*32767/1920 = 16383 = 0x3FFF, which is written as
@@ -2461,9 +2461,9 @@ namespace ObvoTra
 
                     var x1 = itempXx / 256;
                     Macrotemp[buffercount] = (byte)x0;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = (byte)x1;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
 
                     int Ytemp = macroDetail.Title.IndexOf("Y:");
 
@@ -2478,13 +2478,13 @@ namespace ObvoTra
 
                     var y1 = itempYy / 256;
                     Macrotemp[buffercount] = (byte)y0;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     Macrotemp[buffercount] = (byte)y1;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                     // The trailing 0xFF pads the point to the six-byte record length the decoders
                     // step over.
                     Macrotemp[buffercount] = 0xff;
-                    buffercount++; over1(macro);
+                    buffercount++; AddPacketHeaderIfDue(macro);
                 }
                 else if (macroDetail.Title.IndexOf(Native.TimeStr[0]) > -1)
                 {
@@ -2497,7 +2497,7 @@ namespace ObvoTra
                     if (Convert.ToInt32(stemp1) > 255)
                     {
                         Macrotemp[buffercount] = 0x43;
-                        buffercount++; over1(macro);
+                        buffercount++; AddPacketHeaderIfDue(macro);
                         int itemp = Convert.ToInt32(stemp1);
                         byte[] ByteBuffer = new byte[2];
                         ByteBuffer[0] = (byte)(itemp & 0xff);
@@ -2506,10 +2506,10 @@ namespace ObvoTra
                         // as 43 03 E8.
                         Macrotemp[buffercount] = ByteBuffer[1];
                         buffercount++;
-                        over1(macro);
+                        AddPacketHeaderIfDue(macro);
                         Macrotemp[buffercount] = ByteBuffer[0];
                         buffercount++;
-                        over1(macro);
+                        AddPacketHeaderIfDue(macro);
                     }
                     else
                     {
@@ -2517,11 +2517,11 @@ namespace ObvoTra
                         // value byte.
                         Macrotemp[buffercount] = 0x41;
                         buffercount++;
-                        over1(macro);
+                        AddPacketHeaderIfDue(macro);
                         Macrotemp[buffercount] = (byte)(Convert.ToInt32(stemp1) & 0xff);
-                        buffercount++; over1(macro);
+                        buffercount++; AddPacketHeaderIfDue(macro);
                         Macrotemp[buffercount] = 0x00;
-                        buffercount++; over1(macro);
+                        buffercount++; AddPacketHeaderIfDue(macro);
                     }
                 }
 

@@ -198,7 +198,7 @@ namespace ObvoTra
             }
         }
 
-        void over1(int macro)
+        void AddPacketHeaderIfDue(int macro)
         {
 
             // Every 39 bytes of Macrotemp is one packet: a 7-byte header then 32 data bytes. For
