@@ -356,9 +356,9 @@ namespace ObvoTra
                         MainWindow._Window1.showGoBackButton();
                         this.gridDeleteAll.Visibility = Visibility.Visible;
                         this.gridDeleteOne.Visibility = Visibility.Visible;
-                        // Focus goes to the zero-size, transparent btnNull_1 rather than to a
+                        // Focus goes to the zero-size, transparent btnFocusTarget rather than to a
                         // visible control.
-                        Keyboard.Focus(btnNull_1);
+                        Keyboard.Focus(btnFocusTarget);
                         break;
                     case 1:
                         btnRecord.Text = Native.StopStr;
@@ -377,7 +377,7 @@ namespace ObvoTra
                         // The delete buttons are hidden while recording and shown again on stop.
                         this.gridDeleteAll.Visibility = Visibility.Hidden;
                         this.gridDeleteOne.Visibility = Visibility.Hidden;
-                        Keyboard.Focus(btnNull_1);
+                        Keyboard.Focus(btnFocusTarget);
                         break;
                     }
                 }
@@ -576,7 +576,7 @@ namespace ObvoTra
                 /// </summary>
                 public void SaveNewMacroData()
                 {
-                    Keyboard.Focus(btnNull_1);
+                    Keyboard.Focus(btnFocusTarget);
                     MainWindow._Window1.setBlock(true);
                     MainWindow._Window1.listViewMacrosItemsCount = listViewMacros.Items.Count;
                     MainWindow._Window1.macroNameText = macroName.Text;
@@ -606,7 +606,7 @@ namespace ObvoTra
                                 Native.isExistRecordingDlg = false;
                                 return;
                         }
-                        Keyboard.Focus(btnNull_1);
+                        Keyboard.Focus(btnFocusTarget);
                         MainWindow._Window1.setBlock(true);
                         MainWindow._Window1.listViewMacrosItemsCount = listViewMacros.Items.Count;
                         MainWindow._Window1.macroNameText = macroName.Text;
@@ -1240,7 +1240,7 @@ namespace ObvoTra
                         // DoDragDrop does not return until the drag ends, so the focus move after
                         // it runs after any drop handling.
                         DragDrop.DoDragDrop(listBox, data, DragDropEffects.Move);
-                        Keyboard.Focus(btnNull_1);
+                        Keyboard.Focus(btnFocusTarget);
                 }
         }
 

@@ -401,7 +401,7 @@ namespace ObvoTra.Krypton
                     tagRed.Visibility = Visibility.Hidden;
                     // Keyboard focus moves to the invisible 1x1 button, so typed keys do not land
                     // in the name box.
-                    Keyboard.Focus(btnNull_1);
+                    Keyboard.Focus(btnFocusTarget);
                     break;
                 case 1:
                     btnRecord.Text = Native.StopStr;
@@ -421,7 +421,7 @@ namespace ObvoTra.Krypton
                     // second click stops it.
                     gridDeleteAll.Visibility = Visibility.Hidden;
                     gridDeleteOne.Visibility = Visibility.Hidden;
-                    Keyboard.Focus(btnNull_1);
+                    Keyboard.Focus(btnFocusTarget);
                     break;
             }
         }
@@ -666,7 +666,7 @@ namespace ObvoTra.Krypton
         /// </summary>
         public void SaveNewMacroData()
         {
-            Keyboard.Focus(btnNull_1);
+            Keyboard.Focus(btnFocusTarget);
             MainWindow._Window1.setBlock(true);
             MainWindow._Window1.listViewMacrosItemsCount = listViewMacros.Items.Count;
             MainWindow._Window1.macroNameText = macroName.Text;
@@ -690,7 +690,7 @@ namespace ObvoTra.Krypton
                 return;
             }
 
-            Keyboard.Focus(btnNull_1);
+            Keyboard.Focus(btnFocusTarget);
             MainWindow._Window1.setBlock(true);
             // The step count, name and the three options are handed over before
             // saveNewMacroData_krypton runs.
@@ -1492,7 +1492,7 @@ namespace ObvoTra.Krypton
                 // DoDragDrop blocks until the drop ends, so ListBox_Drop sees the DropSourceType
                 // set just before the call.
                 DragDrop.DoDragDrop(source, data, System.Windows.DragDropEffects.Move);
-                Keyboard.Focus(btnNull_1);
+                Keyboard.Focus(btnFocusTarget);
             }
         }
         private static object GetDataFromListBox(ListBox source, Point point)

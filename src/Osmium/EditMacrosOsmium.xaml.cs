@@ -326,8 +326,8 @@ namespace ObvoTra.Osmium
 
                     this.gridDeleteAll.Visibility = System.Windows.Visibility.Visible;
                     this.gridDeleteOne.Visibility = System.Windows.Visibility.Visible;
-                    // Moves keyboard focus to btnNull_1, away from macroName and the lists.
-                    System.Windows.Input.Keyboard.Focus(this.btnNull_1); 
+                    // Moves keyboard focus to btnFocusTarget, away from macroName and the lists.
+                    System.Windows.Input.Keyboard.Focus(this.btnFocusTarget); 
                     break;
                 case 1: 
                     this.btnRecord.Text = Native.StopStr;
@@ -348,7 +348,7 @@ namespace ObvoTra.Osmium
 
                     this.gridDeleteAll.Visibility = System.Windows.Visibility.Hidden;
                     this.gridDeleteOne.Visibility = System.Windows.Visibility.Hidden;
-                    System.Windows.Input.Keyboard.Focus(this.btnNull_1); 
+                    System.Windows.Input.Keyboard.Focus(this.btnFocusTarget); 
                     break; 
             } 
         }
@@ -564,7 +564,7 @@ namespace ObvoTra.Osmium
         /// </summary>
         public void SaveNewMacroData()
         {
-            System.Windows.Input.Keyboard.Focus(this.btnNull_1); 
+            System.Windows.Input.Keyboard.Focus(this.btnFocusTarget); 
             MainWindow._Window1.setBlock(true);
             MainWindow._Window1.listViewMacrosItemsCount = listViewMacros.Items.Count;
             MainWindow._Window1.macroNameText = macroName.Text;
@@ -588,7 +588,7 @@ namespace ObvoTra.Osmium
                 Native.isExistRecordingDlg = false;
                 return;
             }
-            System.Windows.Input.Keyboard.Focus(this.btnNull_1);
+            System.Windows.Input.Keyboard.Focus(this.btnFocusTarget);
             
             MainWindow._Window1.setBlock(true);
             MainWindow._Window1.listViewMacrosItemsCount = listViewMacros.Items.Count;
@@ -1361,7 +1361,7 @@ namespace ObvoTra.Osmium
             {
                 DropSourceType = 0;
                 DragDrop.DoDragDrop(parent, data, DragDropEffects.Move);
-                System.Windows.Input.Keyboard.Focus(this.btnNull_1);
+                System.Windows.Input.Keyboard.Focus(this.btnFocusTarget);
             }
         }
 
