@@ -34,8 +34,8 @@ namespace ObvoTra
         public HotkeyMacroX7()
         {
             this.InitializeComponent();
-            this.tabPage1.Header = Native.ModeStr[0];
-            this.tabPage2.Header = Native.ModeStr[1];
+            this.tabBasics.Header = Native.ModeStr[0];
+            this.tabMacros.Header = Native.ModeStr[1];
             this.tabPage3.Header = Native.appStr;
             // A Windows Forms timer raises Tick on the thread that created it, here the UI thread,
             // so the handler can set ItemsSource directly. The timer is started in OnLoad.

@@ -15,8 +15,8 @@ namespace ObvoTra.Krypton
         {
             InitializeComponent();
 
-            this.tabPage1.Header = Native.ModeStr[0];
-            this.tabPage2.Header = Native.ModeStr[1];
+            this.tabBasics.Header = Native.ModeStr[0];
+            this.tabMacros.Header = Native.ModeStr[1];
         }
 
         private void OnLoad(object sender, RoutedEventArgs e)
